@@ -1,0 +1,19 @@
+using System;
+using FastMapper;
+using Melvanex.Domain.Aggregates.DealAgg;
+using Melvanex.Domain.Aggregates.DealAgg.Events;
+
+namespace Melvanex.Application.DTO.DealAgg
+{
+    /// <summary>
+    /// Latest change on a deal, shown in search results.
+    /// </summary>
+    public class DealLastUpdateDTO
+    {
+        public string UserName { get; set; }
+
+        public DateTime Timestamp { get; set; }
+
+        public string Content { get; set; }
+    }
+}

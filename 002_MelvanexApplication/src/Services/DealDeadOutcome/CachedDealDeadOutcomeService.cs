@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Melvanex.Application.Context;
+using Melvanex.Application.DTO.DealAgg;
+using Melvanex.Application.Services.Cache;
+using Melvanex.Application.Services.Cache.Regions;
+using Melvanex.DataAccess;
+using Melvanex.Domain.Aggregates.DealAgg;
+using Melvanex.Domain.Specifications;
+using Melvanex.Infrastructure.Cache.Base;
+using Melvanex.Infrastructure.Logging;
+using Melvanex.Infrastructure.Logging.Base;
+
+namespace Melvanex.Application.Services.DealDeadOutcome
+{
+    /// <summary>
+    /// Cache decorator over DealDeadOutcomeService. Entries are keyed by the user's locale only, so
+    /// every user sharing a locale gets the same cached list.
+    /// </summary>
+    public class CachedDealDeadOutcomeService : IDealDeadOutcomeService, ICacheDecorated<DealDeadOutcomesRegionKey, DealDeadOutcomesCacheKey>
+    {
+        private readonly IAppCacheProvider _cacheProvider;
+        private readonly DealDeadOutcomeService _dealDeadOutcomeService;
+        private readonly IUserContext<int> _userContext;
+        private static readonly ILogger Logger = LoggerFactory.CreateLog();
+
+        public CachedDealDeadOutcomeService(IAppCacheProvider cacheProvider, DealDeadOutcomeService dealDeadOutcomeService, IUserContext<int> userContext)
+        {
+            _cacheProvider = cacheProvider;
+            _dealDeadOutcomeService = dealDeadOutcomeService;
+            _userContext = userContext;
+        }
+
+        public async Task<IEnumerable<DealDeadStageOutcomeDTO>> GetLocalizedDealDeadStageOutcomes()
+        {
+            Logger.Debug("CachedDealStageService: Requesting Deal stages from cache");
+            string cacheKey = BuildCacheKeyForAllDealDeadOutcomes();
+            string regionKey = BuildRegionKeyForAllDealDeadOutcomes();
+            // A null result means a miss. An empty list that was cached counts as a hit, so an
+            // empty result is not fetched again.
+            IEnumerable<DealDeadStageOutcomeDTO> dealDeadStageOutcomes = _cacheProvider.Get<IEnumerable<DealDeadStageOutcomeDTO>>(cacheKey, regionKey);
+            if (dealDeadStageOutcomes == null)
+            {
+                // On a miss the permission check runs inside the inner service. On a hit that
+                // check is skipped, because the cached list is returned directly.
+                dealDeadStageOutcomes = await _dealDeadOutcomeService.GetLocalizedDealDeadStageOutcomes();
+                _cacheProvider.Add(cacheKey, dealDeadStageOutcomes, regionKey);
+            }
+            return dealDeadStageOutcomes;
+        }
+
+        public string CalculateRegionKey(DealDeadOutcomesRegionKey regionKey)
+        {
+            return regionKey.RegionKey;
+        }
+
+        public string CalculateCacheKey(DealDeadOutcomesCacheKey cacheKey)
+        {
+            return cacheKey.CacheKey;
+        }
+
+        private string BuildCacheKeyForAllDealDeadOutcomes()
+        {
+            // Broker and role are passed as null so the key does not vary by them. For example,
+            // locale 2 always maps to the same entry.
+            return CalculateCacheKey(new DealDeadOutcomesCacheKey(_userContext.LocaleId, default(int?), default(int?)));
+        }
+
+        private string BuildRegionKeyForAllDealDeadOutcomes()
+        {
+            // All locales share one region. Clearing that region drops every locale's list
+            // together.
+            return CalculateRegionKey(new DealDeadOutcomesRegionKey());
+        }
+    }
+}
