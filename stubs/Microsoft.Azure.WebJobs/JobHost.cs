@@ -21,7 +21,6 @@ namespace Microsoft.Azure.WebJobs
         private static readonly TimeSpan MinPollingInterval = TimeSpan.FromMilliseconds(200);
         private readonly JobHostConfiguration _config;
         private readonly Assembly _assembly;
-        private readonly CancellationTokenSource _stop = new CancellationTokenSource();
 
         public JobHost()
             : this(new JobHostConfiguration())
@@ -29,17 +28,12 @@ namespace Microsoft.Azure.WebJobs
         }
 
         public JobHost(JobHostConfiguration config)
-            : this(config, Assembly.GetEntryAssembly())
-        {
-        }
-
-        public JobHost(JobHostConfiguration config, Assembly assembly)
         {
             _config = config;
-            _assembly = assembly;
+            _assembly = Assembly.GetEntryAssembly();
         }
 
-        public TextWriter Log { get; set; } = Console.Out;
+        private TextWriter Log { get; } = Console.Out;
 
         public void RunAndBlock()
         {
@@ -54,7 +48,7 @@ namespace Microsoft.Azure.WebJobs
             Log.WriteLine("Job host started");
 
             var interval = MinPollingInterval;
-            while (!_stop.IsCancellationRequested)
+            while (true)
             {
                 bool handled = false;
                 foreach (var function in functions)
@@ -62,13 +56,11 @@ namespace Microsoft.Azure.WebJobs
                     handled |= ProcessNext(function);
                 }
                 interval = handled ? MinPollingInterval : TimeSpan.FromTicks(Math.Min(interval.Ticks * 2, _config.Queues.MaxPollingInterval.Ticks));
-                _stop.Token.WaitHandle.WaitOne(handled ? TimeSpan.Zero : interval);
+                if (!handled)
+                {
+                    Thread.Sleep(interval);
+                }
             }
-        }
-
-        public void Stop()
-        {
-            _stop.Cancel();
         }
 
         private bool ProcessNext(Listener function)

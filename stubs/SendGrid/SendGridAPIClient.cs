@@ -2,8 +2,10 @@
 // `client.mail.send.post(requestBody: json)` call delivers the mail through System.Net.Mail, as the
 // host's <system.net><mailSettings> say (an SMTP server or a pickup folder).
 using System;
+using System.Configuration;
 using System.Dynamic;
 using System.Linq;
+using System.Net.Configuration;
 using System.Net.Mail;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -53,6 +55,14 @@ namespace SendGrid
                 using (var message = new MailMessage())
                 using (var smtp = new SmtpClient())
                 {
+                    // Mono's SmtpClient reads only the network part of <smtp>, so the delivery method
+                    // and the pickup folder are applied here.
+                    var settings = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+                    if (settings != null && settings.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                    {
+                        smtp.DeliveryMethod = settings.DeliveryMethod;
+                        smtp.PickupDirectoryLocation = settings.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    }
                     message.From = new MailAddress((string)request["from"]["email"], (string)request["from"]["name"]);
                     message.Subject = (string)request["subject"];
                     foreach (var to in request["personalizations"].SelectMany(p => p["to"]))

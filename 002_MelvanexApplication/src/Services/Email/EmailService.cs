@@ -76,7 +76,7 @@ namespace Melvanex.Application.Services.Email
 
             string url = $"{webRootUrl}resetpassword?email={to}&token={token}";
 
-            LocalizedEmail localizedEmail = Utils.EmailUtils.ComposeWelcomeEmail(locale);
+            LocalizedEmail localizedEmail = Utils.EmailUtils.ComposeResetPasswordEmail(locale);
             string body = string.Format(localizedEmail.BodyTemplate, WebUtility.HtmlEncode(username), WebUtility.HtmlEncode(url));
 
             return new EmailQueueMessage
@@ -94,7 +94,7 @@ namespace Melvanex.Application.Services.Email
                          $"email: {to}" +
                          $"username: {username}");
 
-            LocalizedEmail localizedEmail = Utils.EmailUtils.ComposeWelcomeEmail(locale);
+            LocalizedEmail localizedEmail = Utils.EmailUtils.ComposeConfirmationPasswordEmail(locale);
             // Only {0} is supplied here. A template that uses {1} makes string.Format throw
             // FormatException.
             string body = string.Format(localizedEmail.BodyTemplate, WebUtility.HtmlEncode(username));
