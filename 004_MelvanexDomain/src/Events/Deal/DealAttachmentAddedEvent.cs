@@ -1,0 +1,31 @@
+using Melvanex.Infrastructure.Messaging.Base;
+
+namespace Melvanex.Domain.Events.Deal
+{
+    /// <summary>
+    /// A user attached a document of the given type to a deal.
+    /// </summary>
+    public class DealAttachmentAddedEvent : IEvent
+    {
+        public DealAttachmentAddedEvent(int dealId, int userId)
+        {
+            DealId = dealId;
+            UserId = userId;
+        }
+
+        public DealAttachmentAddedEvent(int dealId, int userId, int attachmentTypeId, string fileName)
+            : this(dealId, userId)
+        {
+            AttachmentTypeId = attachmentTypeId;
+            FileName = fileName;
+        }
+
+        public int DealId { get; }
+
+        public int UserId { get; }
+
+        public int AttachmentTypeId { get; }
+
+        public string FileName { get; }
+    }
+}
