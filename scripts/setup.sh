@@ -29,7 +29,7 @@ psql_admin "-c \"SELECT 1 FROM pg_database WHERE datname = 'melvanex'\"" | grep 
     || psql_admin "-c \"CREATE DATABASE melvanex OWNER melvanex\""
 for sql in 005_MelvanexDataAccess/Database/schema.sql 005_MelvanexDataAccess/Database/seed.sql; do
     if [ -f "$sql" ]; then
-        PGPASSWORD=melvanex psql -v ON_ERROR_STOP=1 -q -h 127.0.0.1 -U melvanex -d melvanex -f "$sql"
+        PGOPTIONS="-c client_min_messages=warning" PGPASSWORD=melvanex psql -v ON_ERROR_STOP=1 -q -h 127.0.0.1 -U melvanex -d melvanex -f "$sql"
     fi
 done
 

@@ -128,3 +128,24 @@ INSERT INTO attachmenttypelocales (id, localeid, value) VALUES
     (3, 2, 'Angebot'),
     (4, 2, 'Sonstiges')
 ON CONFLICT DO NOTHING;
+
+-- The first broker (Active, rents quoted monthly) and its currency symbol (SymbolType 1).
+INSERT INTO brokers (id, name, state, location, paymentperiodtype) VALUES
+    (1, 'Melvanex Brokers', 1, '{"City": "Frankfurt am Main"}', 1)
+ON CONFLICT DO NOTHING;
+DO $$ BEGIN PERFORM setval(pg_get_serial_sequence('brokers', 'id'), GREATEST((SELECT MAX(id) FROM brokers), 1)); END $$;
+
+INSERT INTO specialsymbols (id, brokerid, symboltypeid, value) VALUES
+    (1, 1, 1, '€')
+ON CONFLICT DO NOTHING;
+DO $$ BEGIN PERFORM setval(pg_get_serial_sequence('specialsymbols', 'id'), GREATEST((SELECT MAX(id) FROM specialsymbols), 1)); END $$;
+
+-- The administrator (role 1, no broker): signs in as admin@melvanex.local with password
+-- Admin#2026 (hash made by the PasswordHasher in stubs/Microsoft.AspNet.Identity).
+INSERT INTO users (id, email, username, emailconfirmed, displayname, roleid, brokerid, localeid,
+                   passwordhash, securitystamp, accessfailedcount, lockoutenabled, lockoutenddateutc) VALUES
+    (1, 'admin@melvanex.local', 'admin@melvanex.local', true, 'Administrator', 1, NULL, 1,
+     'APChH1ojULrVe2yOjzRfrkBw13YUQKyE3OJftnWV/3MVYg/FcgMLLIf0BDi07BMsRA==',
+     '5f0561f5-d542-42e4-b48a-cd7ae74f0239', 0, true, '1753-01-01 00:00:00+00')
+ON CONFLICT DO NOTHING;
+DO $$ BEGIN PERFORM setval(pg_get_serial_sequence('users', 'id'), GREATEST((SELECT MAX(id) FROM users), 1)); END $$;

@@ -16,6 +16,11 @@ namespace Melvanex.DataAccess.Base
     {
         public const string DefaultConnectionName = "DefaultConnection";
 
+        static RepositoryBase()
+        {
+            DateTimeOffsetHandler.Register();
+        }
+
         protected RepositoryBase(string connectionStringName = DefaultConnectionName)
         {
             var setting = ConfigurationManager.ConnectionStrings[connectionStringName];

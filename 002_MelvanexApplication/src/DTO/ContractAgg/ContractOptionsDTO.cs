@@ -1,5 +1,4 @@
 using System;
-using Melvanex.Domain.Extensions;
 namespace Melvanex.Application.DTO.ContractAgg
 {
     /// <summary> nowned contract options.</summary>

@@ -84,6 +84,6 @@ namespace Melvanex.Application.DTO.ContractAgg
             ( Markets == null || !Markets.Any()) &&
             PageNumber == 1 &&
             SortBy == "endDate" &&
-            SortDirection == SortDirection.Descending;
+            SortDirection == SortDirectionDTO.Descending;
     }
 }

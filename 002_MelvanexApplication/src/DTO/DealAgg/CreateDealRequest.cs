@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using Melvanex.Application.CustomValidation;
-using Melvanex.Domain.Aggregates.DealAgg.Requests;
 
 namespace Melvanex.Application.DTO.DealAgg
 {

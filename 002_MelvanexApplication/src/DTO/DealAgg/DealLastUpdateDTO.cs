@@ -1,7 +1,6 @@
 using System;
 using FastMapper;
 using Melvanex.Domain.Aggregates.DealAgg;
-using Melvanex.Domain.Aggregates.DealAgg.Events;
 
 namespace Melvanex.Application.DTO.DealAgg
 {

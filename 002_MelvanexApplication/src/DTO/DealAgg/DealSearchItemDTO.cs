@@ -6,7 +6,6 @@ using Melvanex.Application.DTO.RepresentativeAgg;
 using Melvanex.Application.DTO.UserAgg;
 using Melvanex.Domain.Aggregates.ClientAgg;
 using Melvanex.Domain.Aggregates.DealAgg;
-using Melvanex.Domain.Aggregates.DealAgg.Events;
 
 
 namespace Melvanex.Application.DTO.DealAgg

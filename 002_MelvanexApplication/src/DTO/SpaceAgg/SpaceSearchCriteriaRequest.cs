@@ -55,7 +55,7 @@ namespace Melvanex.Application.DTO.SpaceAgg
                        !Status.HasValue &&
                        PageNumber == 1 &&
                        SortBy == "asset" &&
-                       SortDirection == SortDirection.Ascending;
+                       SortDirection == SortDirectionDTO.Ascending;
             }
         }
     }

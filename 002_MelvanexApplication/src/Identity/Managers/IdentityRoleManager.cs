@@ -3,7 +3,6 @@ using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Owin;
 using Melvanex.Application.Identity.Stores;
 using Melvanex.DataAccess.Base;
-using Melvanex.DataAccess.Context;
 using Melvanex.DataAccess.Repositories.RoleAgg;
 using Melvanex.DataAccess.Repositories.UserAgg;
 using Melvanex.Domain.Aggregates.RoleAgg;

@@ -3,7 +3,6 @@ using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.Owin;
 using Microsoft.Owin;
 using Melvanex.Application.Identity.Stores;
-using Melvanex.DataAccess.Context;
 using Melvanex.DataAccess.Repositories.UserAgg;
 using Melvanex.Domain.Aggregates.UserAgg;
 

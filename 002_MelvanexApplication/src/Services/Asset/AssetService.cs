@@ -33,7 +33,6 @@ using Melvanex.Domain.Aggregates.SpaceAgg;
 using Melvanex.Domain.Specifications;
 using Melvanex.Infrastructure.Logging.Base;
 
-using Infrastructure = Melvanex.Infrastructure.Extensions;
 using Melvanex.DataAccess.Repositories.MarketAgg;
 using Melvanex.DataAccess.Repositories.DealAgg;
 using Melvanex.DataAccess.Repositories.ContractAgg;
@@ -42,6 +41,8 @@ using Melvanex.Domain.Events.Asset;
 
 namespace Melvanex.Application.Services.Asset
 {
+	using Role = Melvanex.Domain.Aggregates.ClientAgg.Role;
+
 	public class AssetService : IAssetService
 	{
 		#region Fields

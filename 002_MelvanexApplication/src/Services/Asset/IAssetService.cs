@@ -1,9 +1,7 @@
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using FastMapper;
-using Melvanex.Application.Constants.Messages;
 using Melvanex.Application.DTO.AssetAgg;
-using Melvanex.Application.DTO.ExceptionAgg;
 using Melvanex.Application.DTO.GlobalStatsAgg;
 using Melvanex.Application.DTO.MarketAgg;
 using Melvanex.Application.Security;
@@ -11,11 +9,6 @@ using Melvanex.DataAccess.ServiceAgents.File;
 using Melvanex.Domain.Aggregates.AssetAgg;
 using Melvanex.Domain.Aggregates.BrokerAgg;
 using Melvanex.Domain.Aggregates.ContractAgg;
-using Melvanex.Domain.Aggregates.ProspectAgg;
-using Melvanex.Domain.Repositories;
-using Melvanex.Domain.UnitOfWork;
-using Melvanex.Infrastructure.Linq;
-using DI = Melvanex.DataAccess.DependencyInjection;
 
 namespace Melvanex.Application.Services.Asset
 {

@@ -7,15 +7,14 @@ using Melvanex.Application.DTO.FloorAgg;
 using Melvanex.Application.DTO.SpaceAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities.AssetAgg;
-using Melvanex.Application.Security.Activities.AssetObjectAgg;
+using static Melvanex.Application.Security.Activities.AssetAgg;
+using static Melvanex.Application.Security.Activities.AssetObjectAgg;
 using Melvanex.Application.Services.Floor;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.AssetAgg;
 using Melvanex.DataAccess.Repositories.AssetObjectAgg;
 using Melvanex.DataAccess.Repositories.FloorAgg;
 using Melvanex.Domain.Aggregates.AssetObjectAgg;
-using Melvanex.Domain.Broker;
 using Melvanex.Domain.Events.Asset;
 using Melvanex.Domain.Specifications;
 using Melvanex.Infrastructure.Logging.Base;
@@ -52,7 +51,7 @@ namespace Melvanex.Application.Services.AssetObject
         {
             Logger.Debug($"AssetObjectService: Create new asset object for asset Id {assetId}");
 
-            _securityService.CanDo(CreateAssetObject.Instance);
+            _securityService.CanDo(CreateAssetObject);
             // Looking the asset up by id together with the current broker id means an asset owned
             // by another broker is reported as not found rather than exposed.
             var asset = await _assetRepository.FindSingleAsync(
@@ -87,7 +86,7 @@ namespace Melvanex.Application.Services.AssetObject
         {
             Logger.Debug($"AssetObjectService: Update asset object Id {id} for asset Id {assetId}");
 
-            _securityService.CanDo(UpdateAssetObject.Instance);
+            _securityService.CanDo(UpdateAssetObject);
 
             // Find the asset
             var asset = await _assetRepository.FindSingleAsync(
@@ -123,7 +122,7 @@ namespace Melvanex.Application.Services.AssetObject
             List<int> preservedObjectIds;
             Logger.Debug($"AssetObjectService: Update asset object list for asset Id {assetId}");
 
-            _securityService.CanDo(UpdateAsset.Instance);
+            _securityService.CanDo(UpdateAsset);
 
             // Find the asset
             var asset = await _assetRepository.FindSingleAsync(
@@ -208,7 +207,7 @@ namespace Melvanex.Application.Services.AssetObject
 
             // The permission check runs only after both lookups, so an asset or object that is not
             // found raises NotFoundException before any permission failure is reported.
-            _securityService.CanDo(ArchiveAssetObject.Instance);
+            _securityService.CanDo(ArchiveAssetObject);
 
             using (var context = _assetObjectRepository.CreateContext())
             {
@@ -235,7 +234,7 @@ namespace Melvanex.Application.Services.AssetObject
                 throw new NotFoundException($"Unable to find asset Id {assetId}");
             }
 
-            _securityService.CanDo(ReadAssetObject.Instance);
+            _securityService.CanDo(ReadAssetObject);
 
             var assetObject = await _assetObjectRepository.FindSingleAsync(
                 AssetObjectSpecification.ByIdAndAssetId(id, assetId),
@@ -260,7 +259,7 @@ namespace Melvanex.Application.Services.AssetObject
                 throw new NotFoundException($"Unable to find asset Id {assetId}");
             }
 
-            _securityService.CanDo(ReadAssetObject.Instance);
+            _securityService.CanDo(ReadAssetObject);
 
             var assetObjects = await _assetObjectRepository.FindSingleAsync(
                 AssetObjectSpecification.ByIdAndAssetId(id, assetId),
@@ -294,7 +293,7 @@ namespace Melvanex.Application.Services.AssetObject
                 throw new NotFoundException($"Unable to find asset Id {assetId}");
             }
 
-            _securityService.CanDo(ListAssetObjects.Instance);
+            _securityService.CanDo(ListAssetObjects);
 
             // By default only visible objects are listed; includeHiddenObjects widens this to all
             // objects of the asset.
@@ -327,7 +326,7 @@ namespace Melvanex.Application.Services.AssetObject
         {
             Logger.Debug("AssetObjectService: Getting asset objects ");
 
-            _securityService.CanDo(ListAssetObjects.Instance);
+            _securityService.CanDo(ListAssetObjects);
 
             // Returns every object of the current broker across all assets; each result also
             // carries its asset's name.

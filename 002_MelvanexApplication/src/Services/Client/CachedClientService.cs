@@ -5,7 +5,6 @@ using Melvanex.Application.Services.Cache;
 using Melvanex.Application.Services.Cache.Regions;
 using Melvanex.Infrastructure.Cache.Base;
 using Melvanex.Application.Context;
-using Melvanex.Infrastructure.Cache.Client;
 using Melvanex.Infrastructure.Logging.Base;
 
 namespace Melvanex.Application.Services.Client

@@ -6,13 +6,12 @@ using Melvanex.Application.Context;
 using Melvanex.Application.DTO.ClientAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities;
+using static Melvanex.Application.Security.Activities;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.ClientAgg;
 using Melvanex.Domain.Aggregates.ClientAgg;
 using Melvanex.Domain.Events.Client;
 using Melvanex.Domain.Specifications;
-using Melvanex.Infrastructure.Extensions;
 using Melvanex.Infrastructure.Logging.Base;
 using Melvanex.Infrastructure.Messaging.Base;
 using static Melvanex.Domain.Specifications.ClientSpecifications;
@@ -20,6 +19,7 @@ using static Melvanex.Domain.Specifications.ClientSpecifications;
 namespace Melvanex.Application.Services.Client
 {
     using Client = Melvanex.Domain.Aggregates.ClientAgg.Client;
+    using Role = Melvanex.Domain.Aggregates.ClientAgg.Role;
 
     /// <summary>
     /// Application service for client records. Every entry point scopes work by the caller's role

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Melvanex.Application.Context;
 using Melvanex.Application.DTO.AssetObjectAgg;
 using Melvanex.Application.DTO.ClientAgg;
-using Melvanex.Application.DTO.CommissionAgg;
 using Melvanex.Application.DTO.ContractAgg;
 using Melvanex.Application.DTO.ExecutedDealAgg;
 using Melvanex.Application.DTO.FloorAgg;
@@ -15,9 +14,7 @@ using Melvanex.Application.DTO.MasterContractAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
 using Melvanex.Application.Services.Client;
-using Melvanex.Application.Services.Commision;
 using Melvanex.Application.Services.Deal;
-using Melvanex.Application.Services.ExecutedDeal;
 using Melvanex.Application.Services.MasterContract;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess;
@@ -50,6 +47,9 @@ using Melvanex.Infrastructure.Messaging.Base;
 
 namespace Melvanex.Application.Services.Contract
 {
+    using Floor = Melvanex.Domain.Aggregates.FloorAgg.Floor;
+    using AssetObject = Melvanex.Domain.Aggregates.AssetObjectAgg.AssetObject;
+
     public class ContractService : IContractService
     {
         private static readonly ILogger Logger = LoggerFactory.CreateLog();
@@ -103,7 +103,7 @@ namespace Melvanex.Application.Services.Contract
 
             // The caller's BrokerId is always overwritten with the current user's broker, so a
             // request cannot create contracts for another broker.
-            request.BrokerId = _userContext.BrokerId;
+            request.BrokerId = _userContext.BrokerId.Value;
 
             // Duplicate unit ids are rejected before any lookup. For ids [4, 7, 4], Count is 3 but
             // Distinct is 2, so the request fails. The later Single() match per space depends on
@@ -291,11 +291,11 @@ namespace Melvanex.Application.Services.Contract
             if (fullContractDTO == null)
                 return null;
 
-            // Status uses local time. A start after now gives Upcoming. A start at or before now
-            // with no end date, or an end at or after now, gives Leased. Anything else gives
+            // Status uses local time. A start after now gives InComing. A start at or before now
+            // with no end date, or an end at or after now, gives InPlace. Anything else gives
             // Expired.
-            fullContractDTO.Status = fullContractDTO.LeaseStartDate > DateTime.Now ? ContractStateDTO.Upcoming
-                : fullContractDTO.LeaseStartDate <= DateTime.Now && (fullContractDTO.LeaseEndDate == null || fullContractDTO.LeaseEndDate.Value >= DateTime.Now) ? ContractStateDTO.Leased
+            fullContractDTO.Status = fullContractDTO.LeaseStartDate > DateTime.Now ? ContractStateDTO.InComing
+                : fullContractDTO.LeaseStartDate <= DateTime.Now && (fullContractDTO.LeaseEndDate == null || fullContractDTO.LeaseEndDate.Value >= DateTime.Now) ? ContractStateDTO.InPlace
                 : ContractStateDTO.Expired;
 
             // The permission check runs after the DTO is built, but before units, attachments and
@@ -479,9 +479,9 @@ namespace Melvanex.Application.Services.Contract
 
             contractDTO.Spaces = contractSpaces.Select(s => CreateContractSpaceDTO(s)).ToList();
 
-            // This state has no Upcoming case. A contract that starts in the future is shown as
-            // Expired here, while GetFullAsync shows it as Upcoming.
-            contractDTO.State = contractDTO.StartDate <= DateTime.Now && (contractDTO.EndDate == null || contractDTO.EndDate >= DateTime.Now) ? ContractStateDTO.Leased : ContractStateDTO.Expired;
+            // This state has no InComing case. A contract that starts in the future is shown as
+            // Expired here, while GetFullAsync shows it as InComing.
+            contractDTO.State = contractDTO.StartDate <= DateTime.Now && (contractDTO.EndDate == null || contractDTO.EndDate >= DateTime.Now) ? ContractStateDTO.InPlace : ContractStateDTO.Expired;
 
             return contractDTO;
         }

@@ -5,16 +5,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using FastMapper;
 using Melvanex.Application.DTO.AssetAgg;
-using Melvanex.Application.DTO.CatalogAgg;
 using Melvanex.Application.DTO.DealAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
 using Melvanex.DataAccess.Repositories.AssetAgg;
 using Melvanex.DataAccess.Repositories.DealAgg;
-using Melvanex.DataAccess.Repositories.OwnerAgg;
 using Melvanex.DataAccess.ServiceAgents.File;
 using Melvanex.Domain.Aggregates.DealAgg;
-using Melvanex.Domain.Aggregates.OwnerAgg;
 using Melvanex.Domain.Events.Deal;
 using Melvanex.Domain.Specifications;
 using Melvanex.Infrastructure.Messaging.Base;
@@ -23,7 +20,7 @@ namespace Melvanex.Application.Services.Deal
 {
     public partial class DealService : IDealService
     {
-        public async Task DeleteOptionAsync(int id, int dealId)
+        public async Task DeleteOption(int id, int dealId)
         {
             Logger.Debug($"DealService: Delete option id {id} of deal id {dealId}");
 
@@ -70,7 +67,7 @@ namespace Melvanex.Application.Services.Deal
             }
         }
 
-        public async Task<IEnumerable<DealOptionDTO>> UpdateOptionListAsync(int dealId, IEnumerable<DealOptionDTO> options)
+        public async Task<IEnumerable<DealOptionDTO>> UpdateOptions(int dealId, IEnumerable<DealOptionDTO> options)
         {
             Logger.Debug($"DealService: Update option list of deal id {dealId}");
 
@@ -148,46 +145,6 @@ namespace Melvanex.Application.Services.Deal
             // than the incoming DTOs.
             return _typeAdapter.Create<IEnumerable<DealOption>, IEnumerable<DealOptionDTO>>(
                 await _dealOptionRepository.GetByDealIdAsync(dealId));
-        }
-
-        public async Task<DealAttachmentDTO> InsertAttachmentAsync(int dealId, DocumentFile attachmentFile, int documentTypeId)
-        {
-            Logger.Debug($"DealService: Insert Attachment to deal id {dealId}");
-
-            var deal = await _dealRepository.FindSingleAsync(
-                DealSpecifications.ById(dealId, _userContext.BrokerId),
-                DealSpecifications.Sorted.ById());
-
-            if (deal == null)
-                throw new NotFoundException($"DealService: Unable to find deal Id {dealId}");
-
-            // Unlike the option methods, this one has no DateDead check, so dead deals still
-            // accept attachments.
-            _securityService.CanDo(Activities.DealAgg.InsertAttachment);
-
-            // The file is uploaded before the row is inserted. The stored Name comes from the
-            // returned path, for example "docs/report.pdf" gives "report".
-            var filePath = await _fileServiceAgent.UploadFileAsync(attachmentFile);
-
-            var attachment = new DealAttachment
-            {
-                DealId = dealId,
-                Name = Path.GetFileNameWithoutExtension(filePath),
-                Path = filePath,
-                DateAttachment = DateTimeService.Now,
-                DocumentTypeId = documentTypeId
-            };
-
-            using (var unitOfWork = _dealAttachmentRepository.CreateUnitOfWork())
-            using (var context = unitOfWork.CreateContext())
-                attachment.Id = await _dealAttachmentRepository.InsertAsync(attachment, context);
-
-            Logger.LogInfo($"DealService: Deal attachment Id {attachment.Id} for Deal Id {dealId} inserted");
-
-            // The event is published only after the insert has returned an Id.
-            _eventBus.Publish(new DealAttachmentAddedEvent(dealId, _userContext.UserId));
-
-            return _typeAdapter.Create<DealAttachment, DealAttachmentDTO>(attachment);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Melvanex.Application.Services.Deal
 {
     public partial class DealService : IDealService
     {
-        public async Task<DealFullDTO> Update(UpdateDealDetailsRequest request)
+        public async Task<DealFullDTO> UpdateAsync(UpdateDealDetailsRequest request)
         {
             Logger.Debug($"DealService: Updating deal id {request.Id} {request}");
             var entity = await _dealRepository.FindByIdAsync(request.Id).ConfigureAwait(false);

@@ -1,41 +1,18 @@
 namespace Melvanex.Application.Services.Deal
 {
     using Melvanex.Domain.Aggregates.DealAgg;
-    using Melvanex.Domain.Aggregates.CalendarEventAgg;
     using System;
     using System.Data.SqlClient;
     using System.Threading.Tasks;
     using Melvanex.DataAccess;
-    using Melvanex.Infrastructure.Middleware.Abstractions;
-    using Melvanex.Domain.Aggregates.CoreAgg;
     using FastMapper;
     using Microsoft.AspNet.Identity;
-    using Melvanex.Application.DTO.CalendarEventAgg;
-    using Melvanex.Application.DTO.CoreAgg;
     using Melvanex.Application.DTO.DealAgg;
     using Melvanex.Application.Exceptions;
-    using Melvanex.Application.Mapper;
-    using Melvanex.Application.Security.Activities;
-    using Melvanex.Application.ViewModels.DealAgg;
-    using Melvanex.Domain.Aggregates.AlertAgg;
-    using Melvanex.Domain.Base;
+    using static Melvanex.Application.Security.Activities;
     using Melvanex.Domain.Specifications;
-    using Melvanex.Domain.Specifications.Deal;
-    using Melvanex.Domain.Specifications.CalendarEvent;
-    using Domain.Events.Alert;
-    using Melvanex.Application.DTO.AttachmentAgg;
-    using Melvanex.Domain.Entities.AttachmentAgg;
-    using Melvanex.Domain.Specifications.Attachment;
-    using Melvanex.Application.DTO.BlackBoxAgg;
-    using Melvanex.Domain.Entities.BlackBoxAgg;
     using Domain.Events.Deal;
-    using Domain.Events.CalendarEvent;
     using Melvanex.Domain.Aggregates.JournalAgg;
-    using Melvanex.Application.DTO.JournalAgg;
-    using Melvanex.Domain.Specifications.Journal;
-    using Melvanex.Domain.Aggregates.WorkflowStepAgg;
-    using Melvanex.Application.DTO.WorkflowStepAgg;
-    using Melvanex.Application.DTO.ViewModels.DealAgg;
 
     public partial class DealService : IDealService
     {
@@ -47,7 +24,7 @@ namespace Melvanex.Application.Services.Deal
         /// when the deal is executed or already dead. Returns the stored record as reloaded for the
         /// caller's locale.
         /// </summary>
-        public async Task<DealDeadStageInformationDTO> MarkDeadAsync(int dealId, DealDeadStageRequest request)
+        public async Task<DealDeadStageInformationDTO> MakeDeadDeal(int dealId, DealDeadStageRequest request)
         {
             Logger.Debug($"DealService: marking deal as dead by id {dealId}");
 

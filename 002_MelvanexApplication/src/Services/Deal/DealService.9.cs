@@ -6,26 +6,16 @@ using System.Threading.Tasks;
 using FastMapper;
 using SendGrid.Helpers.Mail;
 using Melvanex.Application.Exceptions;
-using Melvanex.Application.Messaging.Contracts;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities;
+using static Melvanex.Application.Security.Activities;
 using Melvanex.Domain.Aggregates.AssetAgg;
 using Melvanex.Domain.Aggregates.DealAgg;
-using Melvanex.Domain.Aggregates.FundAgg;
 using Melvanex.Domain.Aggregates.JournalAgg;
-using Melvanex.Application.Services.Notification;
-using Melvanex.DataAccess.AgentAgg;
 using Melvanex.DataAccess.Base;
-using Melvanex.Domain.Events.Agent;
 using Melvanex.Domain.Events.Deal;
-using Melvanex.Domain.Exceptions;
 using Melvanex.Domain.Specifications;
-using Melvanex.Infrastructure.Extensions;
-using Melvanex.Infrastructure.Log;
 using Melvanex.Infrastructure.Messaging;
 using Melvanex.Infrastructure.Messaging.Base;
-using Melvanex.Application.Extensions;
-using Melvanex.Application.Security.Activities.CompanyAgg;
 
 namespace Melvanex.Application.Services.Deal
 {
@@ -36,7 +26,7 @@ namespace Melvanex.Application.Services.Deal
         /// comments in one unit of work. Throws NotFoundException when the id matches no deal, and
         /// BadRequestException when the deal is at stage 4.
         /// </summary>
-        public async Task LogicalDeleteDealAsync(int id)
+        public async Task DeleteAsync(int id)
         {
             Logger.Debug($"DealService: Deleting deal by id {id}");
 

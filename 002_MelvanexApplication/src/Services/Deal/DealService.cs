@@ -6,9 +6,7 @@ using System.Threading.Tasks;
 using Melvanex.Application.DTO.AttachmentTypeAgg;
 using Melvanex.Application.DTO.DealAgg;
 using Melvanex.Application.DTO.ExecutedDealAgg;
-using Melvanex.Application.DTO.PropertyTypeAgg;
 using Melvanex.Application.DTO.SpaceAgg;
-using Melvanex.Application.DTO.SpaceTypeAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
 using Melvanex.Application.Context;
@@ -20,39 +18,23 @@ using Melvanex.Domain;
 using Melvanex.Domain.Aggregates.DealAgg;
 
 using Melvanex.Domain.Specifications;
-using Melvanex.Infrastructure.CSharpExtensions;
-using Melvanex.Infrastructure.Enums;
 using Melvanex.DataAccess.Repositories.DealAgg;
 using Melvanex.DataAccess.Repositories.RepresentativeAgg;
 using Melvanex.DataAccess.Repositories.ClientAgg;
-using Melvanex.DataAccess.Repositories.PropertyTypeAgg;
 using Melvanex.DataAccess.Repositories.JournalAgg;
 using Melvanex.DataAccess.Repositories.ExecutedDealAgg;
 using Melvanex.DataAccess.Repositories.SpaceAgg;
-using Melvanex.Domain.Specifications.DealAgg;
 
-using Melvanex.Domain.Exceptions;
 using Melvanex.Domain.Events;
-using Melvanex.Domain.Specifications.SpaceAgg;
 using Melvanex.Infrastructure.Messaging.Base;
 using Melvanex.Infrastructure.Logging.Base;
 
 using Melvanex.DataAccess.ServiceAgents;
 using Melvanex.DataAccess.ServiceAgents.File;
-using Melvanex.DataAccess.Specifications.LanguageAgg;
 using Melvanex.Domain.Aggregates.AttachmentTypeAgg;
 using Melvanex.Domain.Aggregates.ExecutedDealAgg;
 using Melvanex.Domain.Aggregates.JournalAgg;
 using Melvanex.Domain.Aggregates.SpaceAgg;
-using Melvanex.Domain.Events.DealAgg;
-using Melvanex.Domain.Events.DealAgg.Arguments;
-using Melvanex.Domain.Specifications.AttachmentTypeAgg;
-using Melvanex.Domain.Specifications.ClientAgg;
-using Melvanex.Domain.Specifications.DealRepresentative;
-using Melvanex.Domain.Specifications.ExecutedDealAgg;
-using Melvanex.Domain.Specifications.JournalSpecifications;
-using Melvanex.Domain.Specifications.NotificationAgg;
-using Melvanex.Domain.Specifications.RepresentativeAgg;
 
 namespace Melvanex.Application.Services.Deal
 {
@@ -159,65 +141,6 @@ namespace Melvanex.Application.Services.Deal
             _fullSpaceRepository = fullSpaceRepository;
         }
 
-        public async Task<DealDTO> CreateAsync(CreateDealRequest request)
-        {
-            Logger.Debug($"DealService: Creating deal async {request.ToJson()}");
-            _securityService.CanDo(Activities.DealAgg.CreateDeal);
-
-            var client = await _clientRepository.FindSingleAsync(ClientSpecifications.ById(request.ClientId, _userContext.BrokerId),
-                ClientSpecifications.Sorted.ById());
-            if (client == null)
-            {
-                throw new NotFoundException($"DealService: Unable to find client Id {request.ClientId}");
-            }
-
-            //send object to domain service for validations and default values
-            //business rule: default PricingType and PricingPeriod
-            //at this moment when service object is send,
-            //it has one nested object: Deal object --> has pricingStructure object
-            //those default values are later mapped to sub object in da layer DealRepositoryDapper.
-            var serviceObj = new DealService_CreateDeal();
-
-            var serviceObjParams = new CreateDealServiceParameters(serviceObj);
-
-            // pass values in request object for validation and business rules
-            // load deal prop and stuff then you can construct our new object with all properties
-            // after domain object construction you can validate your businness rules
-            serviceObj.ProcessDeal(serviceObjParams, request);
-
-            // after that you have really new object creation and that step is new deal object to repository
-            var deal = new Domain.Aggregates.DealAgg.Deal(
-                request.Name,
-                client,
-                DateTimeExtension.SqlMinValue());
-            
-          
-            await _dealRepository.SaveAsync(deal);
-
-            //update market
-            if (request.MarketIds != null && request.MarketIds.Length > 0)
-            {
-                await _dealMarketRepository.AddAsync(deal.Id, request.MarketIds);
-            }
-
-            //update space types
-            if (request.SpaceTypeIds != null && request.SpaceTypeIds.Length > 0)
-            {
-                await _dealSpaceTypeRepository.AddAsync(deal.Id, request.SpaceTypeIds);
-            }
-
-            //update options
-            if (request.Options != null && request.Options.Count() > 0)
-            {
-                foreach (var option in request.Options)
-                {
-                    await UpdateOption(deal.Id, option);
-                }
-            }
-
-            return _typeAdapter.Create<Domain.Aggregates.DealAgg.Deal, DealDTO>(deal);
-        }
-
         public async Task<DealSearchResponse> FindByCriteria(DealSearchCriteriaDTO criteria)
         {
             Logger.Debug("DealService: Finding deals by criteria async");
@@ -303,7 +226,7 @@ namespace Melvanex.Application.Services.Deal
             return result;
         }
 
-        public async Task DeleteOption(int id, int dealId)
+        public async Task DeleteOptionUnchecked(int id, int dealId)
         {
             Logger.Debug($"DealService: Deleting option {id}");
 
@@ -317,37 +240,6 @@ namespace Melvanex.Application.Services.Deal
             await _dealOptionObjectRepository.RemoveByOptionIdAsync(option.Id);
             await _dealOptionSpaceRepository.RemoveByOptionIdAsync(option.Id);
             await _dealOptionRepository.RemoveByIdAsync(id);
-        }
-
-        public async Task<IEnumerable<DealOptionDTO>> UpdateOptions(int dealId, IEnumerable<DealOptionDTO> options)
-        {
-            Logger.Debug("DealService: Updating option");
-
-            if (options != null)
-            {
-                //update exisiting
-                var result = new List<DealOptionDTO>();
-                foreach (var option in options)
-                {
-                    result.Add(await UpdateOption(dealId, option));
-                }
-
-                //remove those missing in provided list
-                var optionIds = options.Where(l => l.Id != 0).Select(l => l.Id).ToArray();
-                var dbDealOptions = await _dealOptionRepository.FindAsync(DealOptionSpecifications.ByDealId(dealId),
-                    DealOptionSpecifications.Sorted.ByNumber());
-                foreach (var dbOption in dbDealOptions)
-                {
-                    if (optionIds.Length <= 0 || !optionIds.Contains(dbOption.Id))
-                    {
-                        await DeleteOption(dbOption.Id, dealId);
-                    }
-                }
-
-                return result;
-            }
-
-            return new List<DealOptionDTO>();
         }
 
         public async Task<IEnumerable<AttachmentTypeDTO>> GetAttachmentTypeLocalizations()
@@ -392,68 +284,7 @@ namespace Melvanex.Application.Services.Deal
             return file;
         }
 
-        public async Task<DealAttachmentDTO> UploadDocument(int dealId, int documentTypeId,
-            DocumentFile attachmentFile)
-        {
-            Logger.Debug($"DealService: Uploading document async.");
-
-            if (attachmentFile == null || string.IsNullOrWhiteSpace(attachmentFile.Base64Data))
-            {
-                throw new ValidationException("No documents provided with the request");
-            }
-
-
-            var deal = await _dealRepository.FindSingleAsync(DealSpecifications.ById(dealId, _userContext.BrokerId),
-                DealSpecifications.Sorted.ById());
-
-            if (deal == null)
-            {
-                throw new NotFoundException($"Unable to find deal Id {dealId}");
-            }
-
-            _securityService.CanDo(Activities.DealAgg.UpdateDeal, deal);
-
-
-            var attachment =
-                await _dealAttachmentRepository.FindSingleAsync(
-                    DealAttachmentSpecifications.ByFileName(attachmentFile.FileName),
-                    DealAttachmentSpecifications.Sorted.ByFileName(true));
-
-            if (attachment != null && attachment.DealId == dealId && attachment.DocumentTypeId == documentTypeId)
-            {
-                Logger.Debug(
-                    $"DealService: file {attachmentFile.FileName} of document type {documentTypeId} for deal {dealId} already exists as attachment {attachment.Id}.Deleting it.");
-
-                await _dealAttachmentRepository.RemoveAsync(attachment);
-            }
-
-            var uri = await _blobStorageAgent.UploadAsync(this._dealAttachmentsBlobContainerName, attachmentFile);
-
-            var parsedUri = new UriBuilder(uri);
-
-            var dto = new DealAttachmentDTO()
-            {
-                FileName = attachmentFile.FileName,
-                Notes = null,
-                Url = parsedUri.Path.TrimStart('/'),
-                DealId = dealId,
-                DocumentTypeId = documentTypeId,
-                FileType = attachmentFile.ContentType,
-                Size = attachmentFile.ContentLength
-            };
-
-            attachment = _typeAdapter.Create<DealAttachment>(dto);
-
-            await _dealAttachmentRepository.SaveAsync(attachment);
-
-            Logger.Debug($"DealService: Uploaded document {dto.FileName} async.");
-
-            dto.Id = attachment.Id;
-
-            return dto;
-        }
-
-        public async Task AddContact(int dealId, int representativeId)
+        public async Task ReplaceContact(int dealId, int representativeId)
         {
             Logger.Debug($"DealService: Adding brokerServiceAgreementRepresentative {representativeId} to deal {dealId}");
 
@@ -501,7 +332,7 @@ namespace Melvanex.Application.Services.Deal
                 new DealRepresentative() {DealId = deal.Id, RepresentativeTypeId = (int) representative.Type, RepresentativeId = representativeId});
         }
 
-        public async Task RemoveContact(int dealId, int representativeId)
+        public async Task RemoveLinkedContact(int dealId, int representativeId)
         {
             Logger.Debug($"DealService: Removing brokerServiceAgreementRepresentative {representativeId} from deal {dealId}");
 
@@ -524,71 +355,6 @@ namespace Melvanex.Application.Services.Deal
             }
 
             await _dealRepresentativeRepository.RemoveAsync(dealRepresentative);
-        }
-
-        public async Task<DealFullDTO> UpdateAsync(UpdateDealDetailsRequest request)
-        {
-            Logger.Debug($"DealService: Updating deal details async");
-            
-            var deal = await _fullDealRepository.GetAsync(request.Id, _userContext.BrokerId);
-          
-            _securityService.CanDo(Activities.DealAgg.UpdateDeal, deal);
-
-            var dealServiceParameters = new DealService_PopulateUpdateParams();
-            var dealServiceUpdateParams = await dealServiceParameters.PopulateUpdateAsync(deal, request);
-
-            // Saving updated deal and all it's properties to DB
-            await _dealRepository.UpdateAsync(deal);
-
-            // must load everything, because of repository implementation
-            var result = await _fullDealRepository.GetAsync(deal.Id, _userContext.BrokerId);
-            return _typeAdapter.Create<FullDeal, DealFullDTO>(result);
-        }
-
-        public async Task SetStage(int dealId, int stageId)
-        {
-            Logger.Debug($"DealService: Setting stage async to deal {dealId} with stage id {stageId}");
-            var FullDealAggregate = await _fullDealRepository.GetAsync(brokerId: _userContext.BrokerId, id: dealId);
-            _securityService.CanDo<Domain.Aggregates.DealAgg.FullDeal>(Activities.DealAgg.UpdateDealStage,
-                FullDealAggregate);
-            if (FullDealAggregate.DealStageId == (int) DealStageType.Dead)
-            {
-                throw new InvalidOperationException("Cannot return dead deal into the pipleline");
-            }
-            var dealStageType = (DealStageType) Enum.Parse(typeof(DealStageType), stageId.ToString());
-
-            await _dealStageService.ToStage(deal: FullDealAggregate, stage: dealStageType);
-
-            await _dealRepository.UpdateAsync(FullDealAggregate);
-        }
-
-        public async Task<DealDeadStageInformationDTO> MakeDeadDeal(int dealId, DealDeadStageRequest request)
-        {
-            Logger.Debug($"DealService: Making a deal async {dealId} dead with stage information");
-
-            var dealAggregate =
-                await _fullDealRepository.GetAsync(
-                    id: dealId,
-                    brokerId: _userContext.BrokerId);
-            
-            _securityService.CanDo<Domain.Aggregates.DealAgg.FullDeal>(Activities.DealAgg.UpdateDealStage,
-               dealAggregate);
-
-            // properties populating
-            var dealServiceParameters = new DealService_PopulateDeadDealParams();
-            dealServiceParameters.Populate(request);
-
-            // check valiadation on proporties for this kind of service
-            var dealService = new DealService_MakeDeadDealDomain();
-            dealService.Process(dealServiceParameters);
-            
-            await _dealStageService.ToDeadStage(deal: dealAggregate, reason: request.DeadReasonType, explanation: request.ExplanationText );
-
-            await _dealRepository.UpdateAsync(dealAggregate);
-            
-            var deadStagesInformation = await _dealStageInformationRepository.GetDeadStageInformationAsync(dealId);
-
-            return _typeAdapter.Create<Domain.Aggregates.DealAgg.DealDeadStageInformation, DealDeadStageInformationDTO>(deadStagesInformation);
         }
     }
 }

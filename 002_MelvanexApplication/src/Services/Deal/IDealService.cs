@@ -8,6 +8,8 @@ using Melvanex.Domain.Aggregates.JournalAgg;
 
 namespace Melvanex.Application.Services.Deal
 {
+    using Deal = Melvanex.Domain.Aggregates.DealAgg.Deal;
+
     /// <summary>
     /// Contract for deals, their options, contacts, documents, stages, history and statistics.
     /// </summary>

@@ -6,7 +6,7 @@ using Melvanex.Application.Context;
 using Melvanex.Application.DTO.DealAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities;
+using static Melvanex.Application.Security.Activities;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess;
 using Melvanex.DataAccess.Base;
@@ -19,6 +19,8 @@ using Melvanex.Infrastructure.Messaging.Base;
 
 namespace Melvanex.Application.Services.DealComment
 {
+    using Deal = Melvanex.Domain.Aggregates.DealAgg.Deal;
+
     /// <summary>
     /// Uncached deal comment operations. Each one loads the deal first, because the permission
     /// checks are made against the deal.

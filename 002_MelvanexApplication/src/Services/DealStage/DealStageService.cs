@@ -4,7 +4,7 @@ using Melvanex.Application.Context;
 using Melvanex.Application.DTO.DealAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities;
+using static Melvanex.Application.Security.Activities;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.DealAgg;
 using Melvanex.Domain.Aggregates.DealAgg;

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Melvanex.Application.Context;
 using Melvanex.Application.DTO.DealAgg;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities;
+using static Melvanex.Application.Security.Activities;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.DealAgg;
 using Melvanex.Domain.Aggregates.DealAgg;

@@ -20,8 +20,6 @@ using Melvanex.DataAccess.Repositories.ExportDataAgg;
 using Melvanex.DataAccess.Repositories.MarketplaceAgg;
 using Melvanex.DataAccess.Repositories.SpaceAgg;
 using Melvanex.Domain.Aggregates.DealAgg;
-using Melvanex.Domain.Aggregates.DealAgg.Dto;
-using Melvanex.Domain.Aggregates.ExportData;
 using Melvanex.Domain.Aggregates.MasterContractAgg;
 using Melvanex.Domain.Aggregates.SpaceAgg;
 using Melvanex.Infrastructure.Export;
@@ -258,10 +256,10 @@ namespace Melvanex.Application.Services.ExportData
 
         public async Task<Stream> ExportAllUnitsData(SpaceSearchCriteriaRequest criteria)
         {
-            // The search status fixes which spaces this sheet holds. The remaining criteria narrow
+            // The search availability fixes which spaces this sheet holds. The remaining criteria narrow
             // it, and the broker id always scopes it. Criteria.Status is passed as an int, or null
             // when unset.
-            var spaces = await _spaceRepository.FindByCriteriaAsync(criteria.AssetIds, _userContext.BrokerId, (int)SpaceSearchStatuses.Any,
+            var spaces = await _spaceRepository.FindByCriteriaAsync(criteria.AssetIds, _userContext.BrokerId, (int)SpaceSearchAvailabilities.All,
                 criteria.Status == null ? (int?)null : (int)criteria.Status, criteria.AreaFrom, criteria.AreaTo, criteria.AskingPriceFrom,
                 criteria.AskingPriceTo, criteria.InPlacePriceFrom, criteria.InPlacePriceTo, criteria.ContractExpirationDateFrom, criteria.ContractExpirationDateTo,
                 criteria.FloorFrom, criteria.FloorTo, criteria.Towers, criteria.OfficeTypes, criteria.Cities, criteria.Markets, _userContext.LocaleId, criteria.SortBy, criteria.SortDirection);
@@ -322,8 +320,8 @@ namespace Melvanex.Application.Services.ExportData
 
         public async Task<Stream> ExportAvailabilitiesData(SpaceSearchCriteriaRequest criteria)
         {
-            // Same query as the all-units export, with the status set to available.
-            var spaces = await _spaceRepository.FindByCriteriaAsync(criteria.AssetIds, _userContext.BrokerId, (int)SpaceSearchStatuses.Available,
+            // Same query as the all-units export, with the availability set to available.
+            var spaces = await _spaceRepository.FindByCriteriaAsync(criteria.AssetIds, _userContext.BrokerId, (int)SpaceSearchAvailabilities.Available,
                 criteria.Status == null ? (int?)null : (int)criteria.Status, criteria.AreaFrom, criteria.AreaTo, criteria.AskingPriceFrom,
                 criteria.AskingPriceTo, criteria.InPlacePriceFrom, criteria.InPlacePriceTo, criteria.ContractExpirationDateFrom, criteria.ContractExpirationDateTo,
                 criteria.FloorFrom, criteria.FloorTo, criteria.Towers, criteria.OfficeTypes, criteria.Cities, criteria.Markets, _userContext.LocaleId, criteria.SortBy, criteria.SortDirection);
@@ -374,8 +372,8 @@ namespace Melvanex.Application.Services.ExportData
 
         public async Task<Stream> ExportUnavailabilitiesData(SpaceSearchCriteriaRequest criteria)
         {
-            // Same query as the all-units export, with the status set to unavailable.
-            var spaces = await _spaceRepository.FindByCriteriaAsync(criteria.AssetIds, _userContext.BrokerId, (int)SpaceSearchStatuses.Unavailable,
+            // Same query as the all-units export, with the availability set to not available.
+            var spaces = await _spaceRepository.FindByCriteriaAsync(criteria.AssetIds, _userContext.BrokerId, (int)SpaceSearchAvailabilities.NotAvailable,
                 criteria.Status == null ? (int?)null : (int)criteria.Status, criteria.AreaFrom, criteria.AreaTo, criteria.AskingPriceFrom,
                 criteria.AskingPriceTo, criteria.InPlacePriceFrom, criteria.InPlacePriceTo, criteria.ContractExpirationDateFrom, criteria.ContractExpirationDateTo,
                 criteria.FloorFrom, criteria.FloorTo, criteria.Towers, criteria.OfficeTypes, criteria.Cities, criteria.Markets, _userContext.LocaleId, criteria.SortBy, criteria.SortDirection);

@@ -5,7 +5,6 @@ using Melvanex.Application.DTO.LandlordAgg;
 using Melvanex.Application.Services.Cache;
 using Melvanex.Application.Services.Cache.Regions;
 using Melvanex.Application.Services.Client;
-using Melvanex.Application.Services.Landlord.Base;
 using Melvanex.Infrastructure.Cache.Base;
 using Melvanex.Infrastructure.Logging.Base;
 

@@ -5,7 +5,7 @@ using Melvanex.Application.DTO.ClientAgg;
 using Melvanex.Application.DTO.LandlordAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities;
+using static Melvanex.Application.Security.Activities;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.LandlordAgg;
 using Melvanex.Domain.Aggregates.ClientAgg;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Melvanex.Application.Accessors;
 using Melvanex.Application.DTO.DealAgg;
 using Melvanex.Application.DTO.MarketplaceAgg;
 using Melvanex.Application.DTO.RepresentativeAgg;
@@ -23,6 +22,8 @@ using Melvanex.Domain.Aggregates.DealAgg;
 
 namespace Melvanex.Application.Services.Marketplace
 {
+    using Representative = Melvanex.Domain.Aggregates.RepresentativeAgg.Representative;
+
     public class MarketplaceClientService : IMarketplaceClientService
     {
         private static readonly ILogger Logger = LoggerFactory.CreateLog();

@@ -1,4 +1,3 @@
-using DapperExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,8 +8,8 @@ using Melvanex.Application.DTO.GlobalStatsAgg;
 using Melvanex.Application.DTO.MasterContractAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities.ContractAgg;
-using Melvanex.Application.Security.Activities.MasterContractAgg;
+using ContractActivity = Melvanex.Application.Security.Activities.ContractAgg;
+using MasterContractActivity = Melvanex.Application.Security.Activities.MasterContractAgg;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Base;
 using Melvanex.DataAccess.Repositories.AssetAgg;
@@ -35,6 +34,7 @@ using Melvanex.Domain.Events.SpaceAvailabilityStats;
 namespace Melvanex.Application.Services.MasterContract
 {
 	using MasterContract = Melvanex.Domain.Aggregates.MasterContractAgg.MasterContract;
+	using Space = Melvanex.Domain.Aggregates.SpaceAgg.Space;
 
 	public class MasterContractService : IMasterContractService
 	{

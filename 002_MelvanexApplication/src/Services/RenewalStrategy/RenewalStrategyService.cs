@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Melvanex.Application.Context;
 using Melvanex.Application.DTO.ContractAgg;
-using Melvanex.Application.Mappers;
 using Melvanex.Application.Security;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.MasterContractAgg;

@@ -6,7 +6,7 @@ using Melvanex.Application.Context;
 using Melvanex.Application.DTO.RepresentativeAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities;
+using static Melvanex.Application.Security.Activities;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Base;
 using Melvanex.DataAccess.Repositories.ClientAgg;

@@ -6,7 +6,7 @@ using Melvanex.Application.DTO.ClientAgg;
 using Melvanex.Application.DTO.RoleAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities;
+using static Melvanex.Application.Security.Activities;
 using Melvanex.Application.Services.Cache;
 using Melvanex.Application.Services.Cache.Regions;
 using Melvanex.Application.TypeAdapter;

@@ -4,7 +4,6 @@ using Melvanex.Application.Context;
 using Melvanex.Application.DTO.RolloverAgg;
 using Melvanex.Application.Services.Cache;
 using Melvanex.Application.Services.Cache.Regions;
-using Melvanex.Application.Services.Common;
 using Melvanex.Infrastructure.Cache.Base;
 
 namespace Melvanex.Application.Services.Rollover {

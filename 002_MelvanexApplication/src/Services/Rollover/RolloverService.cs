@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Melvanex.Application.Context;
-using Melvanex.Application.Services.Common;
 using Melvanex.Application.DTO.RolloverAgg;
 using Melvanex.Application.Security;
 using Melvanex.Application.TypeAdapter;

@@ -1,6 +1,5 @@
 #region
 
-using DapperExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +32,7 @@ using Melvanex.Domain.Aggregates.ContractAgg;
 namespace Melvanex.Application.Services.Space
 {
     using Space = Melvanex.Domain.Aggregates.SpaceAgg.Space;
+    using Contract = Melvanex.Domain.Aggregates.ContractAgg.Contract;
 
     public class SpaceService : ISpaceService
     {

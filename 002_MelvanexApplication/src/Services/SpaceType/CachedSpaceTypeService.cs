@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Melvanex.Application.DTO.SpaceAgg;
 using Melvanex.Application.Services.Cache;
 using Melvanex.Application.Services.Cache.Regions;
-using Melvanex.Application.Services.Common;
 using Melvanex.Infrastructure.Cache.Base;
 using Melvanex.Infrastructure.Logging.Base;
 using Melvanex.Application.Context;

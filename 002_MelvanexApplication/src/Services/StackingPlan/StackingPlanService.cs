@@ -3,7 +3,7 @@ using Melvanex.Application.Context;
 using Melvanex.Application.DTO.StackingPlanAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities;
+using static Melvanex.Application.Security.Activities;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.AssetObjectAgg;
 using Melvanex.Domain.Specifications;

@@ -13,7 +13,7 @@ using Melvanex.Application.DTO.UserInvitationHistoryAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Identity.Managers;
 using Melvanex.Application.Security;
-using Melvanex.Application.Security.Activities.UserAgg;
+using UserActivities = Melvanex.Application.Security.Activities.UserAgg;
 using Melvanex.Application.Services.Email;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Base;
@@ -31,6 +31,8 @@ using Melvanex.Infrastructure.Queues;
 
 namespace Melvanex.Application.Services.User
 {
+    using User = Melvanex.Domain.Aggregates.UserAgg.User;
+
     public class UserService : IUserService
     {
         private static readonly ILogger Logger = LoggerFactory.CreateLog();
