@@ -1,8 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
-using System.Linq;
-using System.Threading;
 using Melvanex.Infrastructure.Queues;
 using Xunit;
 
@@ -14,21 +10,19 @@ namespace Melvanex.Tests
     /// </summary>
     public class EmailWebJobTests
     {
-        private const string PickupFolder = "/tmp/melvanex-mail";
-
         [Fact]
         public void QueuedMessagesAreLoggedAndDeliveredToThePickupFolder()
         {
             var run = Guid.NewGuid().ToString("N");
             var queue = new EmailQueueService();
             queue.EnsureQueuesCreated();
-            using (var webJob = StartWebJob())
+            using (var webJob = Support.StartWebJob())
             {
                 queue.EnqueueEmail(new EmailQueueMessage { To = "first@example.test", Subject = "First " + run, Body = "Hello " + run, IsHtml = false });
                 queue.EnqueueEmail(new EmailQueueMessage { To = "second@example.test", Subject = "Second " + run, Body = "<p>Hi " + run + "</p>", IsHtml = true });
 
-                var first = WaitForMail("Subject: First " + run);
-                var second = WaitForMail("Subject: Second " + run);
+                var first = Support.WaitForMail("Subject: First " + run);
+                var second = Support.WaitForMail("Subject: Second " + run);
                 webJob.Kill();
                 var log = webJob.StandardOutput.ReadToEnd();
 
@@ -40,39 +34,6 @@ namespace Melvanex.Tests
                 Assert.Contains("<p>Hi " + run + "</p>", second);
                 Assert.Contains($"To: first@example.test Subject: First {run} Body: Hello {run}", log);
             }
-        }
-
-        private static Process StartWebJob()
-        {
-            var root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Melvanex.sln")))
-            {
-                root = Path.GetDirectoryName(root);
-            }
-            var exe = Path.Combine(root, "001_MelvanexWebJobEmail", "bin", "Debug", "net48", "Melvanex.WebJob.Email.exe");
-            return Process.Start(new ProcessStartInfo("mono", $"\"{exe}\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                WorkingDirectory = Path.GetDirectoryName(exe)
-            });
-        }
-
-        private static string WaitForMail(string subjectLine)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(60);
-            while (DateTime.UtcNow < deadline)
-            {
-                var mail = Directory.Exists(PickupFolder)
-                    ? Directory.GetFiles(PickupFolder, "*.eml").Select(File.ReadAllText).FirstOrDefault(m => m.Contains(subjectLine))
-                    : null;
-                if (mail != null)
-                {
-                    return mail;
-                }
-                Thread.Sleep(500);
-            }
-            throw new TimeoutException($"No mail with '{subjectLine}' in {PickupFolder}");
         }
     }
 }

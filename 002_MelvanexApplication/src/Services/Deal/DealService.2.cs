@@ -24,6 +24,8 @@ using Melvanex.Application.Context;
 
 namespace Melvanex.Application.Services.Deal
 {
+    using User = Melvanex.Domain.Aggregates.UserAgg.User;
+
     public partial class DealService : IDealService
     {
         public async Task<IEnumerable<DealHistoryDTO>> GetHistoryAsync(int dealId)

@@ -81,21 +81,21 @@ namespace Melvanex.Application.Services.Deal
         };
 
         /// <summary>
-        /// Keys pair a FullDealDTO property name with the kind of change; {0} is the old value and
+        /// Keys pair a FullDeal property name with the kind of change; {0} is the old value and
         /// {1} the new one, e.g. area 100 to 120 gives "Required area changed from 100
         /// m&lt;sup&gt;2&lt;/sup&gt; to 120 m&lt;sup&gt;2&lt;/sup&gt;". The text contains HTML
         /// markup, so it is meant for HTML display.
         /// </summary>
         private static readonly Dictionary<Tuple<string, PropertyChangeType>, string> EnglishPropertyContents = new Dictionary<Tuple<string, PropertyChangeType>, string>
         {
-            {Tuple.Create(nameof(FullDealDTO.ClientName), PropertyChangeType.Update), "Client changed from {0} to {1}"},
-            {Tuple.Create(nameof(FullDealDTO.StartDate), PropertyChangeType.Update), "Start date changed from {0} to {1}"},
-            {Tuple.Create(nameof(FullDealDTO.LeadUserDisplayName), PropertyChangeType.Add), "Deal Lead {0} added"},
-            {Tuple.Create(nameof(FullDealDTO.LeadUserDisplayName), PropertyChangeType.Update), "Deal Lead changed from {0} to {1}"},
-            {Tuple.Create(nameof(FullDealDTO.LeadUserDisplayName), PropertyChangeType.Remove), "Deal Lead {0} deleted"},
-            {Tuple.Create(nameof(FullDealDTO.SpaceTypes), PropertyChangeType.Update), "Options changed from ({0}) to ({1})"},
-            {Tuple.Create(nameof(FullDealDTO.Markets), PropertyChangeType.Update), "Markets changed from ({0}) to ({1})"},
-            { Tuple.Create(nameof(FullDealDTO.RentableArea), PropertyChangeType.Update), "Required area changed from {0} m<sup>2</sup> to {1} m<sup>2</sup>" }
+            {Tuple.Create(nameof(FullDeal.ClientName), PropertyChangeType.Update), "Client changed from {0} to {1}"},
+            {Tuple.Create(nameof(FullDeal.StartDate), PropertyChangeType.Update), "Start date changed from {0} to {1}"},
+            {Tuple.Create(nameof(FullDeal.LeadUserDisplayName), PropertyChangeType.Add), "Deal Lead {0} added"},
+            {Tuple.Create(nameof(FullDeal.LeadUserDisplayName), PropertyChangeType.Update), "Deal Lead changed from {0} to {1}"},
+            {Tuple.Create(nameof(FullDeal.LeadUserDisplayName), PropertyChangeType.Remove), "Deal Lead {0} deleted"},
+            {Tuple.Create(nameof(FullDeal.SpaceTypes), PropertyChangeType.Update), "Options changed from ({0}) to ({1})"},
+            {Tuple.Create(nameof(FullDeal.Markets), PropertyChangeType.Update), "Markets changed from ({0}) to ({1})"},
+            { Tuple.Create(PropertyRentableArea, PropertyChangeType.Update), "Required area changed from {0} m<sup>2</sup> to {1} m<sup>2</sup>" }
         };
 
         /// <summary>
@@ -104,12 +104,12 @@ namespace Melvanex.Application.Services.Deal
         /// </summary>
         private static readonly Dictionary<Tuple<string, PropertyChangeType>, string> GermanPropertyContents = new Dictionary<Tuple<string, PropertyChangeType>, string>
         {
-            {Tuple.Create(nameof(FullDealDTO.ClientName), PropertyChangeType.Update), "[DEU] Client changed from {0} to {1}"},
-            {Tuple.Create(nameof(FullDealDTO.StartDate), PropertyChangeType.Update), "[DEU] Start date changed from {0} to {1}"},
-            {Tuple.Create(nameof(FullDealDTO.LeadUserDisplayName), PropertyChangeType.Update), "[DEU] Deal Lead changed from {0} to {1}"},
-            {Tuple.Create(nameof(FullDealDTO.SpaceTypes), PropertyChangeType.Update), "[DEU] Options changed from ({0}) to ({1})"},
-            {Tuple.Create(nameof(FullDealDTO.Markets), PropertyChangeType.Update), "[DEU] Markets changed from ({0}) to ({1})"},
-            { Tuple.Create(nameof(FullDealDTO.RentableArea), PropertyChangeType.Update), "[DEU] Required area changed from {0} m<sup>2</sup> to {1} m<sup>2</sup>" }
+            {Tuple.Create(nameof(FullDeal.ClientName), PropertyChangeType.Update), "[DEU] Client changed from {0} to {1}"},
+            {Tuple.Create(nameof(FullDeal.StartDate), PropertyChangeType.Update), "[DEU] Start date changed from {0} to {1}"},
+            {Tuple.Create(nameof(FullDeal.LeadUserDisplayName), PropertyChangeType.Update), "[DEU] Deal Lead changed from {0} to {1}"},
+            {Tuple.Create(nameof(FullDeal.SpaceTypes), PropertyChangeType.Update), "[DEU] Options changed from ({0}) to ({1})"},
+            {Tuple.Create(nameof(FullDeal.Markets), PropertyChangeType.Update), "[DEU] Markets changed from ({0}) to ({1})"},
+            { Tuple.Create(PropertyRentableArea, PropertyChangeType.Update), "[DEU] Required area changed from {0} m<sup>2</sup> to {1} m<sup>2</sup>" }
         };
 
         /// <summary>
