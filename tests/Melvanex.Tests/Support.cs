@@ -55,19 +55,20 @@ namespace Melvanex.Tests
         }
 
         /// <summary>
-        /// Takes the queued mail to the address off the email queue.
+        /// Finds the queued mail to the address, hiding what it reads from the queue for a while.
         /// </summary>
         public static EmailQueueMessage TakeQueuedMail(string to)
         {
             var queue = CloudStorageAccount.Parse("UseDevelopmentStorage=true").CreateCloudQueueClient().GetQueueReference("email");
-            foreach (var message in queue.GetMessages(32, TimeSpan.FromSeconds(1)))
+            var messages = queue.GetMessages(32, TimeSpan.FromMinutes(1)).ToList();
+            while (messages.Count > 0)
             {
-                var mail = JsonConvert.DeserializeObject<EmailQueueMessage>(message.AsString);
-                if (mail.To == to)
+                var mail = messages.Select(m => JsonConvert.DeserializeObject<EmailQueueMessage>(m.AsString)).FirstOrDefault(m => m.To == to);
+                if (mail != null)
                 {
-                    queue.DeleteMessage(message);
                     return mail;
                 }
+                messages = queue.GetMessages(32, TimeSpan.FromMinutes(1)).ToList();
             }
             throw new InvalidOperationException($"No queued mail to {to}");
         }
