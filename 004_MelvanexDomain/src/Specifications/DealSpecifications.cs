@@ -102,11 +102,6 @@ namespace Melvanex.Domain.Specifications
             return Specification.Where("Id", attachmentId).And("DealId", dealId);
         }
 
-        public static Specification ByFileName(string fileName)
-        {
-            return Specification.Where("FileName", fileName);
-        }
-
         public static Specification ByDealId(int dealId)
         {
             return Specification.Where("DealId", dealId);
@@ -117,11 +112,6 @@ namespace Melvanex.Domain.Specifications
             public static Ordering ByUploadDate(bool descending = false)
             {
                 return new Ordering("UploadDate", descending);
-            }
-
-            public static Ordering ByFileName(bool descending = false)
-            {
-                return new Ordering("FileName", descending);
             }
         }
     }

@@ -35,12 +35,4 @@ namespace Melvanex.DataAccess.Base
     {
         void SaveChanges();
     }
-
-    /// <summary>
-    /// A scope that hands out contexts (a repository-level unit of work).
-    /// </summary>
-    public interface IRepositoryUnitOfWork : IDisposable
-    {
-        IDbContext CreateContext();
-    }
 }

@@ -44,11 +44,6 @@ namespace Melvanex.DataAccess.ServiceAgents
             return StoreAsync(container, file, BlobContainerPublicAccessType.Off);
         }
 
-        public Task<string> UploadAsync(string container, DocumentFile file)
-        {
-            return StoreAsync(container, file, BlobContainerPublicAccessType.Off);
-        }
-
         public async Task<DocumentFile> ReadDocumentAsync(string container, string url)
         {
             Logger.Debug($"AzureBlobStorageServiceAgent: reading {url} from {container}");

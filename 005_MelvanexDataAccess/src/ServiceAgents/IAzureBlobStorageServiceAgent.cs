@@ -21,11 +21,6 @@ namespace Melvanex.DataAccess.ServiceAgents
         Task<string> StorePrivateDocumentAsync(string container, DocumentFile file);
 
         /// <summary>
-        /// Uploads a private document and returns its URL.
-        /// </summary>
-        Task<string> UploadAsync(string container, DocumentFile file);
-
-        /// <summary>
         /// Reads a document by its URL or blob name.
         /// </summary>
         Task<DocumentFile> ReadDocumentAsync(string container, string url);

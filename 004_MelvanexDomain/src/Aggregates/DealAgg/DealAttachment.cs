@@ -3,9 +3,8 @@ using System;
 namespace Melvanex.Domain.Aggregates.DealAgg
 {
     /// <summary>
-    /// A document attached to a deal; the file lives in blob storage under Url. DocumentTypeId,
-    /// Name, Path and DateAttachment are other names for AttachmentTypeId, FileName, Url and
-    /// UploadDate, not columns of their own.
+    /// A document attached to a deal; the file lives in blob storage under Url. Name is another
+    /// name for FileName, not a column of its own.
     /// </summary>
     public class DealAttachment
     {
@@ -23,28 +22,9 @@ namespace Melvanex.Domain.Aggregates.DealAgg
 
         public DateTime UploadDate { get; set; }
 
-        public int DocumentTypeId
-        {
-            get => AttachmentTypeId;
-            set => AttachmentTypeId = value;
-        }
-
         public string Name
         {
             get => FileName;
             set => FileName = value;
-        }
-
-        public string Path
-        {
-            get => Url;
-            set => Url = value;
-        }
-
-        public DateTime DateAttachment
-        {
-            get => UploadDate;
-            set => UploadDate = value;
-        }
-    }
+        }    }
 }

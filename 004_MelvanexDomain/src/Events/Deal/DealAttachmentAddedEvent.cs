@@ -7,15 +7,10 @@ namespace Melvanex.Domain.Events.Deal
     /// </summary>
     public class DealAttachmentAddedEvent : IEvent
     {
-        public DealAttachmentAddedEvent(int dealId, int userId)
+        public DealAttachmentAddedEvent(int dealId, int userId, int attachmentTypeId, string fileName)
         {
             DealId = dealId;
             UserId = userId;
-        }
-
-        public DealAttachmentAddedEvent(int dealId, int userId, int attachmentTypeId, string fileName)
-            : this(dealId, userId)
-        {
             AttachmentTypeId = attachmentTypeId;
             FileName = fileName;
         }

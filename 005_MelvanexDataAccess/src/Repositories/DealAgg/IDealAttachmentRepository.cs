@@ -1,4 +1,3 @@
-using System.Threading.Tasks;
 using Melvanex.DataAccess.Base;
 using Melvanex.Domain.Aggregates.DealAgg;
 
@@ -9,13 +8,5 @@ namespace Melvanex.DataAccess.Repositories.DealAgg
     /// </summary>
     public interface IDealAttachmentRepository : IRepository<DealAttachment>
     {
-        /// <summary>
-        /// Inserts the attachment on its own connection and sets its Id.
-        /// </summary>
-        Task SaveAsync(DealAttachment attachment);
-
-        Task RemoveAsync(DealAttachment attachment);
-
-        IRepositoryUnitOfWork CreateUnitOfWork();
     }
 }
