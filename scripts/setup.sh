@@ -41,4 +41,6 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/10001) 2>/dev/null; then
         --location /tmp/melvanex-azurite > /tmp/melvanex-azurite.log 2>&1 &
     until (exec 3<>/dev/tcp/127.0.0.1/10001) 2>/dev/null; do sleep 1; done
 fi
+# The pickup folder the WebJob's App.config mails to.
+mkdir -p /tmp/melvanex-mail
 echo "setup: PostgreSQL and Azurite are running on 127.0.0.1"
