@@ -14,7 +14,7 @@ namespace Melvanex.Tests
         public void QueuedMessagesAreLoggedAndDeliveredToThePickupFolder()
         {
             var run = Guid.NewGuid().ToString("N");
-            var queue = new EmailQueueService();
+            var queue = new EmailQueueService("UseDevelopmentStorage=true");
             queue.EnsureQueuesCreated();
             using (var webJob = Support.StartWebJob())
             {

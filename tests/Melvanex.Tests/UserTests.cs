@@ -1,6 +1,6 @@
+using System;
 using System.Net;
 using System.Text.RegularExpressions;
-using System.Web;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Melvanex.Tests.Support;
@@ -59,7 +59,7 @@ namespace Melvanex.Tests
 
             Assert.Equal(0, Run("-", "-", "IUserService", "SendResetPasswordLinkAsync", Json(new { Email = email })).Code);
             var link = WebUtility.HtmlDecode(Regex.Match(TakeQueuedMail(email).Body, "resetpassword\\?[^'\"<]+").Value);
-            var token = HttpUtility.ParseQueryString(link.Substring(link.IndexOf('?') + 1))["token"];
+            var token = Uri.UnescapeDataString(link.Substring(link.IndexOf("token=") + 6));
             var check = Json(new { Email = email, Token = token });
 
             Assert.Equal(0, Run("-", "-", "IUserService", "CheckResetPasswordTokenAsync", check).Code);
