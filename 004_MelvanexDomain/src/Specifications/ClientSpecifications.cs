@@ -31,32 +31,4 @@ namespace Melvanex.Domain.Specifications
             }
         }
     }
-
-    /// <summary>
-    /// Conditions on the markets linked to a client.
-    /// </summary>
-    public static class ClientMarketSpecifications
-    {
-        /// <summary>
-        /// The client's market links except those to the markets to keep.
-        /// </summary>
-        public static Specification ByClient(int clientId, int[] keepMarketIds)
-        {
-            return Specification.Where("ClientId", clientId).And("MarketId", CriterionOperator.NotIn, keepMarketIds);
-        }
-    }
-
-    /// <summary>
-    /// Conditions on the space types linked to a client.
-    /// </summary>
-    public static class ClientSpaceTypeSpecifications
-    {
-        /// <summary>
-        /// The client's space type links except those to the space types to keep.
-        /// </summary>
-        public static Specification ByClient(int clientId, int[] keepSpaceTypeIds)
-        {
-            return Specification.Where("ClientId", clientId).And("SpaceTypeId", CriterionOperator.NotIn, keepSpaceTypeIds);
-        }
-    }
 }

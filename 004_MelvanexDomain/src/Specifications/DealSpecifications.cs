@@ -20,17 +20,6 @@ namespace Melvanex.Domain.Specifications
     }
 
     /// <summary>
-    /// Conditions on deals read with their client, markets and space types.
-    /// </summary>
-    public static class FullDealSpecifications
-    {
-        public static Specification ById(int id, int? brokerId)
-        {
-            return Specification.Where("Id", id).AndIfValue("BrokerId", brokerId);
-        }
-    }
-
-    /// <summary>
     /// Conditions and orderings on the options offered in a deal.
     /// </summary>
     public static class DealOptionSpecifications

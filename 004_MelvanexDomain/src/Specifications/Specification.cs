@@ -68,21 +68,15 @@ namespace Melvanex.Domain.Specifications
     }
 
     /// <summary>
-    /// Comparisons a criterion makes. In and NotIn take an array; IsNull and IsNotNull ignore the
-    /// value; Like compares case-insensitively with % wildcards.
+    /// Comparisons a criterion makes. In takes an array; IsNull ignores the value; Like compares
+    /// case-insensitively with % wildcards.
     /// </summary>
     public enum CriterionOperator
     {
         Equal,
         NotEqual,
         In,
-        NotIn,
         IsNull,
-        IsNotNull,
-        Less,
-        LessOrEqual,
-        Greater,
-        GreaterOrEqual,
         Like
     }
 

@@ -55,8 +55,6 @@ namespace Melvanex.DataAccess.Base
             {
                 case CriterionOperator.IsNull:
                     return column + " IS NULL";
-                case CriterionOperator.IsNotNull:
-                    return column + " IS NOT NULL";
                 case CriterionOperator.Equal when value == null:
                     return column + " IS NULL";
                 case CriterionOperator.NotEqual when value == null:
@@ -64,30 +62,13 @@ namespace Melvanex.DataAccess.Base
                 case CriterionOperator.In:
                     parameters.Add(name, ToArray(value));
                     return $"{column} = ANY(@{name})";
-                case CriterionOperator.NotIn:
-                    parameters.Add(name, ToArray(value));
-                    return $"NOT ({column} = ANY(@{name}))";
                 case CriterionOperator.Like:
                     parameters.Add(name, value?.ToString());
                     return $"{column} ILIKE @{name}";
             }
 
             parameters.Add(name, ToDbValue(value));
-            return $"{column} {Comparison(criterion.Operator)} @{name}";
-        }
-
-        private static string Comparison(CriterionOperator op)
-        {
-            switch (op)
-            {
-                case CriterionOperator.Equal: return "=";
-                case CriterionOperator.NotEqual: return "<>";
-                case CriterionOperator.Less: return "<";
-                case CriterionOperator.LessOrEqual: return "<=";
-                case CriterionOperator.Greater: return ">";
-                case CriterionOperator.GreaterOrEqual: return ">=";
-                default: throw new NotSupportedException($"Operator {op} is not supported");
-            }
+            return $"{column} {(criterion.Operator == CriterionOperator.NotEqual ? "<>" : "=")} @{name}";
         }
 
         /// <summary>
