@@ -68,22 +68,26 @@ namespace Melvanex.DataAccess.Base
             return Query<T>(SelectSql(specification, order, parameters), parameters);
         }
 
-        public Task<int> InsertAsync(T entity, IDbContext context)
+        /// <summary>
+        /// Inserts the row, sets the entity's Id to the new key and returns it.
+        /// </summary>
+        public async Task<int> InsertAsync(T entity, IDbContext context)
         {
-            return RunAsync(context, (c, t) =>
+            var id = await RunAsync(context, (c, t) =>
             {
                 var sql = InsertSql(c, t, entity, out var parameters, out var returnsId);
                 return returnsId ? c.ExecuteScalarAsync<int>(sql, parameters, t) : c.ExecuteAsync(sql, parameters, t).ContinueWith(r => 0);
-            });
+            }).ConfigureAwait(false);
+            return SetId(entity, id);
         }
 
         public int Insert(T entity, IDbContext context)
         {
-            return Run(context, (c, t) =>
+            return SetId(entity, Run(context, (c, t) =>
             {
                 var sql = InsertSql(c, t, entity, out var parameters, out var returnsId);
                 return returnsId ? c.ExecuteScalar<int>(sql, parameters, t) : c.Execute(sql, parameters, t) * 0;
-            });
+            }));
         }
 
         public Task UpdateAsync(T entity, IDbContext context)
@@ -191,6 +195,16 @@ namespace Melvanex.DataAccess.Base
             return TableColumns.GetOrAdd(table, name => new HashSet<string>(connection.Query<string>(
                 "SELECT column_name FROM information_schema.columns WHERE table_schema = current_schema() AND table_name = @name",
                 new { name }, transaction)));
+        }
+
+        private static int SetId(T entity, int id)
+        {
+            if (id != 0 && IdProperty != null && IdProperty.CanWrite && IdProperty.PropertyType == typeof(int))
+            {
+                IdProperty.SetValue(entity, id);
+            }
+
+            return id;
         }
 
         private static int GetId(T entity)

@@ -8,7 +8,7 @@ namespace Melvanex.DataAccess.Repositories.UserAgg
 {
     /// <summary>
     /// Users, table "users". The username column is written from User.UserName, which is the
-    /// email; each user has exactly one role (roleid). Inserts also set the entity's new Id.
+    /// email; each user has exactly one role (roleid).
     /// </summary>
     public class UserRepository : Repository<User>, IUserRepository
     {
@@ -17,18 +17,6 @@ namespace Melvanex.DataAccess.Repositories.UserAgg
         public UserRepository(string connectionStringName = DefaultConnectionName)
             : base("Users", connectionStringName)
         {
-        }
-
-        public new async Task<int> InsertAsync(User entity, IDbContext context)
-        {
-            entity.Id = await base.InsertAsync(entity, context).ConfigureAwait(false);
-            return entity.Id;
-        }
-
-        public new int Insert(User entity, IDbContext context)
-        {
-            entity.Id = base.Insert(entity, context);
-            return entity.Id;
         }
 
         /// <summary>
