@@ -188,6 +188,21 @@ CREATE TABLE IF NOT EXISTS representatives (
     isbroker    boolean NOT NULL DEFAULT false
 );
 
+CREATE TABLE IF NOT EXISTS markets (
+    id   serial PRIMARY KEY,
+    name text   NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS landlords (
+    id         serial PRIMARY KEY,
+    brokerid   integer NOT NULL,
+    name       text    NOT NULL,
+    shortname  text,
+    notes      text,
+    industryid integer NOT NULL DEFAULT 0,
+    location   jsonb
+);
+
 CREATE TABLE IF NOT EXISTS assets (
     id                     serial PRIMARY KEY,
     brokerid               integer NOT NULL,

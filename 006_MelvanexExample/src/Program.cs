@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -12,7 +13,7 @@ namespace Melvanex.Example
 {
     /// <summary>
     /// Signs in, calls one application service method by name and prints its result as JSON:
-    /// Melvanex.Example &lt;email or -&gt; &lt;password&gt; &lt;IXxxService&gt; &lt;Method&gt; [&lt;JSON argument&gt; ...]
+    /// Melvanex.Example &lt;email or -&gt; &lt;password&gt; &lt;IXxxService&gt; &lt;Method&gt; [&lt;JSON argument&gt; ...] [+ &lt;IXxxService&gt; &lt;Method&gt; ...]
     /// </summary>
     public class Program
     {
@@ -25,35 +26,41 @@ namespace Melvanex.Example
         {
             if (args.Length < 4)
             {
-                output.WriteLine("usage: Melvanex.Example <email or -> <password> <IXxxService> <Method> [<JSON argument> ...]");
+                output.WriteLine("usage: Melvanex.Example <email or -> <password> <IXxxService> <Method> [<JSON argument> ...] [+ <IXxxService> <Method> ...]");
                 return 2;
             }
             try
             {
-                var composition = new Composition();
-                if (args[0] != "-")
+                // Each call after a "+" is a request of its own: a new object graph over the one
+                // cache of the process, as the host served its requests.
+                var calls = Split(args.Skip(2).ToList());
+                foreach (var call in calls)
                 {
-                    var status = await composition.Get<IIdentityService>().SignInAsync(args[0], args[1]);
-                    output.WriteLine($"SignIn: {status}");
-                    if (status != SignInStatus.Success)
+                    var composition = new Composition();
+                    if (args[0] != "-")
                     {
-                        return 1;
+                        var status = await composition.Get<IIdentityService>().SignInAsync(args[0], args[1]);
+                        output.WriteLine($"SignIn: {status}");
+                        if (status != SignInStatus.Success)
+                        {
+                            return 1;
+                        }
+                        composition.UseSignedInUser();
                     }
-                    composition.UseSignedInUser();
-                }
-                var result = await CallAsync(composition, args[2], args[3], args.Skip(4).ToArray());
-                if (result is Stream stream)
-                {
-                    var path = Path.Combine(Path.GetTempPath(), $"melvanex-{args[3]}-{Guid.NewGuid():N}.bin");
-                    using (var file = File.Create(path))
+                    var result = await CallAsync(composition, call[0], call[1], call.Skip(2).ToArray());
+                    if (result is Stream stream)
                     {
-                        stream.CopyTo(file);
+                        var path = Path.Combine(Path.GetTempPath(), $"melvanex-{call[1]}-{Guid.NewGuid():N}.bin");
+                        using (var file = File.Create(path))
+                        {
+                            stream.CopyTo(file);
+                        }
+                        output.WriteLine(path);
                     }
-                    output.WriteLine(path);
-                }
-                else
-                {
-                    output.WriteLine(JsonConvert.SerializeObject(result, Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore, Converters = { new StringEnumConverter() } }));
+                    else
+                    {
+                        output.WriteLine(JsonConvert.SerializeObject(result, Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore, Converters = { new StringEnumConverter() } }));
+                    }
                 }
                 return 0;
             }
@@ -66,6 +73,28 @@ namespace Melvanex.Example
                 output.WriteLine($"{ex.GetType().Name}: {ex.Message}");
                 return 1;
             }
+        }
+
+        /// <summary>
+        /// The calls "&lt;IXxxService&gt; &lt;Method&gt; [&lt;JSON argument&gt; ...]" separated by "+".
+        /// </summary>
+        private static List<List<string>> Split(List<string> args)
+        {
+            var calls = new List<List<string>> { new List<string>() };
+            foreach (var arg in args)
+            {
+                if (arg == "+")
+                {
+                    calls.Add(new List<string>());
+                    continue;
+                }
+                calls[calls.Count - 1].Add(arg);
+            }
+            if (calls.Any(c => c.Count < 2))
+            {
+                throw new ArgumentException("Each call needs a service and a method");
+            }
+            return calls;
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using System.Threading;
 using Melvanex.Infrastructure.Queues;
 using Microsoft.WindowsAzure.Storage;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,9 +25,9 @@ namespace Melvanex.Tests
         public const string PickupFolder = "/tmp/melvanex-mail";
 
         /// <summary>
-        /// Runs the example under Mono, as the README's example command does.
+        /// Runs the example under Mono, as the README's example command does; Log is what it logged.
         /// </summary>
-        public static (int Code, string Output) Run(params string[] args)
+        public static (int Code, string Output, string Log) Run(params string[] args)
         {
             var start = new ProcessStartInfo("mono", $"\"{Program("006_MelvanexExample", "Melvanex.Example.exe")}\" " + string.Join(" ", args.Select(a => "\"" + a.Replace("\"", "\\\"") + "\"")))
             {
@@ -36,12 +37,25 @@ namespace Melvanex.Tests
             };
             using (var process = System.Diagnostics.Process.Start(start))
             {
-                process.ErrorDataReceived += (sender, e) => { };
+                var log = new System.Text.StringBuilder();
+                process.ErrorDataReceived += (sender, e) => { lock (log) { log.AppendLine(e.Data); } };
                 process.BeginErrorReadLine();
                 var output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
-                return (process.ExitCode, output);
+                lock (log)
+                {
+                    return (process.ExitCode, output, log.ToString());
+                }
             }
+        }
+
+        /// <summary>
+        /// The JSON a single call printed after signing in.
+        /// </summary>
+        public static JToken Result((int Code, string Output, string Log) run)
+        {
+            Assert.True(run.Code == 0, run.Output);
+            return JToken.Parse(run.Output.Substring(run.Output.StartsWith("SignIn:") ? run.Output.IndexOf('\n') : 0));
         }
 
         public static string Json(object value)
