@@ -202,6 +202,34 @@ CREATE TABLE IF NOT EXISTS assets (
     location               jsonb
 );
 
+-- AssetObject: a building (tower) of an asset.
+CREATE TABLE IF NOT EXISTS assetobjects (
+    id                      serial PRIMARY KEY,
+    assetid                 integer NOT NULL,
+    brokerid                integer NOT NULL,
+    name                    text,
+    isdisplayonstackingplan boolean NOT NULL DEFAULT false,
+    location                jsonb
+);
+CREATE INDEX IF NOT EXISTS ix_assetobjects_assetid ON assetobjects (assetid);
+
+CREATE TABLE IF NOT EXISTS floors (
+    id            serial PRIMARY KEY,
+    assetid       integer NOT NULL,
+    assetobjectid integer NOT NULL,
+    brokerid      integer NOT NULL,
+    number        text,
+    "order"       integer NOT NULL DEFAULT 0,
+    description   text
+);
+CREATE INDEX IF NOT EXISTS ix_floors_assetobjectid ON floors (assetobjectid);
+
+CREATE TABLE IF NOT EXISTS assetlandlords (
+    id         serial PRIMARY KEY,
+    assetid    integer NOT NULL,
+    landlordid integer NOT NULL
+);
+
 CREATE TABLE IF NOT EXISTS spaces (
     id                   serial PRIMARY KEY,
     assetid              integer NOT NULL,

@@ -18,12 +18,17 @@ using Melvanex.Application.Services.Locale;
 using Melvanex.Application.Services.Registration;
 using Melvanex.Application.Services.Role;
 using Melvanex.Application.Services.Settings;
+using Melvanex.Application.Services.SpaceAvailability;
+using Melvanex.Application.Services.StackingPlan;
 using Melvanex.Application.Services.User;
 using Melvanex.Application.TypeAdapter;
+using Melvanex.DataAccess.Repositories.AssetObjectAgg;
 using Melvanex.DataAccess.Repositories.BrokerAgg;
 using Melvanex.DataAccess.Repositories.LocaleAgg;
 using Melvanex.DataAccess.Repositories.RoleAgg;
+using Melvanex.DataAccess.Repositories.SpaceAvailabilityAgg;
 using Melvanex.DataAccess.Repositories.SpecialSymbolAgg;
+using Melvanex.DataAccess.Repositories.StackingPlanAgg;
 using Melvanex.DataAccess.Repositories.UserAgg;
 using Melvanex.DataAccess.Repositories.UserInvitationAgg;
 using Melvanex.DataAccess.Repositories.UserInvitationHistoryAgg;
@@ -86,6 +91,9 @@ namespace Melvanex.Example
             Add<IRoleService>(new CachedRoleService(CacheProvider, new RoleService(new RoleLocaleRepository(), securityService, userContext, typeAdapter), userContext));
             Add<ILocaleService>(new CachedLocaleService(CacheProvider, new LocaleService(new LocalizedLocaleRepository(), typeAdapter, userContext), userContext));
             Add<ISettingsService>(new SettingsService(specialSymbolRepository, typeAdapter, userContext, brokerService, eventBus));
+            Add<IStackingPlanService>(new CachedStackingPlanService(new StackingPlanService(new AssetObjectRepository(), new StackingPlanRepository(), securityService, userContext, typeAdapter),
+                CacheProvider, userContext));
+            Add<ISpaceAvailabilityService>(new SpaceAvailabilityService(new SpaceAvailabilityStatsRepository(), userContext));
         }
 
         public IEnumerable<Type> ServiceTypes => _services.Keys;
