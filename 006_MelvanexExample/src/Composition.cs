@@ -27,8 +27,11 @@ using Melvanex.Application.Services.RenewalStrategy;
 using Melvanex.Application.Services.Role;
 using Melvanex.Application.Services.Settings;
 using Melvanex.Application.Services.SpaceType;
+using Melvanex.Application.Services.SpaceAvailability;
+using Melvanex.Application.Services.StackingPlan;
 using Melvanex.Application.Services.User;
 using Melvanex.Application.TypeAdapter;
+using Melvanex.DataAccess.Repositories.AssetObjectAgg;
 using Melvanex.DataAccess.Repositories.BrokerAgg;
 using Melvanex.DataAccess.Repositories.DealAgg;
 using Melvanex.DataAccess.Repositories.IndustryAgg;
@@ -38,7 +41,9 @@ using Melvanex.DataAccess.Repositories.MarketAgg;
 using Melvanex.DataAccess.Repositories.MasterContractAgg;
 using Melvanex.DataAccess.Repositories.RoleAgg;
 using Melvanex.DataAccess.Repositories.SpaceAgg;
+using Melvanex.DataAccess.Repositories.SpaceAvailabilityAgg;
 using Melvanex.DataAccess.Repositories.SpecialSymbolAgg;
+using Melvanex.DataAccess.Repositories.StackingPlanAgg;
 using Melvanex.DataAccess.Repositories.UserAgg;
 using Melvanex.DataAccess.Repositories.UserInvitationAgg;
 using Melvanex.DataAccess.Repositories.UserInvitationHistoryAgg;
@@ -111,6 +116,9 @@ namespace Melvanex.Example
             Add<ISpaceTypeService>(new CachedSpaceTypeService(CacheProvider, new SpaceTypeService(securityService, userContext, new SpaceTypeLocaleRepository(), typeAdapter), userContext));
             Add<IIndustryService>(new CachedIndustryService(CacheProvider, new IndustryService(new IndustryLocaleRepository(), typeAdapter, userContext), userContext));
             Add<IRenewalStrategyService>(new CachedRenewalStrategyService(new RenewalStrategyService(securityService, userContext, new RenewalStrategyLocaleRepository(), typeAdapter), CacheProvider, userContext));
+            Add<IStackingPlanService>(new CachedStackingPlanService(new StackingPlanService(new AssetObjectRepository(), new StackingPlanRepository(), securityService, userContext, typeAdapter),
+                CacheProvider, userContext));
+            Add<ISpaceAvailabilityService>(new SpaceAvailabilityService(new SpaceAvailabilityStatsRepository(), userContext));
         }
 
         public IEnumerable<Type> ServiceTypes => _services.Keys;
