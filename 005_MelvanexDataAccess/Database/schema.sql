@@ -268,3 +268,48 @@ CREATE TABLE IF NOT EXISTS spaceavailabilitystats (
     totalavailablearea numeric NOT NULL DEFAULT 0,
     PRIMARY KEY (date, assetid)
 );
+
+-- Contract comments, attachments and executed deals --------------------------------------------
+
+CREATE TABLE IF NOT EXISTS contractcomments (
+    id               serial PRIMARY KEY,
+    brokerid         integer   NOT NULL,
+    mastercontractid integer   NOT NULL,
+    userid           integer   NOT NULL,
+    body             text,
+    createdat        timestamp NOT NULL
+);
+CREATE INDEX IF NOT EXISTS ix_contractcomments_mastercontractid ON contractcomments (mastercontractid);
+
+CREATE TABLE IF NOT EXISTS mastercontractattachments (
+    id               serial PRIMARY KEY,
+    mastercontractid integer   NOT NULL,
+    attachmenttypeid integer   NOT NULL,
+    filename         text,
+    filetype         text,
+    url              text,
+    uploaddate       timestamp NOT NULL
+);
+
+-- Copies of a master contract and its contracts as they stood when a deal was executed.
+CREATE TABLE IF NOT EXISTS executedmastercontracts (
+    id               serial PRIMARY KEY,
+    dealid           integer   NOT NULL,
+    mastercontractid integer   NOT NULL,
+    clientid         integer   NOT NULL,
+    contractnumber   text,
+    startsat         timestamp NOT NULL,
+    endsat           timestamp,
+    dateexecuted     timestamp NOT NULL
+);
+CREATE INDEX IF NOT EXISTS ix_executedmastercontracts_dealid ON executedmastercontracts (dealid);
+
+CREATE TABLE IF NOT EXISTS executedcontracts (
+    id                       serial PRIMARY KEY,
+    executedmastercontractid integer NOT NULL,
+    contractid               integer NOT NULL,
+    spaceid                  integer NOT NULL,
+    spacetypeid              integer NOT NULL,
+    rentablearea             numeric NOT NULL DEFAULT 0,
+    inplacerent              numeric NOT NULL DEFAULT 0
+);

@@ -13,17 +13,24 @@ using Melvanex.Application.Identity.Managers;
 using Melvanex.Application.Security;
 using Melvanex.Application.Services.Broker;
 using Melvanex.Application.Services.Cache;
+using Melvanex.Application.Services.ContractComment;
 using Melvanex.Application.Services.Email;
 using Melvanex.Application.Services.Locale;
 using Melvanex.Application.Services.Registration;
 using Melvanex.Application.Services.Role;
+using Melvanex.Application.Services.Rollover;
 using Melvanex.Application.Services.Settings;
+using Melvanex.Application.Services.Statistics;
 using Melvanex.Application.Services.User;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.BrokerAgg;
+using Melvanex.DataAccess.Repositories.ContractCommentAgg;
 using Melvanex.DataAccess.Repositories.LocaleAgg;
+using Melvanex.DataAccess.Repositories.MasterContractAgg;
 using Melvanex.DataAccess.Repositories.RoleAgg;
+using Melvanex.DataAccess.Repositories.RolloverAgg;
 using Melvanex.DataAccess.Repositories.SpecialSymbolAgg;
+using Melvanex.DataAccess.Repositories.StatisticsAgg;
 using Melvanex.DataAccess.Repositories.UserAgg;
 using Melvanex.DataAccess.Repositories.UserInvitationAgg;
 using Melvanex.DataAccess.Repositories.UserInvitationHistoryAgg;
@@ -86,6 +93,10 @@ namespace Melvanex.Example
             Add<IRoleService>(new CachedRoleService(CacheProvider, new RoleService(new RoleLocaleRepository(), securityService, userContext, typeAdapter), userContext));
             Add<ILocaleService>(new CachedLocaleService(CacheProvider, new LocaleService(new LocalizedLocaleRepository(), typeAdapter, userContext), userContext));
             Add<ISettingsService>(new SettingsService(specialSymbolRepository, typeAdapter, userContext, brokerService, eventBus));
+            Add<IRolloverService>(new CachedRolloverService(new RolloverService(userContext, securityService, new RolloverRepository(), typeAdapter), userContext, CacheProvider));
+            Add<IStatisticsService>(new StatisticsService(new StatisticsRepository(), securityService, userContext, typeAdapter));
+            Add<IContractCommentService>(new CachedContractCommentService(CacheProvider,
+                new ContractCommentService(new ContractCommentRepository(), new MasterContractRepository(), securityService, userContext, typeAdapter, eventBus), userContext));
         }
 
         public IEnumerable<Type> ServiceTypes => _services.Keys;
