@@ -9,8 +9,8 @@ namespace Melvanex.DataAccess.Repositories.MarketplaceAgg
 {
     /// <summary>
     /// Clients with their undeleted deals (tables deals, dealoptions, dealoptionobjects,
-    /// dealmarkets): active clients have deals in the Inquiry, Viewing, Negotiation or UnderOffer
-    /// stage (1, 2, 3, 6) and count those; past clients have deals, none active, and count all;
+    /// assetobjects, dealmarkets): active clients have deals in the Inquiry, Viewing,
+    /// Negotiation or UnderOffer stage (1, 2, 3, 6) and count those; past clients have deals, none active, and count all;
     /// "all" lists every client with all its deals. A deal's area is its discrete area, else its
     /// maximum, else its minimum; LastUpdated is the latest date recorded on the deals. The asset
     /// and market filters keep clients with a deal offered in those assets or markets; the city
@@ -68,7 +68,8 @@ namespace Melvanex.DataAccess.Repositories.MarketplaceAgg
                              AND (@noassets OR EXISTS (SELECT 1 FROM deals ad
                                    JOIN dealoptions o ON o.dealid = ad.id
                                    JOIN dealoptionobjects oo ON oo.dealoptionid = o.id
-                                   WHERE ad.clientid = cl.id AND NOT ad.isdeleted AND oo.assetid = ANY(@assets)))
+                                   JOIN assetobjects ao ON ao.id = oo.assetobjectid
+                                   WHERE ad.clientid = cl.id AND NOT ad.isdeleted AND ao.assetid = ANY(@assets)))
                              AND (@nomarkets OR EXISTS (SELECT 1 FROM deals md
                                    JOIN dealmarkets dm ON dm.dealid = md.id
                                    WHERE md.clientid = cl.id AND NOT md.isdeleted AND dm.marketid = ANY(@markets)))

@@ -8,8 +8,8 @@ using Melvanex.Domain.Aggregates.RolloverAgg;
 namespace Melvanex.DataAccess.Repositories.RolloverAgg
 {
     /// <summary>
-    /// Leased spaces of unarchived master contracts that have begun and end today or later,
-    /// grouped by the year they expire in (the label, e.g. "2027").
+    /// Leased spaces of unarchived master contracts (in place or incoming) that end today or
+    /// later, grouped by the year they expire in (the label, e.g. "2027").
     /// </summary>
     public class RolloverRepository : RepositoryBase, IRolloverRepository
     {
@@ -19,7 +19,7 @@ namespace Melvanex.DataAccess.Repositories.RolloverAgg
                JOIN clients cl ON cl.id = m.clientid
                JOIN spaces s ON s.id = c.spaceid
                JOIN assets a ON a.id = s.assetid
-               WHERE NOT m.isarchived AND m.startsat <= @today AND m.endsat >= @today
+               WHERE NOT m.isarchived AND m.endsat >= @today
                  AND (@brokerId IS NULL OR m.brokerid = @brokerId)
                  AND (@noassetIds OR a.id = ANY(@assetIds))
                  AND (@nocities OR a.location->>'City' = ANY(@cities))

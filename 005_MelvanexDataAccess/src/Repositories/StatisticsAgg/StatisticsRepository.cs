@@ -11,9 +11,9 @@ namespace Melvanex.DataAccess.Repositories.StatisticsAgg
 {
     /// <summary>
     /// Dashboard statistics over undeleted deals (tables deals, dealspacetypes, dealmarkets,
-    /// dealoptions, dealoptionobjects, dealdeadstageinformations) and over leases. A deal's area
-    /// is its discrete area, else its maximum, else its minimum; its assets (and their cities)
-    /// are those of its options. Relative counts and areas are percentages of all deals counted.
+    /// dealoptions, dealoptionobjects, assetobjects, dealdeadstageinformations) and over leases.
+    /// A deal's area is its discrete area, else its maximum, else its minimum; its assets (and
+    /// their cities) are those of the buildings of its options. Relative counts and areas are percentages of all deals counted.
     /// </summary>
     public class StatisticsRepository : RepositoryBase, IStatisticsRepository
     {
@@ -29,7 +29,8 @@ namespace Melvanex.DataAccess.Repositories.StatisticsAgg
                 AND (@noassetIds AND @nocities OR EXISTS (
                       SELECT 1 FROM dealoptions o
                       JOIN dealoptionobjects oo ON oo.dealoptionid = o.id
-                      JOIN assets a ON a.id = oo.assetid
+                      JOIN assetobjects ao ON ao.id = oo.assetobjectid
+                      JOIN assets a ON a.id = ao.assetid
                       WHERE o.dealid = d.id AND (@noassetIds OR a.id = ANY(@assetIds)) AND (@nocities OR a.location->>'City' = ANY(@cities))))
                 AND (@nomarkets OR EXISTS (SELECT 1 FROM dealmarkets dm WHERE dm.dealid = d.id AND dm.marketid = ANY(@markets)))
                 AND (@noleadUsers OR d.leaduserid = ANY(@leadUsers))
