@@ -13,6 +13,7 @@ using Melvanex.Application.Identity.Managers;
 using Melvanex.Application.Security;
 using Melvanex.Application.Services.Broker;
 using Melvanex.Application.Services.Cache;
+using Melvanex.Application.Services.ContractComment;
 using Melvanex.Application.Services.DealDeadOutcome;
 using Melvanex.Application.Services.DealDeadReason;
 using Melvanex.Application.Services.DealStage;
@@ -25,14 +26,17 @@ using Melvanex.Application.Services.Market;
 using Melvanex.Application.Services.Registration;
 using Melvanex.Application.Services.RenewalStrategy;
 using Melvanex.Application.Services.Role;
+using Melvanex.Application.Services.Rollover;
 using Melvanex.Application.Services.Settings;
-using Melvanex.Application.Services.SpaceType;
 using Melvanex.Application.Services.SpaceAvailability;
+using Melvanex.Application.Services.SpaceType;
 using Melvanex.Application.Services.StackingPlan;
+using Melvanex.Application.Services.Statistics;
 using Melvanex.Application.Services.User;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.AssetObjectAgg;
 using Melvanex.DataAccess.Repositories.BrokerAgg;
+using Melvanex.DataAccess.Repositories.ContractCommentAgg;
 using Melvanex.DataAccess.Repositories.DealAgg;
 using Melvanex.DataAccess.Repositories.IndustryAgg;
 using Melvanex.DataAccess.Repositories.LandlordAgg;
@@ -40,10 +44,12 @@ using Melvanex.DataAccess.Repositories.LocaleAgg;
 using Melvanex.DataAccess.Repositories.MarketAgg;
 using Melvanex.DataAccess.Repositories.MasterContractAgg;
 using Melvanex.DataAccess.Repositories.RoleAgg;
+using Melvanex.DataAccess.Repositories.RolloverAgg;
 using Melvanex.DataAccess.Repositories.SpaceAgg;
 using Melvanex.DataAccess.Repositories.SpaceAvailabilityAgg;
 using Melvanex.DataAccess.Repositories.SpecialSymbolAgg;
 using Melvanex.DataAccess.Repositories.StackingPlanAgg;
+using Melvanex.DataAccess.Repositories.StatisticsAgg;
 using Melvanex.DataAccess.Repositories.UserAgg;
 using Melvanex.DataAccess.Repositories.UserInvitationAgg;
 using Melvanex.DataAccess.Repositories.UserInvitationHistoryAgg;
@@ -119,6 +125,10 @@ namespace Melvanex.Example
             Add<IStackingPlanService>(new CachedStackingPlanService(new StackingPlanService(new AssetObjectRepository(), new StackingPlanRepository(), securityService, userContext, typeAdapter),
                 CacheProvider, userContext));
             Add<ISpaceAvailabilityService>(new SpaceAvailabilityService(new SpaceAvailabilityStatsRepository(), userContext));
+            Add<IRolloverService>(new CachedRolloverService(new RolloverService(userContext, securityService, new RolloverRepository(), typeAdapter), userContext, CacheProvider));
+            Add<IStatisticsService>(new StatisticsService(new StatisticsRepository(), securityService, userContext, typeAdapter));
+            Add<IContractCommentService>(new CachedContractCommentService(CacheProvider,
+                new ContractCommentService(new ContractCommentRepository(), new MasterContractRepository(), securityService, userContext, typeAdapter, eventBus), userContext));
         }
 
         public IEnumerable<Type> ServiceTypes => _services.Keys;
