@@ -268,3 +268,99 @@ CREATE TABLE IF NOT EXISTS spaceavailabilitystats (
     totalavailablearea numeric NOT NULL DEFAULT 0,
     PRIMARY KEY (date, assetid)
 );
+
+-- Deals -----------------------------------------------------------------------------------------
+
+CREATE TABLE IF NOT EXISTS deals (
+    id                        serial PRIMARY KEY,
+    brokerid                  integer   NOT NULL,
+    clientid                  integer   NOT NULL,
+    dealtypeid                integer   NOT NULL,
+    dealstageid               integer   NOT NULL,
+    leaduserid                integer,
+    mastercontractid          integer,
+    startdate                 timestamp NOT NULL,
+    datecreated               timestamp NOT NULL,
+    dateexecuted              timestamp,
+    datedead                  timestamp,
+    isdeleted                 boolean   NOT NULL DEFAULT false,
+    rentableareadiscrete      numeric,
+    rentableareamin           numeric,
+    rentableareamax           numeric,
+    lastsetinquirystageat     timestamp,
+    lastsetviewingstageat     timestamp,
+    lastsetnegotiatingstageat timestamp,
+    lastsetunderofferstageat  timestamp,
+    lastsetexecutedstageat    timestamp
+);
+CREATE INDEX IF NOT EXISTS ix_deals_clientid ON deals (clientid);
+
+CREATE TABLE IF NOT EXISTS dealmarkets (
+    dealid   integer NOT NULL,
+    marketid integer NOT NULL,
+    PRIMARY KEY (dealid, marketid)
+);
+
+CREATE TABLE IF NOT EXISTS dealspacetypes (
+    dealid      integer NOT NULL,
+    spacetypeid integer NOT NULL,
+    PRIMARY KEY (dealid, spacetypeid)
+);
+
+CREATE TABLE IF NOT EXISTS dealoptions (
+    id     serial PRIMARY KEY,
+    dealid integer NOT NULL
+);
+
+-- Removing an option or option object removes what hangs off it, whatever order the callers delete in.
+CREATE TABLE IF NOT EXISTS dealoptionobjects (
+    id              serial PRIMARY KEY,
+    dealoptionid    integer NOT NULL REFERENCES dealoptions (id) ON DELETE CASCADE,
+    assetobjectid   integer NOT NULL,
+    isfullyassigned boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE IF NOT EXISTS dealoptionspaces (
+    id                 serial PRIMARY KEY,
+    dealoptionobjectid integer NOT NULL REFERENCES dealoptionobjects (id) ON DELETE CASCADE,
+    spaceid            integer NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS dealattachments (
+    id               serial PRIMARY KEY,
+    dealid           integer   NOT NULL,
+    attachmenttypeid integer   NOT NULL,
+    filename         text,
+    filetype         text,
+    url              text,
+    uploaddate       timestamp NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS dealrepresentatives (
+    id                     serial PRIMARY KEY,
+    dealid                 integer NOT NULL,
+    representativeid       integer NOT NULL,
+    representativetypeid   integer NOT NULL DEFAULT 0,
+    dealclientid           integer NOT NULL DEFAULT 0,
+    representativeclientid integer NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS dealcomments (
+    id        serial PRIMARY KEY,
+    dealid    integer   NOT NULL,
+    userid    integer   NOT NULL,
+    body      text,
+    createdat timestamp NOT NULL
+);
+CREATE INDEX IF NOT EXISTS ix_dealcomments_dealid ON dealcomments (dealid);
+
+-- DealDeadStageInformation: Outcome, Reason and UserName are read from the lookups and users.
+CREATE TABLE IF NOT EXISTS dealdeadstageinformations (
+    id        serial PRIMARY KEY,
+    dealid    integer   NOT NULL,
+    outcomeid integer   NOT NULL,
+    reasonid  integer   NOT NULL,
+    notes     text,
+    userid    integer   NOT NULL DEFAULT 0,
+    timestamp timestamp NOT NULL
+);
