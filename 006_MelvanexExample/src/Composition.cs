@@ -13,6 +13,8 @@ using Melvanex.Application.Identity.Managers;
 using Melvanex.Application.Security;
 using Melvanex.Application.Services.Broker;
 using Melvanex.Application.Services.Cache;
+using Melvanex.Application.Services.Client;
+using Melvanex.Application.Services.DealComment;
 using Melvanex.Application.Services.Email;
 using Melvanex.Application.Services.Locale;
 using Melvanex.Application.Services.Registration;
@@ -21,6 +23,8 @@ using Melvanex.Application.Services.Settings;
 using Melvanex.Application.Services.User;
 using Melvanex.Application.TypeAdapter;
 using Melvanex.DataAccess.Repositories.BrokerAgg;
+using Melvanex.DataAccess.Repositories.ClientAgg;
+using Melvanex.DataAccess.Repositories.DealAgg;
 using Melvanex.DataAccess.Repositories.LocaleAgg;
 using Melvanex.DataAccess.Repositories.RoleAgg;
 using Melvanex.DataAccess.Repositories.SpecialSymbolAgg;
@@ -86,6 +90,9 @@ namespace Melvanex.Example
             Add<IRoleService>(new CachedRoleService(CacheProvider, new RoleService(new RoleLocaleRepository(), securityService, userContext, typeAdapter), userContext));
             Add<ILocaleService>(new CachedLocaleService(CacheProvider, new LocaleService(new LocalizedLocaleRepository(), typeAdapter, userContext), userContext));
             Add<ISettingsService>(new SettingsService(specialSymbolRepository, typeAdapter, userContext, brokerService, eventBus));
+            Add<IClientService>(new CachedClientService(new ClientService(securityService, new ClientRepository(), userContext, typeAdapter, eventBus), CacheProvider, userContext));
+            Add<IDealCommentService>(new CachedDealCommentService(CacheProvider,
+                new DealCommentService(new DealCommentRepository(), new DealRepository(), securityService, userContext, typeAdapter, eventBus), userContext));
         }
 
         public IEnumerable<Type> ServiceTypes => _services.Keys;
