@@ -11,38 +11,62 @@ using Melvanex.Application.ChangeTracker;
 using Melvanex.Application.Context;
 using Melvanex.Application.Identity.Managers;
 using Melvanex.Application.Security;
+using Melvanex.Application.Services.Asset;
+using Melvanex.Application.Services.AssetObject;
 using Melvanex.Application.Services.Broker;
 using Melvanex.Application.Services.Cache;
+using Melvanex.Application.Services.Client;
+using Melvanex.Application.Services.Contract;
 using Melvanex.Application.Services.ContractComment;
+using Melvanex.Application.Services.Deal;
+using Melvanex.Application.Services.DealComment;
 using Melvanex.Application.Services.DealDeadOutcome;
 using Melvanex.Application.Services.DealDeadReason;
 using Melvanex.Application.Services.DealStage;
 using Melvanex.Application.Services.DealType;
 using Melvanex.Application.Services.Email;
+using Melvanex.Application.Services.ExportData;
+using Melvanex.Application.Services.Floor;
+using Melvanex.Application.Services.Funnel;
 using Melvanex.Application.Services.Industry;
 using Melvanex.Application.Services.Landlord;
 using Melvanex.Application.Services.Locale;
 using Melvanex.Application.Services.Market;
+using Melvanex.Application.Services.Marketplace;
+using Melvanex.Application.Services.MasterContract;
 using Melvanex.Application.Services.Registration;
 using Melvanex.Application.Services.RenewalStrategy;
+using Melvanex.Application.Services.Representative;
 using Melvanex.Application.Services.Role;
 using Melvanex.Application.Services.Rollover;
 using Melvanex.Application.Services.Settings;
+using Melvanex.Application.Services.Space;
 using Melvanex.Application.Services.SpaceAvailability;
 using Melvanex.Application.Services.SpaceType;
 using Melvanex.Application.Services.StackingPlan;
 using Melvanex.Application.Services.Statistics;
 using Melvanex.Application.Services.User;
 using Melvanex.Application.TypeAdapter;
+using Melvanex.DataAccess.Repositories.AssetAgg;
 using Melvanex.DataAccess.Repositories.AssetObjectAgg;
+using Melvanex.DataAccess.Repositories.AttachmentTypeAgg;
 using Melvanex.DataAccess.Repositories.BrokerAgg;
+using Melvanex.DataAccess.Repositories.ClientAgg;
+using Melvanex.DataAccess.Repositories.ContractAgg;
 using Melvanex.DataAccess.Repositories.ContractCommentAgg;
 using Melvanex.DataAccess.Repositories.DealAgg;
+using Melvanex.DataAccess.Repositories.ExecutedDealAgg;
+using Melvanex.DataAccess.Repositories.ExportDataAgg;
+using Melvanex.DataAccess.Repositories.FloorAgg;
+using Melvanex.DataAccess.Repositories.FunnelAgg;
 using Melvanex.DataAccess.Repositories.IndustryAgg;
+using Melvanex.DataAccess.Repositories.JournalAgg;
 using Melvanex.DataAccess.Repositories.LandlordAgg;
 using Melvanex.DataAccess.Repositories.LocaleAgg;
 using Melvanex.DataAccess.Repositories.MarketAgg;
+using Melvanex.DataAccess.Repositories.MarketplaceAgg;
 using Melvanex.DataAccess.Repositories.MasterContractAgg;
+using Melvanex.DataAccess.Repositories.RepresentativeAgg;
 using Melvanex.DataAccess.Repositories.RoleAgg;
 using Melvanex.DataAccess.Repositories.RolloverAgg;
 using Melvanex.DataAccess.Repositories.SpaceAgg;
@@ -55,6 +79,7 @@ using Melvanex.DataAccess.Repositories.UserInvitationAgg;
 using Melvanex.DataAccess.Repositories.UserInvitationHistoryAgg;
 using Melvanex.DataAccess.ServiceAgents;
 using Melvanex.Infrastructure.Cache.Base;
+using Melvanex.Infrastructure.Export;
 using Melvanex.Infrastructure.Messaging.Base;
 using Melvanex.Infrastructure.Queues;
 
@@ -100,6 +125,24 @@ namespace Melvanex.Example
             var securityService = new SecurityService(_owinContext, userContext, userRepository, brokerRepository);
             var passwordService = new PasswordService();
             var brokerService = new CachedBrokerService(new BrokerService(securityService, brokerRepository, specialSymbolRepository, new AzureBlobStorageServiceAgent(), typeAdapter, eventBus), CacheProvider, userContext);
+            var dealStageService = new CachedDealStageService(CacheProvider, new DealStageService(securityService, userContext, new DealStageLocaleRepository(), typeAdapter), userContext);
+            var spaceTypeService = new CachedSpaceTypeService(CacheProvider, new SpaceTypeService(securityService, userContext, new SpaceTypeLocaleRepository(), typeAdapter), userContext);
+            var industryService = new CachedIndustryService(CacheProvider, new IndustryService(new IndustryLocaleRepository(), typeAdapter, userContext), userContext);
+            var clientService = new CachedClientService(new ClientService(securityService, new ClientRepository(), userContext, typeAdapter, eventBus), CacheProvider, userContext);
+            var spaceService = new CachedSpaceService(CacheProvider, new SpaceService(new AssetRepository(), new AssetObjectRepository(), new FloorsRepository(), new FullSpaceRepository(),
+                new SpaceRepository(), new ContractRepository(), new DealRepository(), securityService, userContext, typeAdapter, eventBus), userContext);
+            var floorService = new CachedFloorService(CacheProvider, new FloorService(new AssetRepository(), new AssetObjectRepository(), new FloorsRepository(), spaceService,
+                userContext, securityService, typeAdapter, eventBus), userContext);
+            var assetObjectService = new CachedAssetObjectService(CacheProvider, new AssetObjectService(new AssetRepository(), new AssetObjectRepository(), new FloorsRepository(),
+                userContext, securityService, typeAdapter, floorService, eventBus), userContext);
+            var masterContractService = new MasterContractService(securityService, new AssetRepository(), new ContractRepository(), new MasterContractRepository(),
+                new MasterContractAttachmentRepository(), new AttachmentTypeLocaleRepository(), new SpaceRepository(), userContext, new AzureBlobStorageServiceAgent(), typeAdapter, eventBus);
+            var dealService = new CachedDealService(CacheProvider, new DealService(securityService, userContext, new DealRepository(), new DealMarketRepository(),
+                new DealSpaceTypeRepository(), new DealOptionRepository(), new DealOptionObjectRepository(), new DealOptionSpaceRepository(), new DealAttachmentRepository(),
+                new DealStageLocaleRepository(), new DealDeadStageInformationRepository(), new ClientRepository(), new AzureBlobStorageServiceAgent(), new RepresentativeRepository(),
+                new DealRepresentativeRepository(), new FullDealRepository(), new AttachmentTypeLocaleRepository(), new MultiChangeRepository(), new ChangeRepository(),
+                new DealCommentRepository(), new DealStatsRepository(), new AssetStatisticsRepository(), masterContractService, dealStageService, spaceTypeService, typeAdapter,
+                eventBus, new ExecutedMasterContractRepository(), new FullSpaceRepository()), userContext);
 
             Add<IIdentityService>(new IdentityService(_owinContext));
             Add<ISecurityService>(securityService);
@@ -115,12 +158,12 @@ namespace Melvanex.Example
             Add<IBrokerService>(brokerService);
             Add<IMarketService>(new CachedMarketService(CacheProvider, new MarketService(new MarketRepository(), securityService, userContext, typeAdapter, eventBus)));
             Add<ILandlordService>(new CachedLandlordService(new LandlordService(securityService, new LandlordRepository(), userContext, typeAdapter, eventBus), CacheProvider, userContext));
-            Add<IDealStageService>(new CachedDealStageService(CacheProvider, new DealStageService(securityService, userContext, new DealStageLocaleRepository(), typeAdapter), userContext));
+            Add<IDealStageService>(dealStageService);
             Add<IDealTypeService>(new CachedDealTypeService(CacheProvider, new DealTypeService(securityService, userContext, new DealTypeLocaleRepository(), typeAdapter), userContext));
             Add<IDealDeadReasonService>(new CachedDealDeadReasonService(CacheProvider, new DealDeadReasonService(securityService, userContext, new DealDeadStageReasonLocaleRepository(), typeAdapter), userContext));
             Add<IDealDeadOutcomeService>(new CachedDealDeadOutcomeService(CacheProvider, new DealDeadOutcomeService(securityService, userContext, new DealDeadStageOutcomeLocaleRepository(), typeAdapter), userContext));
-            Add<ISpaceTypeService>(new CachedSpaceTypeService(CacheProvider, new SpaceTypeService(securityService, userContext, new SpaceTypeLocaleRepository(), typeAdapter), userContext));
-            Add<IIndustryService>(new CachedIndustryService(CacheProvider, new IndustryService(new IndustryLocaleRepository(), typeAdapter, userContext), userContext));
+            Add<ISpaceTypeService>(spaceTypeService);
+            Add<IIndustryService>(industryService);
             Add<IRenewalStrategyService>(new CachedRenewalStrategyService(new RenewalStrategyService(securityService, userContext, new RenewalStrategyLocaleRepository(), typeAdapter), CacheProvider, userContext));
             Add<IStackingPlanService>(new CachedStackingPlanService(new StackingPlanService(new AssetObjectRepository(), new StackingPlanRepository(), securityService, userContext, typeAdapter),
                 CacheProvider, userContext));
@@ -129,6 +172,27 @@ namespace Melvanex.Example
             Add<IStatisticsService>(new StatisticsService(new StatisticsRepository(), securityService, userContext, typeAdapter));
             Add<IContractCommentService>(new CachedContractCommentService(CacheProvider,
                 new ContractCommentService(new ContractCommentRepository(), new MasterContractRepository(), securityService, userContext, typeAdapter, eventBus), userContext));
+            Add<IClientService>(clientService);
+            Add<IDealCommentService>(new CachedDealCommentService(CacheProvider,
+                new DealCommentService(new DealCommentRepository(), new DealRepository(), securityService, userContext, typeAdapter, eventBus), userContext));
+            Add<ISpaceService>(spaceService);
+            Add<IFloorService>(floorService);
+            Add<IAssetObjectService>(assetObjectService);
+            Add<IAssetService>(new CachedAssetService(CacheProvider, new AssetService(securityService, userContext, typeAdapter, new AssetRepository(), new AssetObjectRepository(),
+                new AssetLandlordRepository(), new FloorsRepository(), new SpaceRepository(), assetObjectService, floorService, spaceService, brokerRepository, new MarketRepository(),
+                new AssetStatisticsRepository(), new DealRepository(), new ContractRepository(), new AzureBlobStorageServiceAgent(), eventBus), userContext));
+            Add<IRepresentativeService>(new CachedRepresentativeService(new RepresentativeService(securityService, new ClientRepository(), new RepresentativeRepository(),
+                new ContractRepository(), userContext, typeAdapter, eventBus), CacheProvider, userContext));
+            Add<IDealService>(dealService);
+            Add<IFunnelService>(new FunnelService(new FunnelRepository(), new AssetRepository(), securityService, userContext, typeAdapter));
+            Add<IMasterContractService>(masterContractService);
+            Add<IContractService>(new CachedContractService(new ContractService(securityService, new ContractRepository(), new ClientRepository(), new FullSpaceRepository(),
+                new SpaceRepository(), new AssetRepository(), userContext, typeAdapter, masterContractService, new MasterContractRepository(), clientService,
+                new ContractCommentRepository(), new DealRepository(), eventBus, dealService, new ExecutedMasterContractRepository(), new ExecutedContractRepository()), userContext, CacheProvider));
+            Add<IMarketplaceClientService>(new MarketplaceClientService(new MarketplaceClientRepository(), new FullDealRepository(), new MultiChangeRepository(),
+                new DealCommentRepository(), new RepresentativeRepository(), dealService, securityService, userContext, typeAdapter));
+            Add<IExportDataService>(new ExportDataService(securityService, userContext, new DealRepository(), new ExportDataRepository(), typeAdapter, new ExportDataEngine(),
+                new FullSpaceRepository(), spaceTypeService, industryService, dealService, new ContractRepository(), new MarketplaceClientRepository()));
         }
 
         public IEnumerable<Type> ServiceTypes => _services.Keys;
