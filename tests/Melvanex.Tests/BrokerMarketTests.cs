@@ -33,11 +33,11 @@ namespace Melvanex.Tests
             Assert.Equal("EUR", (string)updated["Currency"]);
             Assert.Contains(Result(Run(Admin, AdminPassword, "IBrokerService", "GetAllAsync")), b => (string)b["Name"] == name + " AG" && (string)b["Currency"] == "EUR");
 
-            Assert.Equal(0, Run(Admin, AdminPassword, "IBrokerService", "ResetImage", id.ToString()).Code);
+            Result(Run(Admin, AdminPassword, "IBrokerService", "ResetImage", id.ToString()));
             Assert.False(logo.Exists());
             Assert.Equal(JTokenType.Null, Result(Run(Admin, AdminPassword, "IBrokerService", "GetAsync", id.ToString()))["LogoImageUrl"].Type);
 
-            Assert.Equal(0, Run(Admin, AdminPassword, "IBrokerService", "SetImage", id.ToString(), Json(new { ContentType = "image/png", ImageData = Png })).Code);
+            Result(Run(Admin, AdminPassword, "IBrokerService", "SetImage", id.ToString(), Json(new { ContentType = "image/png", ImageData = Png })));
             Assert.True(new CloudBlockBlob(new Uri((string)Result(Run(Admin, AdminPassword, "IBrokerService", "GetAsync", id.ToString()))["LogoImageUrl"]), CloudStorageAccount.DevelopmentStorageAccount.Credentials).Exists());
             Assert.Contains("NotFoundException", Run(Admin, AdminPassword, "IBrokerService", "GetAsync", int.MaxValue.ToString()).Output);
         }
@@ -56,7 +56,7 @@ namespace Melvanex.Tests
             Assert.Single(Result(Run(Admin, AdminPassword, "IMarketService", "Search", Json(name), "1")));
             Assert.Equal(name + " Nord", (string)Result(Run(Admin, AdminPassword, "IMarketService", "GetAsync", other.ToString()))["Name"]);
 
-            Assert.Equal(0, Run(Admin, AdminPassword, "IMarketService", "DeleteAsync", other.ToString()).Code);
+            Result(Run(Admin, AdminPassword, "IMarketService", "DeleteAsync", other.ToString()));
             Assert.Contains("NotFoundException", Run(Admin, AdminPassword, "IMarketService", "GetAsync", other.ToString()).Output);
             Assert.DoesNotContain(Result(Run(Admin, AdminPassword, "IMarketService", "GetAllAsync")), m => (int)m["Id"] == other);
         }
@@ -72,7 +72,7 @@ namespace Melvanex.Tests
             Assert.Contains("BadRequestException", Run(Admin, AdminPassword, "ILandlordService", "CreateAsync", Json(new { Name = name, IndustryId = 1 })).Output);
             Assert.Equal(name, (string)Result(Run(manager, "Secret#123", "ILandlordService", "CreateAsync", Json(new { Name = name, IndustryId = 1 })))["Name"]);
             Assert.Contains("AlreadyExistsException", Run(Admin, AdminPassword, "ILandlordService", "CreateAsync", Json(new { Name = name, IndustryId = 1, BrokerId = 1 })).Output);
-            Assert.Equal(0, Run(Admin, AdminPassword, "ILandlordService", "CreateAsync", Json(new { Name = name, IndustryId = 1, BrokerId = broker })).Code);
+            Result(Run(Admin, AdminPassword, "ILandlordService", "CreateAsync", Json(new { Name = name, IndustryId = 1, BrokerId = broker })));
             Assert.Contains("AppSecurityException", Run(manager, "Secret#123", "ILandlordService", "CreateAsync", Json(new { Name = name + "2", IndustryId = 1, BrokerId = broker })).Output);
 
             Assert.Single(Result(Run(Admin, AdminPassword, "ILandlordService", "GetAllAsync", broker.ToString())));

@@ -10,6 +10,13 @@ namespace Melvanex.Application.DTO.AssetObjectAgg
     public class FullAssetObjectDTO : AssetObjectDTO
     {
         /// <summary>
+        /// Parameterless constructor, needed for mappers that create the object first.
+        /// </summary>
+        public FullAssetObjectDTO()
+        {
+        }
+
+        /// <summary>
         /// Copies the location field by field into this instance's own Location rather than sharing
         /// the source object. A null source Location throws here.
         /// </summary>

@@ -225,6 +225,9 @@ namespace Melvanex.Application.Services.Asset
 			var fullDto = new FullAssetDTO(shortDto);
 
 			await FillExtraFields(fullDto);
+			fullDto.Objects = await _assetObjectService.GetAssetObjectsForAssetAsync(id, true);
+			fullDto.Floors = await _floorService.GetObjectsForAssetAsync(id);
+			fullDto.Spaces = _typeAdapter.Create<IEnumerable<SpaceBaseDTO>, IEnumerable<SpaceDTO>>(await _spaceService.GetSpacesForAssetAsync(id));
 
 			return fullDto;
 		}

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Melvanex.Application.Context;
 using Melvanex.Application.DTO.FloorAgg;
+using Melvanex.Application.DTO.SpaceAgg;
 using Melvanex.Application.Exceptions;
 using Melvanex.Application.Security;
 using Melvanex.Application.Services.Space;
@@ -345,7 +346,9 @@ namespace Melvanex.Application.Services.Floor
             var floor = await _floorRepository.FindByIdAsync(id);
             if (floor is null || !BelongsTo(floor, assetId, assetObjectId))
                 throw new NotFoundException($"Unable to find floor Id {id}");
-            return _typeAdapter.Create<Domain.Aggregates.FloorAgg.Floor, FullFloorDTO>(floor);
+            var fullFloor = _typeAdapter.Create<Domain.Aggregates.FloorAgg.Floor, FullFloorDTO>(floor);
+            fullFloor.Spaces = _typeAdapter.Create<IEnumerable<SpaceBaseDTO>, IEnumerable<SpaceDTO>>(await _spaceService.GetSpacesForFloorAsync(assetId, assetObjectId, id));
+            return fullFloor;
         }
 
         public async Task<IEnumerable<FloorDTO>> GetObjectsForAssetAsync(int assetId)
