@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Melvanex.DataAccess.Base;
+using Melvanex.DataAccess.Repositories.DealAgg;
 using Melvanex.Domain.Aggregates.DealAgg;
 using Melvanex.Infrastructure.Logging.Base;
 using Newtonsoft.Json;
@@ -36,7 +37,7 @@ namespace Melvanex.DataAccess.Repositories.ExportDataAgg
 
         /// <summary>
         /// Live deals in the given stages; an empty stage list means the dead deals of any stage.
-        /// Empty filter arrays do not filter; assets and cities are those of the deal's options.
+        /// Empty filter arrays do not filter; broker, assets, cities and markets filter as the deal list does.
         /// </summary>
         public async Task<IEnumerable<ExportDeal>> GetDeals(int? brokerId, int[] dealStageIds, int[] spaceTypes, int[] industries, int? areaFrom, int? areaTo, int[] assetIds, string sortBy, int sortDirection, int localeId, int[] markets, string[] cities)
         {
@@ -70,21 +71,12 @@ namespace Melvanex.DataAccess.Repositories.ExportDataAgg
                   LEFT JOIN dealdeadstageinformations i ON i.dealid = d.id
                   LEFT JOIN dealdeadstageoutcomelocales ol ON ol.id = i.outcomeid AND ol.localeid = @localeId
                   LEFT JOIN dealdeadstagereasonlocales rl ON rl.id = i.reasonid AND rl.localeid = @localeId
-                  WHERE NOT d.isdeleted
-                    AND (@brokerId IS NULL OR d.brokerid = @brokerId)
+                  WHERE " + DealRepository.FilterSql + @"
                     AND (cardinality(@stages) = 0 AND d.datedead IS NOT NULL OR d.dealstageid = ANY(@stages) AND d.datedead IS NULL)
                     AND (cardinality(@spaceTypes) = 0 OR EXISTS (SELECT 1 FROM dealspacetypes ds WHERE ds.dealid = d.id AND ds.spacetypeid = ANY(@spaceTypes)))
                     AND (cardinality(@industries) = 0 OR c.industryid = ANY(@industries))
                     AND (@areaFrom IS NULL OR COALESCE(d.rentableareamax, d.rentableareadiscrete) >= @areaFrom)
                     AND (@areaTo IS NULL OR COALESCE(d.rentableareamin, d.rentableareadiscrete) <= @areaTo)
-                    AND (cardinality(@markets) = 0 OR EXISTS (SELECT 1 FROM dealmarkets dm WHERE dm.dealid = d.id AND dm.marketid = ANY(@markets)))
-                    AND (cardinality(@assetIds) = 0 AND cardinality(@cities) = 0 OR EXISTS (
-                         SELECT 1 FROM dealoptions o
-                         JOIN dealoptionobjects oo ON oo.dealoptionid = o.id
-                         JOIN assets a ON a.id = oo.assetid
-                         WHERE o.dealid = d.id
-                           AND (cardinality(@assetIds) = 0 OR a.id = ANY(@assetIds))
-                           AND (cardinality(@cities) = 0 OR a.location->>'City' = ANY(@cities))))
                   ORDER BY " + orderBy + (sortDirection == 1 ? " DESC" : string.Empty) + ", d.id",
                 new
                 {
@@ -96,7 +88,7 @@ namespace Melvanex.DataAccess.Repositories.ExportDataAgg
                     areaTo,
                     assetIds = assetIds ?? new int[0],
                     localeId,
-                    markets = markets ?? new int[0],
+                    marketIds = markets ?? new int[0],
                     cities = cities ?? new string[0]
                 }).ConfigureAwait(false);
 
