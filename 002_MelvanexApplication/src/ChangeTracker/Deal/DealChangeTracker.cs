@@ -160,7 +160,7 @@ namespace Melvanex.Application.ChangeTracker.Deal
             var change = builder.NewChange(ChangeType.AddAttachment, null,
                 JsonConvert.SerializeObject(new
                     {
-                        attachmentType = evt.AttachmentTypeId,
+                        typeId = evt.AttachmentTypeId,
                         fileName = evt.FileName
                     }),
                 null);

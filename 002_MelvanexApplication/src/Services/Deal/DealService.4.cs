@@ -98,15 +98,13 @@ namespace Melvanex.Application.Services.Deal
             { Tuple.Create(PropertyRentableArea, PropertyChangeType.Update), "Required area changed from {0} m<sup>2</sup> to {1} m<sup>2</sup>" }
         };
 
-        /// <summary>
-        /// This table has no Add or Remove entries for the deal lead, unlike the English one, so a
-        /// lookup for those keys finds nothing here.
-        /// </summary>
         private static readonly Dictionary<Tuple<string, PropertyChangeType>, string> GermanPropertyContents = new Dictionary<Tuple<string, PropertyChangeType>, string>
         {
             {Tuple.Create(nameof(FullDeal.ClientName), PropertyChangeType.Update), "[DEU] Client changed from {0} to {1}"},
             {Tuple.Create(nameof(FullDeal.StartDate), PropertyChangeType.Update), "[DEU] Start date changed from {0} to {1}"},
+            {Tuple.Create(nameof(FullDeal.LeadUserDisplayName), PropertyChangeType.Add), "[DEU] Deal Lead {0} added"},
             {Tuple.Create(nameof(FullDeal.LeadUserDisplayName), PropertyChangeType.Update), "[DEU] Deal Lead changed from {0} to {1}"},
+            {Tuple.Create(nameof(FullDeal.LeadUserDisplayName), PropertyChangeType.Remove), "[DEU] Deal Lead {0} deleted"},
             {Tuple.Create(nameof(FullDeal.SpaceTypes), PropertyChangeType.Update), "[DEU] Options changed from ({0}) to ({1})"},
             {Tuple.Create(nameof(FullDeal.Markets), PropertyChangeType.Update), "[DEU] Markets changed from ({0}) to ({1})"},
             { Tuple.Create(PropertyRentableArea, PropertyChangeType.Update), "[DEU] Required area changed from {0} m<sup>2</sup> to {1} m<sup>2</sup>" }

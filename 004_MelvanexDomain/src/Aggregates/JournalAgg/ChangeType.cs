@@ -3,6 +3,8 @@ namespace Melvanex.Domain.Aggregates.JournalAgg
     /// <summary>
     /// What a journal row records. The change tracker, the history texts and the history switch
     /// name the same change differently; each alias has the value of the change it stands for.
+    /// The history switch shows New, contacts, options and dead changes as their plain text under
+    /// the four names that close the list.
     /// </summary>
     public enum ChangeType
     {
@@ -23,9 +25,9 @@ namespace Melvanex.Domain.Aggregates.JournalAgg
         StageModified = DealStageChanged,
         DealMarkedDead = 8,
         UpdateDead = DealMarkedDead,
-        EventModified = 9,
-        StageRevert = 10,
-        CommentAdded = 11,
-        CommentRemoved = 12
+        EventModified = New,
+        StageRevert = DealMarkedDead,
+        CommentAdded = UpdateDealContact,
+        CommentRemoved = UpdateDealObject
     }
 }
