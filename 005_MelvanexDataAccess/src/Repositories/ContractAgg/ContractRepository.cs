@@ -40,6 +40,16 @@ namespace Melvanex.DataAccess.Repositories.ContractAgg
         }
 
         /// <summary>
+        /// A contract's tenant and lease dates are its master contract's (creation leaves the
+        /// contract's own columns unset, date updates change only the master contract).
+        /// </summary>
+        protected override string Source =>
+            @"(SELECT c.id, c.mastercontractid, c.brokerid, m.clientid, c.spaceid, c.spacetypeid, c.contractnumber, m.startsat, m.endsat,
+                 c.rentablearea, c.spacemonthlyrentcost, c.spacemonthlyrentcostpermeter, c.garagemonthlyrentcost, c.garagemonthlyrentcostpergarage,
+                 c.additionalcosts, c.othercosts, c.vatcosts, c.renewalenddate, c.renewaltill, c.renewalvalue
+               FROM contracts c JOIN mastercontracts m ON m.id = c.mastercontractid) AS contracts";
+
+        /// <summary>
         /// The master contract (contractId is a master contract id) with its totals and its
         /// renewal strategy named in the locale, or null.
         /// </summary>

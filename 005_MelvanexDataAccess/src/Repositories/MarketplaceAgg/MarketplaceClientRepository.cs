@@ -10,7 +10,7 @@ namespace Melvanex.DataAccess.Repositories.MarketplaceAgg
     /// <summary>
     /// Clients with their undeleted deals (tables deals, dealoptions, dealoptionobjects,
     /// assetobjects, dealmarkets): active clients have deals in the Inquiry, Viewing,
-    /// Negotiation or UnderOffer stage (1, 2, 3, 6) and count those; past clients have deals, none active, and count all;
+    /// Negotiation or UnderOffer stage (1, 2, 3, 6) that are not dead and count those; past clients have deals, none active, and count all;
     /// "all" lists every client with all its deals. A deal's area is its discrete area, else its
     /// maximum, else its minimum; LastUpdated is the latest date recorded on the deals. The asset
     /// and market filters keep clients with a deal offered in those assets or markets; the city
@@ -18,7 +18,7 @@ namespace Melvanex.DataAccess.Repositories.MarketplaceAgg
     /// </summary>
     public class MarketplaceClientRepository : RepositoryBase, IMarketplaceClientRepository
     {
-        private const string ActiveStages = "d.dealstageid IN (1, 2, 3, 6)";
+        private const string ActiveStages = "d.dealstageid IN (1, 2, 3, 6) AND d.datedead IS NULL";
 
         public MarketplaceClientRepository(string connectionStringName = DefaultConnectionName)
             : base(connectionStringName)

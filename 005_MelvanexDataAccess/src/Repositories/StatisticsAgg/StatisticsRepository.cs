@@ -10,8 +10,9 @@ using Melvanex.Domain.Aggregates.StatisticsAgg;
 namespace Melvanex.DataAccess.Repositories.StatisticsAgg
 {
     /// <summary>
-    /// Dashboard statistics over undeleted deals (tables deals, dealspacetypes, dealmarkets,
-    /// dealoptions, dealoptionobjects, assetobjects, dealdeadstageinformations) and over leases.
+    /// Dashboard statistics over undeleted deals, live ones by stage, dead ones by their dead date
+    /// (tables deals, dealspacetypes, dealmarkets, dealoptions, dealoptionobjects, assetobjects,
+    /// dealdeadstageinformations) and over leases.
     /// A deal's area is its discrete area, else its maximum, else its minimum; its assets (and
     /// their cities) are those of the buildings of its options. Relative counts and areas are percentages of all deals counted.
     /// </summary>
@@ -20,7 +21,7 @@ namespace Melvanex.DataAccess.Repositories.StatisticsAgg
         private const string DealsSql =
             @"SELECT d.* FROM (SELECT *, COALESCE(rentableareadiscrete, rentableareamax, rentableareamin, 0) AS area FROM deals) d
               LEFT JOIN clients cl ON cl.id = d.clientid
-              WHERE NOT d.isdeleted AND d.dealstageid = ANY(@stages)
+              WHERE NOT d.isdeleted AND (cardinality(@stages) = 0 AND d.datedead IS NOT NULL OR d.dealstageid = ANY(@stages) AND d.datedead IS NULL)
                 AND (@brokerId IS NULL OR d.brokerid = @brokerId)
                 AND (@areaFrom IS NULL OR d.area >= @areaFrom)
                 AND (@areaTo IS NULL OR d.area <= @areaTo)
@@ -83,13 +84,14 @@ namespace Melvanex.DataAccess.Repositories.StatisticsAgg
         }
 
         /// <summary>
-        /// Dead deals (stage 5) by the outcome (1 competing space, 2 requirement, 3 tenant, 4
-        /// other) and reason (1 location, 2 price, 3 space quality, 4 other) recorded when they died.
+        /// Dead deals (those with a dead date) by the outcome (1 competing space, 2 requirement, 3
+        /// tenant, 4 other) and reason (1 location, 2 price, 3 space quality, 4 other) recorded when
+        /// they died.
         /// </summary>
         public async Task<DeadDealsGlobalStats> GetDeadDealsGlobalStats(int? brokerId, int[] spaceTypes, int[] industries, int? areaFrom, int? areaTo, int[] assetIds, string[] cities, int[] markets, int[] leadUsers, int[] dealTypes)
         {
             var items = await GroupStats(
-                DealParameters(new[] { 5 }, brokerId, spaceTypes, industries, areaFrom, areaTo, assetIds, cities, markets, leadUsers, dealTypes),
+                DealParameters(new int[0], brokerId, spaceTypes, industries, areaFrom, areaTo, assetIds, cities, markets, leadUsers, dealTypes),
                 "outcomeid = 1", "outcomeid = 2", "outcomeid = 3", "outcomeid = 4", "reasonid = 1", "reasonid = 2", "reasonid = 3", "reasonid = 4", "true").ConfigureAwait(false);
             return new DeadDealsGlobalStats
             {
