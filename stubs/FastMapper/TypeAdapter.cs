@@ -142,10 +142,10 @@ namespace FastMapper
                     sources.Add(property.Name, property);
                 }
             }
+            // A property hidden with "new" in a derived type is filled as well as the one hiding it.
             return destinationType.GetProperties(BindingFlags.Public | BindingFlags.Instance)
                 .Where(p => p.GetSetMethod() != null && p.GetIndexParameters().Length == 0 && sources.ContainsKey(p.Name))
-                .GroupBy(p => p.Name)
-                .Select(g => new[] { sources[g.Key], g.First() })
+                .Select(p => new[] { sources[p.Name], p })
                 .ToArray();
         }
     }

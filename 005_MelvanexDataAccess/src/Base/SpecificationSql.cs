@@ -80,6 +80,14 @@ namespace Melvanex.DataAccess.Base
         }
 
         /// <summary>
+        /// An ILIKE pattern matching text that contains the given text, its wildcards escaped.
+        /// </summary>
+        public static string ContainsPattern(string text)
+        {
+            return "%" + (text ?? string.Empty).Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%";
+        }
+
+        /// <summary>
         /// A value as the database takes it: enums as their number.
         /// </summary>
         public static object ToDbValue(object value)

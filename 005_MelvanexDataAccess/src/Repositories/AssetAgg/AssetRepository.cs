@@ -134,7 +134,7 @@ namespace Melvanex.DataAccess.Repositories.AssetAgg
         /// </summary>
         private static string Pattern(string text)
         {
-            return string.IsNullOrWhiteSpace(text) ? null : "%" + text.Trim().Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%";
+            return string.IsNullOrWhiteSpace(text) ? null : SpecificationSql.ContainsPattern(text.Trim());
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Melvanex.DataAccess.Repositories.ClientAgg
         public Task<IEnumerable<Client>> Search(string searchString, int? brokerId, int? maxResults)
         {
             Logger.Debug($"ClientRepository: searching clients for '{searchString}'");
-            var pattern = "%" + (searchString ?? string.Empty).Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%";
+            var pattern = SpecificationSql.ContainsPattern(searchString);
             return QueryAsync<Client>(
                 @"SELECT * FROM clients
                   WHERE (name ILIKE @pattern OR shortname ILIKE @pattern)

@@ -51,7 +51,7 @@ namespace Melvanex.DataAccess.Repositories.ContractAgg
                 expiresTo,
                 startsFrom,
                 startsTo,
-                name = string.IsNullOrEmpty(name) ? null : "%" + name.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%"
+                name = string.IsNullOrEmpty(name) ? null : SpecificationSql.ContainsPattern(name)
             });
             return parameters.AddList("assetIds", assetIds).AddList("towers", towers).AddList("officeTypes", officeTypes)
                 .AddList("industries", industries).AddList("cities", cities).AddList("markets", markets);

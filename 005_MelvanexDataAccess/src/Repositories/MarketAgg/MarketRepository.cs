@@ -33,7 +33,7 @@ namespace Melvanex.DataAccess.Repositories.MarketAgg
         public Task<IEnumerable<Market>> Search(string searchString, int? maxResults)
         {
             Logger.Debug($"MarketRepository: searching markets for '{searchString}'");
-            var pattern = "%" + (searchString ?? string.Empty).Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%";
+            var pattern = SpecificationSql.ContainsPattern(searchString);
             return QueryAsync<Market>(
                 "SELECT * FROM markets WHERE name ILIKE @pattern ORDER BY name LIMIT @maxResults", new { pattern, maxResults });
         }

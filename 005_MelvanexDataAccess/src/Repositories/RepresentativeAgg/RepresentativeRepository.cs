@@ -25,7 +25,7 @@ namespace Melvanex.DataAccess.Repositories.RepresentativeAgg
         public Task<IEnumerable<Representative>> Search(int clientId, string search, int? brokerId, int? maxResults)
         {
             Logger.Debug($"RepresentativeRepository: searching contacts of client {clientId} for '{search}'");
-            var pattern = "%" + (search ?? string.Empty).Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%";
+            var pattern = SpecificationSql.ContainsPattern(search);
             return QueryAsync<Representative>(
                 @"SELECT * FROM representatives
                   WHERE clientid = @clientId
