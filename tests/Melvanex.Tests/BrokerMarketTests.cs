@@ -108,11 +108,11 @@ namespace Melvanex.Tests
         {
             var name = "Cached " + Guid.NewGuid().ToString("N");
             var run = Run(Admin, AdminPassword, "IMarketService", "GetAllAsync", "+", "IMarketService", "GetAllAsync", "+", "IMarketService", "CreateAsync", Json(new { Name = name }), "+", "IMarketService", "GetAllAsync");
-            var lists = Regex.Matches(run.Output, @"^\[.*?^\]", RegexOptions.Multiline | RegexOptions.Singleline).Cast<Match>().Select(m => m.Value).ToList();
+            var results = Results(run);
 
             Assert.Equal(2, Regex.Matches(run.Log, "MarketService: Getting all markets async").Count);
-            Assert.DoesNotContain(name, lists[1]);
-            Assert.Contains(name, lists[2]);
+            Assert.DoesNotContain(results[1], m => (string)m["Name"] == name);
+            Assert.Contains(results[3], m => (string)m["Name"] == name);
             Assert.Equal(1, Regex.Matches(Run(Admin, AdminPassword, "IIndustryService", "GetIndustryLocalizations", "+", "IIndustryService", "GetIndustryLocalizations").Log, "IndustryService: Getting all localized industries").Count);
         }
     }

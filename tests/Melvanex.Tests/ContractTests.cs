@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Newtonsoft.Json.Linq;
@@ -234,12 +233,6 @@ namespace Melvanex.Tests
         /// <summary>
         /// The JSON results of calls chained with "+".
         /// </summary>
-        private static JToken[] Results((int Code, string Output, string Log) run)
-        {
-            Assert.True(run.Code == 0, run.Output);
-            return Regex.Split(run.Output, "^SignIn:.*$", RegexOptions.Multiline).Where(p => p.Trim().Length > 0).Select(JToken.Parse).ToArray();
-        }
-
         /// <summary>
         /// An asset in a market of its own with two units of 120.5 m² on one floor, a tenant, a
         /// deal on both units and the master contract made from it (100 m² of the second unit

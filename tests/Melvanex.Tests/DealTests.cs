@@ -285,12 +285,6 @@ namespace Melvanex.Tests
         /// <summary>
         /// The JSON each of the calls joined by "+" printed.
         /// </summary>
-        private static JToken[] Results((int Code, string Output, string Log) run)
-        {
-            Assert.True(run.Code == 0, run.Output);
-            return run.Output.Split(new[] { "SignIn: Success" }, StringSplitOptions.RemoveEmptyEntries).Select(JToken.Parse).ToArray();
-        }
-
         private static int NewClient()
         {
             return NewClientOf(F.User);

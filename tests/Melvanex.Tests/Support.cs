@@ -58,6 +58,15 @@ namespace Melvanex.Tests
             return JToken.Parse(run.Output.Substring(run.Output.StartsWith("SignIn:") ? run.Output.IndexOf('\n') : 0));
         }
 
+        /// <summary>
+        /// The JSON each call of a run printed, in order.
+        /// </summary>
+        public static JToken[] Results((int Code, string Output, string Log) run)
+        {
+            Assert.True(run.Code == 0, run.Output);
+            return run.Output.Split(new[] { "SignIn: Success" }, StringSplitOptions.RemoveEmptyEntries).Select(JToken.Parse).ToArray();
+        }
+
         public static string Json(object value)
         {
             return JsonConvert.SerializeObject(value);
