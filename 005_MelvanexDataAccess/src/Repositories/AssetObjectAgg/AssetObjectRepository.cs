@@ -6,7 +6,6 @@ using Melvanex.DataAccess.Base;
 using Melvanex.DataAccess.Repositories.SpaceAgg;
 using Melvanex.Domain.Aggregates.AssetAgg;
 using Melvanex.Domain.Aggregates.AssetObjectAgg;
-using Melvanex.Domain.Aggregates.LocationAgg;
 
 namespace Melvanex.DataAccess.Repositories.AssetObjectAgg
 {
@@ -39,7 +38,7 @@ namespace Melvanex.DataAccess.Repositories.AssetObjectAgg
                 conditions.Add(availability == 2 ? "NOT s.isavailable" : "s.isavailable");
             }
 
-            var rows = await QueryAsync<UnitRow>(
+            var rows = await RunAsync(null, (c, t) => c.QueryAsync<AssetObjectDeal, AssetObjectDealUnit, (AssetObjectDeal Building, AssetObjectDealUnit Unit)>(
                 @"SELECT a.id AS AssetId, ao.id AS AssetObjectId, a.name AS AssetName, ao.name AS AssetObjectName, mk.name AS AssetMarketName,
                          COALESCE(ao.location, a.location) AS Location,
                          s.id AS SpaceId, s.numericnumber AS UnitNumber, s.textnumber AS TextNumber, f.number AS Floor, s.rentablearea AS RentableArea,
@@ -51,16 +50,12 @@ namespace Melvanex.DataAccess.Repositories.AssetObjectAgg
                   LEFT JOIN markets mk ON mk.id = a.marketid
                   WHERE " + string.Join(" AND ", conditions) + @"
                   ORDER BY a.name, ao.name, ao.id, f.""order"", s.numericnumber, s.textnumber, s.id",
-                parameters).ConfigureAwait(false);
-            return rows.GroupBy(r => r.AssetObjectId).Select(g => new AssetObjectDeal
+                (building, unit) => (building, unit), parameters, t, splitOn: "SpaceId")).ConfigureAwait(false);
+            return rows.GroupBy(r => r.Building.AssetObjectId).Select(g =>
             {
-                AssetId = g.First().AssetId,
-                AssetObjectId = g.Key,
-                AssetName = g.First().AssetName,
-                AssetObjectName = g.First().AssetObjectName,
-                AssetMarketName = g.First().AssetMarketName,
-                Location = g.First().Location,
-                Units = g.Cast<AssetObjectDealUnit>().ToList()
+                var building = g.First().Building;
+                building.Units = g.Select(r => r.Unit).ToList();
+                return building;
             }).ToList();
         }
 
@@ -93,24 +88,6 @@ namespace Melvanex.DataAccess.Repositories.AssetObjectAgg
                   FROM spaces s
                   WHERE s.isavailable AND NOT s.isarchived AND (@brokerId IS NULL OR s.brokerid = @brokerId)",
                 new { brokerId });
-        }
-
-        /// <summary>
-        /// One fitting space with its building's columns.
-        /// </summary>
-        private class UnitRow : AssetObjectDealUnit
-        {
-            public int AssetId { get; set; }
-
-            public int AssetObjectId { get; set; }
-
-            public string AssetName { get; set; }
-
-            public string AssetObjectName { get; set; }
-
-            public string AssetMarketName { get; set; }
-
-            public Location Location { get; set; }
         }
     }
 }
