@@ -54,8 +54,7 @@ namespace Melvanex.Tests
         /// </summary>
         public static JToken Result((int Code, string Output, string Log) run)
         {
-            Assert.True(run.Code == 0, run.Output);
-            return JToken.Parse(run.Output.Substring(run.Output.StartsWith("SignIn:") ? run.Output.IndexOf('\n') : 0));
+            return Results(run).Single();
         }
 
         /// <summary>
