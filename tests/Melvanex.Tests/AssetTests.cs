@@ -55,6 +55,7 @@ namespace Melvanex.Tests
 
             Assert.Equal(new[] { "North", "South" }, full["Objects"].Select(o => (string)o["Name"]));
             Assert.Equal(3, full["Floors"].Count());
+            Assert.Equal(new[] { "1", "101", "102A" }, full["Spaces"].Select(s => (string)s["Number"]).OrderBy(n => n));
             Assert.Equal(450m, (decimal)full["TotalRentableArea"]);
             Assert.Equal(450m, (decimal)full["Vacancy"]);
             Assert.Contains("AlreadyExistsException", Run(Admin, AdminPassword, "IAssetService", "CreateAsync", Json(new { Name = name, BrokerId = 1, MarketId = (int)full["MarketId"] })).Output);
@@ -92,9 +93,9 @@ namespace Melvanex.Tests
             var ids = new[] { (int)first["Id"], (int)second["Id"] };
             string Criteria(int page) => Json(new { AssetName = tag, SortBy = "name", SortDirection = 1, PageNumber = page, PageSize = 1 });
 
-            var page1 = Result(Run(Admin, AdminPassword, "IAssetService", "FindByCriteria", Criteria(1)));
-            Assert.Equal(ids[1], (int)page1["Items"].Single()["Id"]);
-            Assert.Equal(ids[0], (int)Result(Run(Admin, AdminPassword, "IAssetService", "FindByCriteria", Criteria(2)))["Items"].Single()["Id"]);
+            var pages = Results(Run(Admin, AdminPassword, "IAssetService", "FindByCriteria", Criteria(1), "+", "IAssetService", "FindByCriteria", Criteria(2),
+                "+", "IAssetService", "FindByCriteria", Json(new { AssetAddress = "City Search A " + tag, PageNumber = 1, PageSize = 10 }), "+", "IAssetService", "FindByCriteria", Json(new { AssetAddress = "City Search B " + tag, PageNumber = 1, PageSize = 10 })));
+            Assert.Equal(new[] { ids[1], ids[0], ids[0], ids[1] }, pages.Select(p => (int)p["Items"].Single()["Id"]));
             Assert.Equal(new[] { ids[0] }, Result(Run(Admin, AdminPassword, "IAssetService", "GetAssetsAsync", Json(new { Cities = new[] { "City Search A " + tag } }))).Select(a => (int)a["Id"]));
             Assert.Contains("City Search B " + tag, Result(Run(Admin, AdminPassword, "IAssetService", "GetCities")).Select(c => (string)c));
             Assert.Contains((int)first["MarketId"], Result(Run(Admin, AdminPassword, "IAssetService", "GetMarketsAsync")).Select(m => (int)m["Id"]));
@@ -148,7 +149,7 @@ namespace Melvanex.Tests
 
             Assert.Equal("Roof", (string)Result(Run(Admin, AdminPassword, "IFloorService", "UpdateAsync", top, id, north, Json(new { Number = "Roof", Order = 9 })))["Number"]);
             Assert.Equal("Roof", (string)Result(Run(Admin, AdminPassword, "IFloorService", "GetByIdAsync", top, id, north))["Number"]);
-            Assert.Equal(new[] { 250m }, Result(Run(Admin, AdminPassword, "IFloorService", "GetFullObjectByIdAsync", ground, id, north))["Spaces"].Select(s => (decimal)s["RentableArea"]));
+            Assert.Equal(new[] { "101" }, Result(Run(Admin, AdminPassword, "IFloorService", "GetFullObjectByIdAsync", ground, id, north))["Spaces"].Select(s => (string)s["Number"]));
             Assert.Equal(4, Result(Run(Admin, AdminPassword, "IFloorService", "GetObjectsForAssetObjectAsync", id, north)).Count());
             Assert.Equal(5, Result(Run(Admin, AdminPassword, "IFloorService", "GetObjectsForAssetAsync", id)).Count());
 
@@ -172,9 +173,10 @@ namespace Melvanex.Tests
 
             var updated = Result(Run(Admin, AdminPassword, "ISpaceService", "UpdateAsync", big, id, north, (string)middle["FloorId"], Json(new { Number = "201", Type = 1, RentableArea = 300, FloorId = (int)middle["FloorId"], IsAvailable = true, MinAskingPrice = 16, MaxAskingPrice = 22 })));
             Assert.Equal(300m, (decimal)updated["RentableArea"]);
+            Assert.Equal("201", (string)updated["Number"]);
             Assert.Equal("201", (string)Result(Run(Admin, AdminPassword, "ISpaceService", "GetFullByIdAsync", big, id))["Number"]);
             Assert.Equal(120m, (decimal)Result(Run(Admin, AdminPassword, "ISpaceService", "UpdateBasicDataAsync", Json(new { Id = (int)middle["Id"], AssetId = int.Parse(id), Type = 2, RentableArea = 120, IsAvailable = true })))["RentableArea"]);
-            Assert.Equal(2, Result(Run(Admin, AdminPassword, "ISpaceService", "GetSpacesForFloorAsync", id, north, (string)middle["FloorId"])).Count());
+            Assert.Equal(new[] { "102A", "201" }, Result(Run(Admin, AdminPassword, "ISpaceService", "GetSpacesForFloorAsync", id, north, (string)middle["FloorId"])).Select(s => (string)s["Number"]).OrderBy(n => n));
             Assert.Equal(2, Result(Run(Admin, AdminPassword, "ISpaceService", "GetSpacesForAssetObjectAsync", id, north)).Count());
             Assert.Equal(3, Result(Run(Admin, AdminPassword, "ISpaceService", "GetSpacesForAssetAsync", id)).Count());
             Assert.Equal(new[] { 300m, 120m }, Result(Run(Admin, AdminPassword, "ISpaceService", "GetAvailableSpaces", id, north, "[1,2]")).Select(s => (decimal)s["RentableArea"]).OrderByDescending(a => a));

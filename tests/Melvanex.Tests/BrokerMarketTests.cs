@@ -97,10 +97,11 @@ namespace Melvanex.Tests
             Assert.Equal(new[] { "Inquiry", "New letting", "Location", "Took competing space", "Office", "Finance and insurance", "None", "Contract" }.Where(english.Contains), new[] { "Inquiry", "New letting", "Location", "Took competing space", "Office", "Finance and insurance", "None", "Contract" });
             Assert.Equal(new[] { "Anfrage", "Neuvermietung", "Lage", "Konkurrenzfläche angemietet", "Büro", "Finanzen und Versicherungen", "Keine", "Vertrag" }.Where(deutsch.Contains), new[] { "Anfrage", "Neuvermietung", "Lage", "Konkurrenzfläche angemietet", "Büro", "Finanzen und Versicherungen", "Keine", "Vertrag" });
             Assert.DoesNotContain("Inquiry", deutsch);
-            Assert.Equal("Besichtigung", (string)Result(Run(Admin, AdminPassword, "IDealStageService", "GetLocalizedDealStage", "2", "2"))["Name"]);
+            var stage = Run(Admin, AdminPassword, "IDealStageService", "GetLocalizedDealStage", "2", "1", "+", "IDealStageService", "GetLocalizedDealStage", "2", "2", "+", "IDealStageService", "GetLocalizedDealStage", "2", "9").Output;
+            Assert.Contains("Besichtigung", stage);
+            Assert.Contains("NotFoundException", stage);
             Assert.Equal("Lager", (string)Result(Run(Admin, AdminPassword, "ISpaceTypeService", "GetLocalizedSpaceTypeAsync", "3", "2"))["Text"]);
             Assert.Equal("Grundriss", (string)Result(Run(german, "Secret#123", "IMasterContractService", "GetAttachmentTypeLocalization", "2", "2"))["Value"]);
-            Assert.Contains("NotFoundException", Run(Admin, AdminPassword, "IDealStageService", "GetLocalizedDealStage", "2", "9").Output);
         }
 
         [Fact]

@@ -58,12 +58,15 @@ namespace Melvanex.Tests
         {
             var lease = Lease.Make(DateTime.Today.AddMonths(-2), null);
             var updated = Result(Run(Manager.Value, Password, "IContractService", "UpdateSpaceContractAsync", Json(new { MasterContractId = lease.MasterId, SpaceId = lease.SpaceIds[1], InPlaceRent = 40 })));
-            var contract = Result(Run(Manager.Value, Password, "IContractService", "GetAsync", ((int)updated["Id"]).ToString()));
+            var reads = Results(Run(Manager.Value, Password, "IContractService", "GetAsync", ((int)updated["Id"]).ToString(),
+                "+", "IContractService", "UpdateSpaceContractAsync", Json(new { MasterContractId = lease.MasterId, SpaceId = lease.SpaceIds[1], InPlaceRent = 45 }), "+", "IContractService", "GetAsync", ((int)updated["Id"]).ToString()));
+            var contract = reads[0];
 
             Assert.Equal(40m, (decimal)contract["SpaceMonthlyRentCostPerMeter"]);
+            Assert.Equal(45m, (decimal)reads[2]["SpaceMonthlyRentCostPerMeter"]);
             Assert.Equal(lease.ClientId, (int)contract["ClientId"]);
             Assert.Equal(lease.Start, (DateTime)contract["StartsAt"]);
-            Assert.Equal(120.5m * 25 + 100m * 40, (decimal)Result(Run(Manager.Value, Password, "IContractService", "GetFullAsync", lease.MasterId.ToString()))["NetRentCost"]);
+            Assert.Equal(120.5m * 25 + 100m * 45, (decimal)Result(Run(Manager.Value, Password, "IContractService", "GetFullAsync", lease.MasterId.ToString()))["NetRentCost"]);
             Assert.Contains("NotFoundException: Contract not found", Run(Manager.Value, Password, "IContractService", "UpdateSpaceContractAsync", Json(new { MasterContractId = lease.MasterId, SpaceId = int.MaxValue, InPlaceRent = 40 })).Output);
             Assert.Contains("NotFoundException", Run(Manager.Value, Password, "IContractService", "GetAsync", int.MaxValue.ToString()).Output);
         }
@@ -151,7 +154,9 @@ namespace Melvanex.Tests
             Assert.Equal("lease.txt", (string)read[1]["OriginalFileName"]);
             Assert.True(blob.Exists());
 
-            Assert.Equal(0, Run(Manager.Value, Password, "IMasterContractService", "DeleteDocument", id, attachmentId).Code);
+            var full = Results(Run(Manager.Value, Password, "IContractService", "GetFullAsync", id, "+", "IMasterContractService", "DeleteDocument", id, attachmentId, "+", "IContractService", "GetFullAsync", id));
+            Assert.Contains(full[0]["Attachments"], a => (int)a["Id"] == (int)uploaded["Id"]);
+            Assert.DoesNotContain(full[2]["Attachments"], a => (int)a["Id"] == (int)uploaded["Id"]);
             Assert.False(blob.Exists());
             Assert.DoesNotContain(Result(Run(Manager.Value, Password, "IMasterContractService", "GetAttachments", id)), a => (int)a["Id"] == (int)uploaded["Id"]);
             Assert.Contains("NotFoundException: Unable to find master contract attachment", Run(Manager.Value, Password, "IMasterContractService", "GetDocument", id, attachmentId).Output);

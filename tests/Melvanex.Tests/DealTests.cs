@@ -76,8 +76,11 @@ namespace Melvanex.Tests
             Assert.Equal(new[] { F.MarketId }, deal["Markets"].Select(m => (int)m["Id"]));
             Assert.Equal(new[] { F.SpaceA }, deal["Options"].SelectMany(o => o["Objects"]).SelectMany(o => o["Spaces"]).Select(s => (int)s["SpaceId"]));
             Assert.Equal("A", (string)deal["Options"][0]["Objects"][0]["AssetObjectName"]);
+            Assert.Equal("101", (string)deal["Options"][0]["Objects"][0]["Spaces"][0]["Name"]);
             Assert.Equal(new[] { F.Contacts[0], F.Contacts[1] }.OrderBy(i => i), deal["Representatives"].Select(r => (int)r["Id"]).OrderBy(i => i));
             Assert.Equal("offer.txt", (string)deal["Attachments"].Single()["Name"]);
+            Assert.Equal("Offer", (string)deal["Attachments"].Single()["Type"]);
+            Assert.Contains("/deal-attachments/", (string)deal["Attachments"].Single()["URL"]);
             Assert.Equal(F.UserId, (int)deal["LeadUser"]["Id"]);
             Assert.Equal(F.UserId, (int)deal["CreatedBy"]);
 
@@ -95,6 +98,8 @@ namespace Melvanex.Tests
 
             Assert.Equal(new[] { F.DealA, F.DealB }, r[0].Select(d => (int)d["Id"]));
             Assert.Equal("Initial creation", (string)r[0][0]["LastUpdate"]["Content"]);
+            Assert.Equal(F.UserId, (int)r[0][0]["LeadUser"]["Id"]);
+            Assert.Equal(new[] { "101" }, r[0][0]["Spaces"].Select(s => (string)s));
             Assert.Equal(new[] { F.DealB }, r[1].Select(d => (int)d["Id"]));
             Assert.Equal(new[] { F.DealA }, r[2].Select(d => (int)d["Id"]));
             Assert.Equal(new[] { F.DealB }, r[3].Select(d => (int)d["Id"]));
@@ -137,18 +142,18 @@ namespace Melvanex.Tests
         }
 
         [Fact]
-        public void OptionsAreReplacedAndDeleted()
+        public void OptionsAreAddedKeptAndDeleted()
         {
             var deal = NewDeal();
-            var options = Result(F.AsUser("IDealService", "UpdateOptions", deal.ToString(), Json(new[]
-            {
-                new { Id = 1, Objects = new[] { new { AssetObjectId = F.ObjectA, IsFullyAssigned = false, Spaces = new[] { new { SpaceId = F.SpaceA } } } } },
-                new { Id = 1, Objects = new[] { new { AssetObjectId = F.ObjectB, IsFullyAssigned = true, Spaces = new[] { new { SpaceId = F.SpaceB } } } } }
-            })));
+            object Option(int id, int assetObject, int space) => new { Id = id, Objects = new[] { new { AssetObjectId = assetObject, IsFullyAssigned = true, Spaces = new[] { new { SpaceId = space } } } } };
+            var options = Result(F.AsUser("IDealService", "UpdateOptions", deal.ToString(), Json(new[] { Option(0, F.ObjectA, F.SpaceA), Option(0, F.ObjectB, F.SpaceB) })));
             var ids = options.Select(o => (int)o["Id"]).ToArray();
+            var kept = Result(F.AsUser("IDealService", "UpdateOptions", deal.ToString(), Json(new[] { Option(ids[1], F.ObjectB, F.SpaceB), Option(0, F.ObjectA, F.SpaceA) })));
 
             Assert.Equal(new[] { F.SpaceA, F.SpaceB }, options.Select(o => (int)o["Objects"][0]["Spaces"][0]["SpaceId"]));
-            Assert.Equal(new[] { ids[1] }, Result(F.AsUser("IDealService", "UpdateOptions", deal.ToString(), Json(new[] { new { Id = ids[1], Objects = new object[0] } }))).Select(o => (int)o["Id"]).Take(1));
+            Assert.Equal(ids[1], (int)kept[0]["Id"]);
+            Assert.DoesNotContain(ids[0], kept.Select(o => (int)o["Id"]));
+            Assert.Equal(new[] { F.SpaceB, F.SpaceA }, kept.Select(o => (int)o["Objects"][0]["Spaces"][0]["SpaceId"]));
             Assert.Contains("NotFoundException", F.AsUser("IDealService", "DeleteOption", ids[0].ToString(), deal.ToString()).Output);
             Assert.Contains("NotFoundException", F.AsUser("IDealService", "DeleteOption", ids[1].ToString(), F.DealA.ToString()).Output);
             foreach (var option in Result(F.AsUser("IDealService", "GetFullAsync", deal.ToString()))["Options"])
@@ -181,6 +186,8 @@ namespace Melvanex.Tests
             var blob = CloudStorageAccount.DevelopmentStorageAccount.CreateCloudBlobClient().GetContainerReference("deal-attachments").GetBlockBlobReference((string)file["UniqueFileName"]);
 
             Assert.Equal("plan.txt", (string)attachment["Name"]);
+            Assert.Equal("Floor plan", (string)attachment["Type"]);
+            Assert.EndsWith((string)file["UniqueFileName"], (string)attachment["URL"]);
             Assert.Equal(data, (string)file["Data"]);
             Assert.Equal("plan.txt", (string)file["OriginalFileName"]);
             Assert.True(blob.Exists());
@@ -204,7 +211,7 @@ namespace Melvanex.Tests
             Assert.Equal("Test User", (string)r[1]["DeadStageInformation"]["UserName"]);
             Assert.True((bool)r[1]["IsDead"]);
             Assert.Equal("Deal marked as Dead", (string)r[2][0]["Content"]);
-            Assert.Contains(r[3]["Items"], d => (string)d["Id"] == deal);
+            Assert.Equal("Price", (string)r[3]["Items"].Single(d => (string)d["Id"] == deal)["DeadStageInformation"]["Reason"]);
             foreach (var call in new[]
             {
                 new[] { "MakeDeadDeal", deal, Json(new { OutcomeId = 2, ReasonId = 1 }) },
@@ -355,7 +362,7 @@ namespace Melvanex.Tests
                 var floors = Result(Run(Admin, AdminPassword, "IFloorService", "GetObjectsForAssetAsync", AssetId.ToString())).OrderBy(f => (int)f["AssetObjectId"]).ToList();
                 ObjectA = (int)floors[0]["AssetObjectId"];
                 ObjectB = (int)floors[1]["AssetObjectId"];
-                var units = Results(Run(new[] { Admin, AdminPassword }.Concat(NewUnit(floors[0], "A1", 500)).Concat(new[] { "+" }).Concat(NewUnit(floors[1], "B1", 700)).ToArray()));
+                var units = Results(Run(new[] { Admin, AdminPassword }.Concat(NewUnit(floors[0], "101", 500)).Concat(new[] { "+" }).Concat(NewUnit(floors[1], "B1", 700)).ToArray()));
                 SpaceA = (int)units[0]["Id"];
                 SpaceB = (int)units[1]["Id"];
 

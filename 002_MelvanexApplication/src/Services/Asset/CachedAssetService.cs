@@ -200,8 +200,7 @@ namespace Melvanex.Application.Services.Asset
         }
 
         /// <summary>
-        /// Paging fields are not in the key, so different pages of the same search map to one
-        /// entry.
+        /// Every filter and the page are in the key, so each page of a search has its own entry.
         /// </summary>
         public async Task<AssetSearchResponse> FindByCriteria(AssetSearchCriteriaDTO criteria)
         {
@@ -212,9 +211,12 @@ namespace Melvanex.Application.Services.Asset
                 criteria.Cities,
                 criteria.AssetIds,
                 criteria.AssetName,
+                criteria.AssetAddress,
                 _userContext.BrokerId,
                 criteria.SortBy,
-                criteria.SortDirection);
+                criteria.SortDirection,
+                criteria.PageNumber,
+                criteria.PageSize);
 
             var regionKey = BuildRegionKeyForAllAssets();
 
@@ -361,18 +363,24 @@ namespace Melvanex.Application.Services.Asset
             string[] cities,
             int[] assets,
             string filter,
+            string addressFilter,
             int? brokerId,
             string sortOrder,
-            int sortDirection)
+            int sortDirection,
+            int pageNumber,
+            int pageSize)
         {
             return CalculateCacheKey(
                 new AssetSearchCacheKey(markets,
                     filter,
+                    addressFilter,
                     cities,
                     assets,
                     brokerId,
                     sortOrder,
                     sortDirection,
+                    pageNumber,
+                    pageSize,
                     _userContext.BrokerId,
                     _userContext.Role));
         }

@@ -155,7 +155,12 @@ namespace Melvanex.Application.Services.Cache
 
             using (var massterContractRepository = new MasterContractRepository("DefaultConnection"))
             {
-                // The event's ContractId is passed here as a master contract id.
+                // The event's ContractId is passed here as a master contract id; each of its
+                // contracts is also cached in a region of its own.
+                foreach (var contractId in massterContractRepository.GetContractIdsByMasterContractIdSync(@event.ContractId))
+                {
+                    _appCacheProvider.ClearRegion(new ContractRegionKey(contractId).RegionKey);
+                }
                 var massterContractAssetIds = massterContractRepository.GetAssetIdByMasterContractIdSync(@event.ContractId);
                 foreach (var assetId in massterContractAssetIds)
                 {

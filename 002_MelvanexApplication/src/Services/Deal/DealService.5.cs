@@ -85,9 +85,8 @@ namespace Melvanex.Application.Services.Deal
             // Id is missing from the incoming list are removed. An empty list removes every option
             // of the deal.
             var deletedOptionsIds = (await _dealOptionRepository.GetByDealIdAsync(dealId)).Where(t => !options.Select(p => p.Id).Contains(t.Id));
-            // Only entries with a positive Id are written below. Entries with Id 0 or less are not
-            // inserted and do not count as deletions.
-            var updatedOptions = options.Where(t => t.Id > 0);
+            // Only new entries (Id 0 or less) are written below; kept entries stay as stored.
+            var updatedOptions = options.Where(t => t.Id <= 0);
 
             _securityService.CanDo(Activities.DealAgg.UpdateOptions);
 

@@ -61,6 +61,7 @@ namespace Melvanex.Application.Services.Deal
                     // Published only after SaveChanges, so subscribers are never told about an
                     // attachment whose row was not committed.
                     _eventBus.Publish(new DealAttachmentAddedEvent(dealId, _userContext.UserId, dealAttachment.AttachmentTypeId, dealAttachment.FileName));
+                    dealAttachment.Type = (await GetAttachmentTypeLocalizations()).FirstOrDefault(t => t.Id == documentTypeId)?.Value;
 
                     return _typeAdapter.Create<Domain.Aggregates.DealAgg.DealAttachment, DealAttachmentDTO>(dealAttachment);
                 }

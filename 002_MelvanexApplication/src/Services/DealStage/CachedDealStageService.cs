@@ -47,13 +47,12 @@ namespace Melvanex.Application.Services.DealStage
         }
 
         /// <summary>
-        /// The cache key uses the user's locale, but the load uses the localeId parameter. When the
-        /// two differ, the stored entry holds the parameter's locale under the user's key.
+        /// The cache key uses the localeId parameter, as the load does.
         /// </summary>
         public async Task<DealStageDTO> GetLocalizedDealStage(int stageId, int localeId)
         {
             Logger.Debug($"CachedDealStageService: Requesting Deal stages localization Id {stageId} from cache");
-            var cacheKey = BuildCacheKeyForDealStage(stageId);
+            var cacheKey = BuildCacheKeyForDealStage(stageId, localeId);
             // The region depends on the stage id, whereas the list uses one fixed region.
             var regionKey = BuildRegionKeyForDealStage(stageId);
             var dealStages = _cacheProvider.Get<DealStageDTO>(cacheKey, regionKey);
@@ -100,10 +99,10 @@ namespace Melvanex.Application.Services.DealStage
             return CalculateRegionKey(new DealStagesRegionKey());
         }
 
-        private string BuildCacheKeyForDealStage(int dealStageId)
+        private string BuildCacheKeyForDealStage(int dealStageId, int localeId)
         {
             // Stage 7 with locale 2 gives a key beginning with "dealstages_7_locale_2".
-            return CalculateCacheKey(new DealStageCacheKey(dealStageId, _userContext.LocaleId, null, null));
+            return CalculateCacheKey(new DealStageCacheKey(dealStageId, localeId, null, null));
         }
 
         private string BuildRegionKeyForDealStage(int dealStageId)

@@ -207,8 +207,9 @@ namespace Melvanex.Application.Services.MasterContract
 				
 				unitOfWork.SaveChanges();
 				
-				// Deleting an attachment notifies every asset linked to the master contract, one
-				// event per asset id. Uploading instead publishes a single contract event.
+				// Deleting an attachment publishes the contract event, as uploading does, and notifies
+				// every asset linked to the master contract, one event per asset id.
+				_eventBus.Publish(new ContractChangedEvent(masterContractId));
 				var ids = await _masterContractRepository.GetAssetIdByMasterContractId(masterContractId);
 				foreach (int id in ids)
 				{

@@ -4,7 +4,8 @@ namespace Melvanex.Domain.Aggregates.DealAgg
 {
     /// <summary>
     /// A document attached to a deal; the file lives in blob storage under Url. Name is another
-    /// name for FileName, not a column of its own.
+    /// name for FileName and URL for Url, not columns of their own; Type is the attachment type's
+    /// name in the reader's locale.
     /// </summary>
     public class DealAttachment
     {
@@ -21,6 +22,10 @@ namespace Melvanex.Domain.Aggregates.DealAgg
         public string Url { get; set; }
 
         public DateTime UploadDate { get; set; }
+
+        public string Type { get; set; }
+
+        public string URL => Url;
 
         public string Name
         {

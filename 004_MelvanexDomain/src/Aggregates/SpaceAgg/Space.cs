@@ -45,6 +45,11 @@ namespace Melvanex.Domain.Aggregates.SpaceAgg
 
         public bool IsArchived { get; set; }
 
+        /// <summary>
+        /// The number as shown; not a column of its own.
+        /// </summary>
+        public string Number => GetNumber();
+
         public string GetNumber()
         {
             return NumericNumber.HasValue ? NumericNumber.Value.ToString() : TextNumber;

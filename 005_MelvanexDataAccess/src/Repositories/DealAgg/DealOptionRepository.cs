@@ -21,7 +21,7 @@ namespace Melvanex.DataAccess.Repositories.DealAgg
               LEFT JOIN assetobjects ao ON ao.id = oo.assetobjectid
               LEFT JOIN assets a ON a.id = ao.assetid
               WHERE {0} ORDER BY oo.id;
-              SELECT os.*, s.textnumber AS name, s.textnumber, s.numericnumber, s.rentablearea
+              SELECT os.*, COALESCE(s.numericnumber::text, s.textnumber) AS name, s.textnumber, s.numericnumber, s.rentablearea
               FROM dealoptionspaces os
               JOIN dealoptionobjects oo ON oo.id = os.dealoptionobjectid
               JOIN dealoptions o ON o.id = oo.dealoptionid

@@ -66,6 +66,20 @@ namespace Melvanex.DataAccess.Repositories.DealAgg
               LIMIT NULLIF(@pageSize, 0) OFFSET @offset";
 
         /// <summary>
+        /// The lead users, the last dead-stage information and the option unit numbers of the deals
+        /// @dealIds, as the full deal reads them.
+        /// </summary>
+        private const string ListDetailsSql =
+            @"SELECT u.* FROM users u WHERE u.id IN (SELECT leaduserid FROM deals WHERE id = ANY(@dealIds));
+              " + DealDeadStageInformationRepository.LocalizedSql + @" WHERE i.dealid = ANY(@dealIds) ORDER BY i.id DESC;
+              SELECT o.dealid, COALESCE(s.numericnumber::text, s.textnumber) AS number
+              FROM dealoptionspaces os
+              JOIN dealoptionobjects oo ON oo.id = os.dealoptionobjectid
+              JOIN dealoptions o ON o.id = oo.dealoptionid
+              LEFT JOIN spaces s ON s.id = os.spaceid
+              WHERE o.dealid = ANY(@dealIds) ORDER BY o.id, oo.id, os.id";
+
+        /// <summary>
         /// Sort names the search takes (case-insensitive); any other sorts by client name.
         /// </summary>
         private static readonly Dictionary<string, string> SortColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -90,12 +104,30 @@ namespace Melvanex.DataAccess.Repositories.DealAgg
         /// <summary>
         /// The deal list: dead or live deals matching the filters, sorted (sortDirection 1 =
         /// descending), page pageNumber (from 1) of pageSize, with client, localized industry,
-        /// last change and last comment.
+        /// last change, last comment, lead user, localized dead-stage information and option units.
         /// </summary>
-        public Task<IEnumerable<Deal>> FindByCriteria(int? brokerId, int[] stages, int[] spaceTypes, int[] industries, int? areaFrom, int? areaTo, int[] assetIds, string[] cities, int[] markets, int[] leadUsers, int[] dealTypes, string sortBy, int sortDirection, int pageNumber, int pageSize, int localeId, bool isDead)
+        public async Task<IEnumerable<Deal>> FindByCriteria(int? brokerId, int[] stages, int[] spaceTypes, int[] industries, int? areaFrom, int? areaTo, int[] assetIds, string[] cities, int[] markets, int[] leadUsers, int[] dealTypes, string sortBy, int sortDirection, int pageNumber, int pageSize, int localeId, bool isDead)
         {
-            return SearchAsync(brokerId, stages, spaceTypes, industries, areaFrom, areaTo, assetIds, cities, markets, leadUsers, dealTypes,
-                null, null, null, isDead, sortBy, sortDirection, pageNumber, pageSize, localeId);
+            var deals = (await SearchAsync(brokerId, stages, spaceTypes, industries, areaFrom, areaTo, assetIds, cities, markets, leadUsers, dealTypes,
+                null, null, null, isDead, sortBy, sortDirection, pageNumber, pageSize, localeId).ConfigureAwait(false)).ToList();
+            var dealIds = deals.Select(d => d.Id).ToArray();
+            return await RunAsync(null, async (c, t) =>
+            {
+                using (var grid = await c.QueryMultipleAsync(ListDetailsSql, new { dealIds, localeId }, t).ConfigureAwait(false))
+                {
+                    var users = (await grid.ReadAsync<User>().ConfigureAwait(false)).ToDictionary(u => u.Id);
+                    var deadStages = (await grid.ReadAsync<DealDeadStageInformation>().ConfigureAwait(false)).ToLookup(i => i.DealId);
+                    var spaces = (await grid.ReadAsync<(int DealId, string Number)>().ConfigureAwait(false)).ToLookup(s => s.DealId, s => s.Number);
+                    foreach (var deal in deals)
+                    {
+                        deal.LeadUser = deal.LeadUserId.HasValue && users.TryGetValue(deal.LeadUserId.Value, out var user) ? user : null;
+                        deal.DeadStageInformation = deadStages[deal.Id].FirstOrDefault();
+                        deal.Spaces = spaces[deal.Id].ToList();
+                    }
+
+                    return (IEnumerable<Deal>)deals;
+                }
+            }).ConfigureAwait(false);
         }
 
         /// <summary>

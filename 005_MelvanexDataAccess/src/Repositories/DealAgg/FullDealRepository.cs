@@ -34,7 +34,9 @@ namespace Melvanex.DataAccess.Repositories.DealAgg
               SELECT m.* FROM markets m JOIN dealmarkets dm ON dm.marketid = m.id WHERE dm.dealid = @id ORDER BY m.name;
               SELECT st.* FROM spacetypelocales st JOIN dealspacetypes ds ON ds.spacetypeid = st.id
               WHERE ds.dealid = @id AND st.localeid = @localeId ORDER BY st.id;
-              SELECT * FROM dealattachments WHERE dealid = @id ORDER BY uploaddate;
+              SELECT da.*, tl.value AS type FROM dealattachments da
+              LEFT JOIN attachmenttypelocales tl ON tl.id = da.attachmenttypeid AND tl.localeid = @localeId
+              WHERE da.dealid = @id ORDER BY da.uploaddate;
               SELECT r.* FROM representatives r JOIN dealrepresentatives dr ON dr.representativeid = r.id WHERE dr.dealid = @id ORDER BY r.name;
               " + DealDeadStageInformationRepository.LocalizedSql + @" WHERE i.dealid = @id ORDER BY i.id DESC LIMIT 1;
               SELECT m.* FROM mastercontracts m JOIN deals d ON d.mastercontractid = m.id WHERE d.id = @id";
@@ -78,7 +80,7 @@ namespace Melvanex.DataAccess.Repositories.DealAgg
             if (deal != null)
             {
                 deal.Options = (await _optionRepository.GetByDealIdAsync(id).ConfigureAwait(false)).ToList();
-                deal.Spaces = deal.Options.SelectMany(o => o.Objects).SelectMany(o => o.Spaces).Select(s => s.TextNumber).ToList();
+                deal.Spaces = deal.Options.SelectMany(o => o.Objects).SelectMany(o => o.Spaces).Select(s => s.Name).ToList();
             }
 
             return deal;

@@ -33,6 +33,11 @@ namespace Melvanex.DataAccess.Repositories.MasterContractAgg
             return Query<int>(AssetIdsSql, new { masterContractId });
         }
 
+        public IEnumerable<int> GetContractIdsByMasterContractIdSync(int masterContractId)
+        {
+            return Query<int>("SELECT id FROM contracts WHERE mastercontractid = @masterContractId", new { masterContractId });
+        }
+
         /// <summary>
         /// Area under unarchived master contracts running today (in place) and starting later
         /// (incoming), over the matching assets.
