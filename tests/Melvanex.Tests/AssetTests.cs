@@ -64,9 +64,12 @@ namespace Melvanex.Tests
             var ranges = Result(Run(Admin, AdminPassword, "IAssetService", "GetAssetRanges", id));
             Assert.Equal(new[] { 80m, 250m, 15m, 20m }, new[] { "MinRentableArea", "MaxRentableArea", "MinAskingPrice", "MaxAskingPrice" }.Select(k => (decimal)ranges[k]));
 
-            var updated = Result(Run(Admin, AdminPassword, "IAssetService", "UpdateAsync", id, Json(new { Id = int.Parse(id), Name = name + " II", State = 1, BrokerId = 1, MarketId = (int)full["MarketId"], Notes = "renamed" })));
+            var landlord = (int)Result(Run(Admin, AdminPassword, "ILandlordService", "CreateAsync", Json(new { Name = name, BrokerId = 1 })))["Id"];
+            var updated = Result(Run(Admin, AdminPassword, "IAssetService", "UpdateAsync", id, Json(new { Id = int.Parse(id), Name = name + " II", State = 1, BrokerId = 1, MarketId = (int)full["MarketId"], Notes = "renamed", Landlords = new[] { new { LandlordId = landlord } } })));
             Assert.Equal(name + " II", (string)updated["Name"]);
-            Assert.Equal("renamed", (string)Result(Run(Admin, AdminPassword, "IAssetService", "GetAsync", id))["Notes"]);
+            var read = Result(Run(Admin, AdminPassword, "IAssetService", "GetAsync", id));
+            Assert.Equal("renamed", (string)read["Notes"]);
+            Assert.Equal(landlord, (int)read["Landlords"].Single()["LandlordId"]);
             Assert.Contains("NotFoundException", Run(Admin, AdminPassword, "IAssetService", "GetAsync", int.MaxValue.ToString()).Output);
         }
 
@@ -222,11 +225,16 @@ namespace Melvanex.Tests
             var broker = (int)Result(Run(Admin, AdminPassword, "IBrokerService", "CreateAsync", Json(new { Name = "Other " + Guid.NewGuid().ToString("N"), Currency = "EUR" })))["Id"];
             var stranger = NewEmail();
             CreateConfirmedUser(stranger, "Secret#123", 2, broker);
+            var guest = NewEmail();
+            CreateConfirmedUser(guest, "Secret#123", 4, 1);
 
             Assert.Equal((string)full["Name"], (string)Result(Run(user, "Secret#123", "IAssetService", "GetAsync", id))["Name"]);
             Assert.Contains("AppSecurityException", Run(user, "Secret#123", "IAssetService", "CreateAsync", Json(new { Name = "Denied", BrokerId = 1, MarketId = (int)full["MarketId"] })).Output);
             Assert.Contains("NotFoundException", Run(stranger, "Secret#123", "IAssetService", "GetAsync", id).Output);
             Assert.Empty(Result(Run(stranger, "Secret#123", "IAssetService", "GetAssetsAsync", "null")));
+            Assert.Contains("AppException", Run(guest, "Secret#123", "IAssetService", "GetAssetsAsync", "{}").Output);
+            Assert.Contains("AppException", Run(guest, "Secret#123", "ISpaceService", "GetSpaceStatsAsync", "{}").Output);
+            Assert.Contains("AppException", Run(guest, "Secret#123", "IClientService", "SearchByName", Json("Tenant"), "null").Output);
 
             var client = (int)Result(Run(user, "Secret#123", "IClientService", "CreateAsync", Json(new { Name = "Tenant " + id, IndustryId = 1 })))["Id"];
             var unit = full["Spaces"].Single(s => (decimal)s["RentableArea"] == 80m);

@@ -49,21 +49,23 @@ namespace Melvanex.Tests
                 brokerId = brokers.Insert(new Broker { Name = "Archived " + NewEmail(), State = BrokerState.Archived }, context);
             }
             var email = NewEmail();
-            CreateConfirmedUser(email, "Secret#123", 2, brokerId);
+            Assert.Equal(0, Run(Admin, AdminPassword, "IUserService", "CreateUserAsync", Json(new { Email = email, DisplayName = "Test User", RoleId = 2, BrokerId = brokerId, LocaleId = 1 })).Code);
+            var confirmed = Run("-", "-", "IRegistrationService", "ConfirmInvitation", Json(new { Token = InvitationToken(TakeQueuedMail(email).Body), DisplayName = "Test User", Password = "Secret#123" }));
 
             var result = Run(email, "Secret#123", "ISettingsService", "GetSettingsAsync");
 
+            Assert.Contains("NotFoundException", confirmed.Output);
             Assert.Equal(1, result.Code);
             Assert.Contains("SignIn: LockedOut", result.Output);
         }
 
         [Fact]
-        public void UnknownEmailIsNotFound()
+        public void UnknownEmailFailsToSignIn()
         {
             var result = Run(NewEmail(), "Secret#123", "ISettingsService", "GetSettingsAsync");
 
             Assert.Equal(1, result.Code);
-            Assert.Contains("NotFoundException", result.Output);
+            Assert.Contains("SignIn: Failure", result.Output);
         }
 
         [Fact]

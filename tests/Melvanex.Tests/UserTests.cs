@@ -46,6 +46,13 @@ namespace Melvanex.Tests
             Assert.Contains("Renamed " + id, Run(Admin, AdminPassword, "IUserService", "UpdateUserAsync", update).Output);
             Assert.Contains(email, Run(Admin, AdminPassword, "IUserService", "SearchUsers", Json("Renamed " + id)).Output);
             Assert.Contains("BadRequestException", Run(Admin, AdminPassword, "IUserService", "UpdateUserAsync", update.Replace(email, NewEmail())).Output);
+
+            var broker = NewEmail();
+            var own = CreateConfirmedUser(broker, "Secret#123", 2, 1);
+            var self = Run(broker, "Secret#123", "IUserService", "UpdateUserAsync", Json(new { Id = own, Email = broker, DisplayName = "Own", RoleId = 2, BrokerId = 1, LocaleId = 2, State = "Archived" }),
+                "+", "IUserService", "GetUserAsync", id.ToString()).Output;
+            Assert.Contains("\"State\": \"Active\"", self);
+            Assert.Contains("NotFoundException", self);
         }
 
         [Fact]

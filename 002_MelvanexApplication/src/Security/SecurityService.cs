@@ -89,9 +89,9 @@ namespace Melvanex.Application.Security {
                 case Roles.Admin:
                     return Activities.AdminSet.Contains(activity);
                 case Roles.User:
-                    return _userContext.Broker != null && target.BrokerId == _userContext.Broker.Id && Activities.UserSet.Contains(activity);
+                    return _userContext.Broker != null && !_userContext.Broker.IsLocked() && target.BrokerId == _userContext.Broker.Id && Activities.UserSet.Contains(activity);
                 case Roles.AssetManager:
-                    return _userContext.Broker != null && target.BrokerId == _userContext.Broker.Id && Activities.AssetManagerSet.Contains(activity);
+                    return _userContext.Broker != null && !_userContext.Broker.IsLocked() && target.BrokerId == _userContext.Broker.Id && Activities.AssetManagerSet.Contains(activity);
                 default:
                     throw new AppException("Not supported user role");
             }

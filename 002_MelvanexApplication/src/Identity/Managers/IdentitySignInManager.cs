@@ -58,11 +58,11 @@ namespace Melvanex.Application.Identity.Managers
         public async Task<bool> IsBrokerLockedAsync(string email)
         {
             // The sign-in user name is looked up as an email, so this check assumes user names are
-            // email addresses. An unknown name throws NotFoundException, not a failed sign-in.
+            // email addresses. An unknown name is not locked here, so the sign-in reports a failure.
             var user = await _userRepository.FindByEmailAsync(email);
             if (user == null)
             {
-                throw new NotFoundException($"Unable to find user email {email}");
+                return false;
             }
             // A user with no broker is never locked by this check.
             if (!user.BrokerId.HasValue)

@@ -174,7 +174,7 @@ namespace Melvanex.Application.Services.Asset
 			}
 			var entities = await _assetRepository.GetFiltered(request.Assets, request.Cities, request.Markets, request.AssetStates, request.BrokerId);
 
-			var dtos = _typeAdapter.Create<IEnumerable<Domain.Aggregates.AssetAgg.Asset>, IEnumerable<AssetDTO>>(entities).ToList();
+			var dtos = ProcessEntities(entities).ToList();
 
 			foreach (var dto in dtos)
 			{
@@ -469,8 +469,9 @@ namespace Melvanex.Application.Services.Asset
 						if (assetLandlord.Id == 0)
 						{
 							var assetLandlordEntity = _typeAdapter.Create<AssetLandlordDTO, AssetLandlord>(assetLandlord);
+							assetLandlordEntity.AssetId = existingAsset.Id;
 							
-							assetLandlordEntity.Id = await _assetLandLordRepository.InsertAsync(_typeAdapter.Create<AssetLandlordDTO, AssetLandlord>(assetLandlord), context);
+							assetLandlordEntity.Id = await _assetLandLordRepository.InsertAsync(assetLandlordEntity, context);
 							
 							assetLandlordListDto.Add(assetLandlordEntity);
 						}

@@ -239,12 +239,14 @@ namespace Melvanex.Application.Services.Client
                     throw new BadRequestException("Unable to get broker for request");
             }
 
+            _securityService.CanDo(ClientAgg.ListClients);
+
             // Admins search across all brokers, and everyone else only within their own broker.
             // maxResults is passed through unchanged.
             int? brokerId = isUserAdmin ? null : _userContext.BrokerId;
             var items = await _clientRepository.Search(searchString, brokerId, maxResults);
             
-            return _typeAdapter.Create<IEnumerable<Client>, IEnumerable<ClientDTO>>(items);
+            return items.Select(client => ProcessEntity(client, client.Id, false)).Where(processed => processed != null).ToList();
         }
 
         /// <summary>

@@ -230,9 +230,18 @@ namespace Melvanex.Application.Services.Deal
         {
             Logger.Debug($"DealService: Deleting option {id}");
 
+            var deal = await _dealRepository.FindSingleAsync(DealSpecifications.ById(dealId, _userContext.BrokerId),
+                DealSpecifications.Sorted.ById());
+            if (deal == null)
+            {
+                throw new NotFoundException($"Unable to find deal Id {dealId}");
+            }
+
+            _securityService.CanDo(Activities.DealAgg.DeleteOption, deal);
+
             var option = await _dealOptionRepository.FindSingleAsync(DealOptionSpecifications.ById(id),
                 DealOptionSpecifications.Sorted.ById(true));
-            if (option == null)
+            if (option == null || option.DealId != dealId)
             {
                 throw new NotFoundException($"Unable to find option Id {id}");
             }
@@ -307,7 +316,7 @@ namespace Melvanex.Application.Services.Deal
             }
 
             var brokerServiceAgreementRepresentative = await _dealRepresentativeRepository.FindSingleAsync(
-                DealRepresentativeSpecifications.ByDealId(dealId),
+                DealRepresentativeSpecifications.ByDealIdAndRepresentativeId(dealId, representativeId),
                 DealRepresentativeSpecifications.Sorted.ByRepresentativeId());
 
             if (brokerServiceAgreementRepresentative != null)

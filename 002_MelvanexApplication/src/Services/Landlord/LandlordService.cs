@@ -81,7 +81,7 @@ namespace Melvanex.Application.Services.Landlord
         public async Task<IEnumerable<LandlordShortDTO>> GetAllAsync(int? brokerId = null)
         {
             Logger.Debug("LandlordService: Getting all landlords");
-            _securityService.CanDo(ClientAgg.ListClients);
+            _securityService.CanDo(LandlordAgg.ListLandlords);
             //Super admin
             if (_userContext.Role != RoleEnum.SuperAdmin && _userContext.BrokerId == null)
                 throw new BadRequestException("Unable to get broker for request");

@@ -100,9 +100,15 @@ namespace Melvanex.Application.Services.Registration
                 throw new NotFoundException($"Unable to find registration Token {request.Token}");
 
             var user = await _userRepository.FindByIdAsync(userInvitation.UserId);
-            // Same lockout rule as GetByToken, so a token that fails there also fails here.
+            // Same lockout and broker rules as GetByToken, so a token that fails there also fails here.
             if (user == null || user.LockoutEndDateUtc > DateTime.UtcNow)
                 throw new NotFoundException($"Unable to find registration Token {request.Token}");
+            if (user.BrokerId.HasValue)
+            {
+                var broker = await _brokerRepository.FindByIdAsync(user.BrokerId.Value);
+                if (broker == null || broker.IsLocked())
+                    throw new NotFoundException($"Unable to find broker with id {user.BrokerId}");
+            }
 
             using (var context = _userRepository.CreateContext())
             {

@@ -441,7 +441,8 @@ namespace Melvanex.Application.Services.Space
         public async Task<SpaceStatisticDTO> GetSpaceStatsAsync(SpaceSearchCriteriaRequest searchCriteria)
         {
             Logger.Debug($"SpaceService: Getting space stats by criteria {searchCriteria} async");
-            
+            _securityService.CanDo(Activities.AssetAgg.ListSpaces);
+
             var brokerId = _userContext.BrokerId;
             var statistic = await _spaceRepository.GetSpaceStatsAsync(
                 searchCriteria.AssetIds,

@@ -102,8 +102,6 @@ namespace Melvanex.Application.Services.User
 
                 var email = _emailService.SendWelcomeEmail(user.Email, user.DisplayName, password, user.LocaleId);
 
-                _emailQueueService.EnqueueEmail(email);
-
                 var userInvitationHistoryItem = new UserInvitationHistoryItem
                 {
                     InvitationId = invitation.Id,
@@ -114,6 +112,8 @@ namespace Melvanex.Application.Services.User
                     context);
 
                 scope.SaveChanges();
+
+                _emailQueueService.EnqueueEmail(email);
 
                 _eventBus.Publish(new UserCreatedEvent(newUser.Id));
             }
@@ -142,12 +142,12 @@ namespace Melvanex.Application.Services.User
         public async Task<UserDTO> GetUserAsync(int id)
         {
             Logger.Debug($"UserService: Getting User Id {id} async");
+            _securityService.CanDo(UserActivities.ViewUser);
             var user = await _userRepository.FindByIdAsync(id);
 
-            if (user == null)
+            if (user == null || (_userContext.Role != (int) RoleDTO.Administrator && user.BrokerId != _userContext.BrokerId))
                 throw new NotFoundException($"Unable to find user Id {id}");
 
-            _securityService.CanDo(UserActivities.ViewUser);
             return _typeAdapter.Create<User, UserDTO>(user);
         }
 
@@ -158,7 +158,7 @@ namespace Melvanex.Application.Services.User
 
             var user = await _userRepository.FindByIdAsync(request.Id);
 
-            if (user == null)
+            if (user == null || (_userContext.Role != (int) RoleDTO.Administrator && user.BrokerId != _userContext.BrokerId))
                 throw new NotFoundException($"Unable to find user Id {request.Id}");
 
             if (!string.Equals(user.Email, request.Email, StringComparison.InvariantCultureIgnoreCase))
@@ -172,13 +172,12 @@ namespace Melvanex.Application.Services.User
                     SetInvalidationTokenTimestamp(user);
 
                 _typeAdapter.Update<UpdateUserRequest, User>(request, user);
+                ApplyUserState(request.State, user);
             }
             else
             {
                 user.LocaleId = request.LocaleId;
             }
-
-            ApplyUserState(request.State, user);
 
             using (var context = _userRepository.CreateContext())
             {
@@ -318,14 +317,14 @@ namespace Melvanex.Application.Services.User
                 var email = _emailService.SendWelcomeEmail(user.Email, user.DisplayName,
                     invitation.Token, user.LocaleId);
 
-                _emailQueueService.EnqueueEmail(email);
-
                 userInvitationHistoryItem.Id =
                     await _userInvitationHistoryRepository.InsertAsync(userInvitationHistoryItem, context);
                 invitation.SentAt = userInvitationHistoryItem.TimeStamp;
 
                 await _userInvitationRepository.UpdateAsync(invitation, context);
                 scope.SaveChanges();
+
+                _emailQueueService.EnqueueEmail(email);
             }
 
             var item = await _userInvitationHistoryRepository.FindByIdAsync(userInvitationHistoryItem.Id);
