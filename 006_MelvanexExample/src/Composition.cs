@@ -156,7 +156,7 @@ namespace Melvanex.Example
             Add<ILocaleService>(new CachedLocaleService(CacheProvider, new LocaleService(new LocalizedLocaleRepository(), typeAdapter, userContext), userContext));
             Add<ISettingsService>(new SettingsService(specialSymbolRepository, typeAdapter, userContext, brokerService, eventBus));
             Add<IBrokerService>(brokerService);
-            Add<IMarketService>(new CachedMarketService(CacheProvider, new MarketService(new MarketRepository(), securityService, userContext, typeAdapter, eventBus)));
+            Add<IMarketService>(new CachedMarketService(CacheProvider, new MarketService(new MarketRepository(), securityService, userContext, typeAdapter, eventBus), userContext));
             Add<ILandlordService>(new CachedLandlordService(new LandlordService(securityService, new LandlordRepository(), userContext, typeAdapter, eventBus), CacheProvider, userContext));
             Add<IDealStageService>(dealStageService);
             Add<IDealTypeService>(new CachedDealTypeService(CacheProvider, new DealTypeService(securityService, userContext, new DealTypeLocaleRepository(), typeAdapter), userContext));

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
@@ -46,6 +47,13 @@ namespace Melvanex.Tests
             Assert.Contains("Renamed " + id, Run(Admin, AdminPassword, "IUserService", "UpdateUserAsync", update).Output);
             Assert.Contains(email, Run(Admin, AdminPassword, "IUserService", "SearchUsers", Json("Renamed " + id)).Output);
             Assert.Contains("BadRequestException", Run(Admin, AdminPassword, "IUserService", "UpdateUserAsync", update.Replace(email, NewEmail())).Output);
+
+            var market = (string)Result(Run(email, "Secret#123", "IMarketService", "CreateAsync", Json(new { Name = email })))["Id"];
+            var reads = new[] { "IDealStageService", "GetLocalizedDealStages", "+", "IDealStageService", "GetLocalizedDealStage", "2", "1", "+", "IDealTypeService", "GetLocalizedDealTypes",
+                "+", "IDealDeadOutcomeService", "GetLocalizedDealDeadStageOutcomes", "+", "IRenewalStrategyService", "GetLocalizedRenewalStrategies", "+", "IMarketService", "GetAsync", market };
+            var demoted = Run(new[] { email, "Secret#123" }.Concat(reads).Concat(new[] { "+", "IUserService", "UpdateUserAsync", update.Replace("\"RoleId\":1", "\"RoleId\":3,\"BrokerId\":1"), "+" }).Concat(reads).ToArray());
+            Assert.Equal(10, Regex.Matches(demoted.Log, "Getting (all|localized) (deal|space)").Count);
+            Assert.Contains("AppSecurityException", demoted.Output);
         }
 
         [Fact]

@@ -12,8 +12,8 @@ using Melvanex.Infrastructure.Logging.Base;
 namespace Melvanex.Application.Services.ContractComment
 {
     /// <summary>
-    /// Cache decorator for master-contract comments. Reads are cached per broker, contract and
-    /// page. Creates pass straight through.
+    /// Cache decorator for master-contract comments. Reads are cached per broker, role, contract
+    /// and page. Creates pass straight through.
     /// </summary>
     public class CachedContractCommentService : IContractCommentService,
         ICacheDecorated<ContractCommentRegionKey, ContractCommentsCacheKey>
@@ -47,8 +47,8 @@ namespace Melvanex.Application.Services.ContractComment
             IEnumerable<ContractCommentSearchItemDto> dealComments = _cacheProvider.Get<IEnumerable<ContractCommentSearchItemDto>>(cacheKey, regionKey);
             if (dealComments == null)
             {
-                // The inner service runs only on a miss, so anything it checks is skipped when the
-                // page is served from the cache.
+                // The inner service runs only on a miss; a cached page was filled by a caller of
+                // the same broker and role.
                 dealComments = await _commentService.FindByContractIdAsync(contractId, offset, count);
                 _cacheProvider.Add(cacheKey, dealComments, regionKey);
             }
@@ -67,9 +67,9 @@ namespace Melvanex.Application.Services.ContractComment
 
         private string BuildCacheKeyForCommentsByContract(int contractId, int offset, int count)
         {
-            // The key varies by the user's broker, not by the user. Users of the same broker share
-            // cached pages.
-            return CalculateCacheKey(new ContractCommentsCacheKey(_userContext.BrokerId, contractId, offset, count));
+            // The key varies by the user's broker and role, not by the user. Users of the same
+            // broker and role share cached pages.
+            return CalculateCacheKey(new ContractCommentsCacheKey(_userContext.BrokerId, _userContext.Role, contractId, offset, count));
         }
 
         private string BuildRegionKeyForMasterContract(int contractId)

@@ -3,8 +3,8 @@ using Melvanex.Application.Services.Cache;
 namespace Melvanex.Application.Services.ContractComment
 {
     /// <summary>
-    /// Cache key for one page of a master contract's comments. The broker is passed to the base and
-    /// the role is passed as null.
+    /// Cache key for one page of a master contract's comments. The broker and the role are passed
+    /// to the base.
     /// </summary>
     public class ContractCommentsCacheKey : CacheKeyBase
     {
@@ -22,8 +22,8 @@ namespace Melvanex.Application.Services.ContractComment
         /// <summary>
         /// The broker can be null. How the base uses it is decided in CacheKeyBase.
         /// </summary>
-        public ContractCommentsCacheKey(int? brokerId, int masterContractId, int offset, int count) 
-            : base(brokerId, default(int?))
+        public ContractCommentsCacheKey(int? brokerId, int? userRoleId, int masterContractId, int offset, int count) 
+            : base(brokerId, userRoleId)
         {
             _masterContractId = masterContractId;
             _offset = offset;

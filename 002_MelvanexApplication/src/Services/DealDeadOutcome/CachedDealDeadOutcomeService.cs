@@ -14,8 +14,8 @@ using Melvanex.Infrastructure.Logging.Base;
 namespace Melvanex.Application.Services.DealDeadOutcome
 {
     /// <summary>
-    /// Cache decorator over DealDeadOutcomeService. Entries are keyed by the user's locale only, so
-    /// every user sharing a locale gets the same cached list.
+    /// Cache decorator over DealDeadOutcomeService. Entries are keyed by the user's locale, broker
+    /// and role, so only users sharing all three get the same cached list.
     /// </summary>
     public class CachedDealDeadOutcomeService : IDealDeadOutcomeService, ICacheDecorated<DealDeadOutcomesRegionKey, DealDeadOutcomesCacheKey>
     {
@@ -41,8 +41,8 @@ namespace Melvanex.Application.Services.DealDeadOutcome
             IEnumerable<DealDeadStageOutcomeDTO> dealDeadStageOutcomes = _cacheProvider.Get<IEnumerable<DealDeadStageOutcomeDTO>>(cacheKey, regionKey);
             if (dealDeadStageOutcomes == null)
             {
-                // On a miss the permission check runs inside the inner service. On a hit that
-                // check is skipped, because the cached list is returned directly.
+                // On a miss the permission check runs inside the inner service. A hit returns a
+                // list that a caller of the same broker and role was allowed to fill.
                 dealDeadStageOutcomes = await _dealDeadOutcomeService.GetLocalizedDealDeadStageOutcomes();
                 _cacheProvider.Add(cacheKey, dealDeadStageOutcomes, regionKey);
             }
@@ -61,9 +61,9 @@ namespace Melvanex.Application.Services.DealDeadOutcome
 
         private string BuildCacheKeyForAllDealDeadOutcomes()
         {
-            // Broker and role are passed as null so the key does not vary by them. For example,
-            // locale 2 always maps to the same entry.
-            return CalculateCacheKey(new DealDeadOutcomesCacheKey(_userContext.LocaleId, default(int?), default(int?)));
+            // Broker and role are part of the key, so callers with other rights never share an
+            // entry.
+            return CalculateCacheKey(new DealDeadOutcomesCacheKey(_userContext.LocaleId, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildRegionKeyForAllDealDeadOutcomes()

@@ -35,8 +35,8 @@ namespace Melvanex.Application.Services.DealStage
             Logger.Debug("CachedDealStageService: Requesting Deal stages from cache");
             var cacheKey = BuildCacheKeyForAllDealStages();
             var regionKey = BuildRegionKeyForAllDealStages();
-            // A hit returns without calling DealStageService, so the ListStages check only runs on
-            // a miss.
+            // A hit returns without calling DealStageService; the key carries the caller's broker
+            // and role, so the entry was filled by a caller with the same ListStages right.
             var dealStages = _cacheProvider.Get<IEnumerable<DealStageDTO>>(cacheKey, regionKey);
             if (dealStages == null)
             {
@@ -91,7 +91,7 @@ namespace Melvanex.Application.Services.DealStage
         #region Private Methods
         private string BuildCacheKeyForAllDealStages()
         {
-            return CalculateCacheKey(new DealStagesCacheKey(_userContext.LocaleId, null, null));
+            return CalculateCacheKey(new DealStagesCacheKey(_userContext.LocaleId, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildRegionKeyForAllDealStages()
@@ -102,7 +102,7 @@ namespace Melvanex.Application.Services.DealStage
         private string BuildCacheKeyForDealStage(int dealStageId, int localeId)
         {
             // Stage 7 with locale 2 gives a key beginning with "dealstages_7_locale_2".
-            return CalculateCacheKey(new DealStageCacheKey(dealStageId, localeId, null, null));
+            return CalculateCacheKey(new DealStageCacheKey(dealStageId, localeId, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildRegionKeyForDealStage(int dealStageId)

@@ -11,7 +11,7 @@ using Melvanex.Infrastructure.Logging.Base;
 namespace Melvanex.Application.Services.DealType
 {
     /// <summary>
-    /// Caching decorator over DealTypeService, keyed by the user's locale only.
+    /// Caching decorator over DealTypeService, keyed by the user's locale, broker and role.
     /// </summary>
     public class CachedDealTypeService : IDealTypeService, ICacheDecorated<DealTypesRegionKey, DealTypesCacheKey>
     {
@@ -34,7 +34,7 @@ namespace Melvanex.Application.Services.DealType
             var cacheKey = BuildCacheKeyForAllDealTypes();
             var regionKey = BuildRegionKeyForAllDealTypes();
             // Because the lookup comes first, a cache hit skips the permission check in
-            // DealTypeService. Only the user who fills the cache is checked.
+            // DealTypeService; the entry was filled by a caller of the same broker and role.
             var dealTypes = _cacheProvider.Get<IEnumerable<DealTypeDTO>>(cacheKey, regionKey);
             // A null result is treated as a miss. Any non-null list, even an empty one, stays
             // cached.
@@ -62,8 +62,8 @@ namespace Melvanex.Application.Services.DealType
         #region Private Methods
         private string BuildCacheKeyForAllDealTypes()
         {
-            // Null broker and role mean that all users of one locale share the entry.
-            return CalculateCacheKey(new DealTypesCacheKey(_userContext.LocaleId, null, null));
+            // Only users of one locale, broker and role share the entry.
+            return CalculateCacheKey(new DealTypesCacheKey(_userContext.LocaleId, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildRegionKeyForAllDealTypes()

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Melvanex.Application.Context;
 using Melvanex.Application.DTO.MarketAgg;
 using Melvanex.Application.Services.Cache;
 using Melvanex.Application.Services.Cache.Regions;
@@ -19,14 +20,16 @@ namespace Melvanex.Application.Services.Market
         private static readonly ILogger Logger = LoggerFactory.CreateLog();
         private readonly IAppCacheProvider _cacheProvider;
         private readonly MarketService _marketService;
+        private readonly IUserContext<int> _userContext;
         #endregion
 
         #region Ctor
 
-        public CachedMarketService(IAppCacheProvider cacheProvider, MarketService marketService)
+        public CachedMarketService(IAppCacheProvider cacheProvider, MarketService marketService, IUserContext<int> userContext)
         {
             _cacheProvider = cacheProvider;
             _marketService = marketService;
+            _userContext = userContext;
         }
 
         #endregion
@@ -155,7 +158,7 @@ namespace Melvanex.Application.Services.Market
 
         private string BuildCacheKeyForMarket(int id)
         {
-            return CalculateCacheKey(new MarketCacheKey(id));
+            return CalculateCacheKey(new MarketCacheKey(id, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildRegionKeyForMarket()
@@ -167,7 +170,7 @@ namespace Melvanex.Application.Services.Market
         {
             // A null id gives the prefix "market_", which serves as the key for the full list; id
             // 7 gives "market_7".
-            return CalculateCacheKey(new MarketCacheKey(null));
+            return CalculateCacheKey(new MarketCacheKey(null, _userContext.BrokerId, _userContext.Role));
         }
 
         #endregion
@@ -175,7 +178,7 @@ namespace Melvanex.Application.Services.Market
     }
 
     /// <summary>
-    /// Cache key for markets; broker and role parts are always null, so keys vary only by id.
+    /// Cache key for markets; keys vary by id and by the caller's broker and role.
     /// </summary>
     public class MarketCacheKey : CacheKeyBase
     {
@@ -189,7 +192,7 @@ namespace Melvanex.Application.Services.Market
         #endregion
 
         #region Constructor
-        public MarketCacheKey(int?  id) : base(null, null)
+        public MarketCacheKey(int?  id, int? userBrokerId, int? userRoleId) : base(userBrokerId, userRoleId)
         {
             _id = id;
         }

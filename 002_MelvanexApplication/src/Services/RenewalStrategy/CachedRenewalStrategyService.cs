@@ -44,8 +44,8 @@ namespace Melvanex.Application.Services.RenewalStrategy
 
             if (res == null)
             {
-                // The wrapped service checks the ListRenewalStrategies permission, but that check
-                // only runs on a cache miss; a cached list is returned without it.
+                // The wrapped service checks the ListRenewalStrategies permission; a cached list
+                // was filled by a caller of the same broker and role.
                 res = await _renewalStrategyService.GetLocalizedRenewalStrategies();
                 _cacheProvider.Add(cacheKey, res, regionKey);
             }
@@ -67,9 +67,9 @@ namespace Melvanex.Application.Services.RenewalStrategy
 
         private string BuildCacheKeyForAllRenewalStrategies()
         {
-            // Broker and role are passed as null, so the key varies only by locale; for locale 3
-            // the prefix is "renewalstrategies_locale_3".
-            return CalculateCacheKey(new RenewalStrategiesCacheKey(_userContext.LocaleId, null, null));
+            // The key varies by locale, broker and role; for locale 3 the prefix is
+            // "renewalstrategies_locale_3".
+            return CalculateCacheKey(new RenewalStrategiesCacheKey(_userContext.LocaleId, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildRegionKeyForAllRenewalStrategies()
