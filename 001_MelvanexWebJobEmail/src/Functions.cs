@@ -1,6 +1,7 @@
 using Microsoft.Azure.WebJobs;
 using System.Configuration;
 using System.IO;
+using System.Threading.Tasks;
 using Melvanex.Application.Services.Email;
 using Melvanex.Infrastructure.Queues;
 
@@ -12,7 +13,7 @@ namespace Melvanex.WebJob.Email
         /// This function gets triggered/executed when a new message is written on the Storage
         /// Queue - we simply email the message contents
         /// </summary>
-        public static async void ProcessQueueMessage(
+        public static async Task ProcessQueueMessage(
             [QueueTrigger("email")] EmailQueueMessage message,
             TextWriter log)
         {

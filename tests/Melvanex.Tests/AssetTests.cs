@@ -118,7 +118,7 @@ namespace Melvanex.Tests
 
             Assert.Equal(new[] { "North" }, Result(Run(Admin, AdminPassword, "IAssetObjectService", "GetAssetObjectsForAssetAsync", id)).Select(o => (string)o["Name"]));
             Assert.Equal(3, Result(Run(Admin, AdminPassword, "IAssetObjectService", "GetAssetObjectsForAssetAsync", id, "true")).Count());
-            Assert.Equal("North Tower", (string)Result(Run(Admin, AdminPassword, "IAssetObjectService", "UpdateAssetObjectAsync", north, id, Json(new { Id = int.Parse(north), Name = "North Tower", AssetId = int.Parse(id), BrokerId = 1, IsDisplayOnStackingPlan = true })))["Name"]);
+            Assert.Equal("North Tower", (string)Result(Run(Admin, AdminPassword, "IAssetObjectService", "UpdateAssetObjectAsync", north, id, Json(new { Id = int.Parse(north), Name = "North Tower", AssetId = int.Parse(id), BrokerId = 1, IsDisplayOnStackingPlan = true, Location = new { Latitude = 47.5m } })))["Name"]);
             Assert.Equal("North Tower", (string)Result(Run(Admin, AdminPassword, "IAssetObjectService", "GetAssetObjectByIdAsync", north, id))["Name"]);
             Assert.Equal(new[] { "EG", "1" }, Result(Run(Admin, AdminPassword, "IAssetObjectService", "GetFullAssetObjectByIdAsync", north, id))["Floors"].Select(f => (string)f["Number"]));
             var south = Building(full, "South");
@@ -128,7 +128,7 @@ namespace Melvanex.Tests
 
             var byMarket = Result(Run(Admin, AdminPassword, "IAssetObjectService", "GetAssetObjectByMarketsIdAsync", Json(new[] { (int)full["MarketId"] }), "[1,3]", "null", "null", Json("Available")));
             Assert.Equal(new[] { 250m, 80m }, byMarket.SelectMany(o => o["Units"]).Select(u => (decimal)u["RentableArea"]).OrderByDescending(a => a));
-            Assert.Contains(Result(Run(Admin, AdminPassword, "IAssetObjectService", "GetAssetObjectsAsync", "true")), o => (string)o["Id"] == north && (string)o["AssetName"] == (string)full["Name"]);
+            Assert.Contains(Result(Run(Admin, AdminPassword, "IAssetObjectService", "GetAssetObjectsAsync", "true")), o => (string)o["Id"] == north && (string)o["AssetName"] == (string)full["Name"] && (decimal?)o["Location"]["Latitude"] == 47.5m);
 
             Result(Run(Admin, AdminPassword, "IAssetObjectService", "DeleteAssetObject", east, id));
             Assert.Contains("NotFoundException", Run(Admin, AdminPassword, "IAssetObjectService", "GetAssetObjectByIdAsync", east, id).Output);
@@ -156,9 +156,11 @@ namespace Melvanex.Tests
             Result(Run(Admin, AdminPassword, "IFloorService", "DeleteAsync", ground, id, north));
             Assert.Contains("NotFoundException", Run(Admin, AdminPassword, "IFloorService", "GetByIdAsync", ground, id, north).Output);
             Assert.DoesNotContain(Result(Run(Admin, AdminPassword, "IAssetService", "GetFullAsync", id))["Spaces"], s => (decimal)s["RentableArea"] == 250m);
+            Assert.Contains("NotFoundException", Run(Admin, AdminPassword, "IFloorService", "UpdateFloorsForAssetObjectAsync", id, north, Json(new[] { new { Id = int.Parse(ground), Number = "EG", Order = 0 } })).Output);
             var kept = Result(Run(Admin, AdminPassword, "IFloorService", "UpdateFloorsForAssetObjectAsync", id, north, Json(new[] { new { Id = int.Parse(top), Number = "Top", Order = 9 } })));
             Assert.Equal("Top", (string)kept.Single()["Number"]);
             Assert.Single(Result(Run(Admin, AdminPassword, "IFloorService", "GetObjectsForAssetObjectAsync", id, north)));
+            Assert.Equal("3", (string)Results(Run(Admin, AdminPassword, "IFloorService", "UpdateAsync", top, id, north, Json(new { Number = "2", Order = 9 }), "+", "IFloorService", "CreateRangeAsync", id, north, "1", "false"))[1][0]["Number"]);
         }
 
         [Fact]

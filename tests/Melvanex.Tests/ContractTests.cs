@@ -88,6 +88,7 @@ namespace Melvanex.Tests
                 Assert.Equal(end, (DateTime)runs[0]["EndsAt"]);
                 Assert.Equal(status, (string)runs[1]["Status"]);
                 Assert.Equal(lease.MasterId, (int)runs[2]["Items"].Single()["Id"]);
+                Assert.Equal(status, (string)runs[2]["Items"].Single()["State"]);
             }
 
             Assert.Contains("NotFoundException", Run(Manager.Value, Password, "IMasterContractService", "UpdateDatesAsync", Json(new { Id = int.MaxValue, StartsAt = DateTime.Today })).Output);
@@ -101,12 +102,14 @@ namespace Melvanex.Tests
             var archived = Results(Run(Manager.Value, Password, "IMasterContractService", "Archive", lease.MasterId.ToString(),
                 "+", "IContractService", "FindByCriteriaAsync", Json(new { Status = 3, AssetIds = new[] { lease.AssetId }, PageSize = 10 }),
                 "+", "IContractService", "FindByCriteriaAsync", inPlace,
-                "+", "IMasterContractService", "GetGlobalStatsAsync", Json(new { AssetIds = new[] { lease.AssetId } })));
+                "+", "IMasterContractService", "GetGlobalStatsAsync", Json(new { AssetIds = new[] { lease.AssetId } }),
+                "+", "ISpaceService", "GetFullByIdAsync", lease.SpaceIds[0].ToString(), lease.AssetId.ToString()));
 
             Assert.True((bool)archived[0]["IsArchived"]);
             Assert.Equal(lease.MasterId, (int)archived[1]["Items"].Single()["Id"]);
             Assert.Empty(archived[2]["Items"]);
             Assert.Equal(0m, (decimal)archived[3]["InPlacePercent"]);
+            Assert.True((bool)archived[4]["IsAvailable"]);
             Assert.Contains("BadRequestException: Contract already archived.", Run(Manager.Value, Password, "IMasterContractService", "Archive", lease.MasterId.ToString()).Output);
 
             var restored = Results(Run(Manager.Value, Password, "IMasterContractService", "UnArchive", lease.MasterId.ToString(), "+", "IContractService", "FindByCriteriaAsync", inPlace));

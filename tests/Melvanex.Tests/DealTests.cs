@@ -161,6 +161,8 @@ namespace Melvanex.Tests
                 Assert.Equal(0, F.AsUser("IDealService", "DeleteOption", (string)option["Id"], deal.ToString()).Code);
             }
             Assert.Empty(Result(F.AsUser("IDealService", "GetFullAsync", deal.ToString()))["Options"]);
+            var empty = (string)Result(F.AsUser("IDealService", "UpdateOptions", deal.ToString(), "[{\"Objects\":[]}]"))[0]["Id"];
+            Assert.Empty(Results(F.AsUser("IDealService", "GetFullAsync", deal.ToString(), "+", "IDealService", "DeleteOption", empty, deal.ToString(), "+", "IDealService", "GetFullAsync", deal.ToString()))[2]["Options"]);
             Assert.Equal("Options updated ", (string)Result(F.AsUser("IDealService", "GetHistoryAsync", deal.ToString()))[0]["Action"]);
         }
 

@@ -51,7 +51,7 @@ namespace Melvanex.Tests
         [Fact]
         public void ChangedAndResetPasswordsSignIn()
         {
-            var email = NewEmail();
+            var email = "a+" + NewEmail();
             var id = CreateConfirmedUser(email, "Secret#123");
 
             Run(Admin, AdminPassword, "IUserService", "ChangePassword", Json(new { UserId = id, NewPassword = "Changed#123", ConfirmPassword = "Changed#123" }));
@@ -61,6 +61,7 @@ namespace Melvanex.Tests
             var link = WebUtility.HtmlDecode(Regex.Match(TakeQueuedMail(email).Body, "resetpassword\\?[^'\"<]+").Value);
             var token = Uri.UnescapeDataString(link.Substring(link.IndexOf("token=") + 6));
             var check = Json(new { Email = email, Token = token });
+            Assert.Equal(email, WebUtility.UrlDecode(Regex.Match(link, "email=([^&]*)").Groups[1].Value));
 
             Assert.Equal(0, Run("-", "-", "IUserService", "CheckResetPasswordTokenAsync", check).Code);
             Assert.Equal(0, Run("-", "-", "IUserService", "ResetPasswordAsync", Json(new { Email = email, Token = token, NewPassword = "Reset#123", ConfirmPassword = "Reset#123" })).Code);

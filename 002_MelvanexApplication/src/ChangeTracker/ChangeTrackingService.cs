@@ -74,7 +74,7 @@ namespace Melvanex.Application.ChangeTracker
         public void SaveChanges(IEnumerable<Change> changes)
         {
             using (var repository = new ChangeRepository("DefaultConnection"))
-            using (var context = new ChangeRepository("DefaultConnection").CreateContext())
+            using (var context = repository.CreateContext())
             using (var scope = context.CreateUnitOfWork(IsolationLevel.ReadCommitted))
             {
                 // An empty sequence commits an empty unit of work.

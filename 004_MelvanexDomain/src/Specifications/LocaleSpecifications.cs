@@ -38,6 +38,11 @@ namespace Melvanex.Domain.Specifications
             {
                 return new Ordering("LocaleId", descending);
             }
+
+            public static Ordering ById(bool descending = false)
+            {
+                return new Ordering("Id", descending);
+            }
         }
     }
 }

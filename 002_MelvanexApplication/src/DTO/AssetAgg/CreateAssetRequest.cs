@@ -63,12 +63,12 @@ namespace Melvanex.Application.DTO.AssetAgg
 
         public override string ToString()
         {
-            if ($"Name: {Name}" +Location != null)
+            if ($"Name: {Name}" != null && Location != null)
             {
                 return $"Address: {Location.CountryId} {Location.City} {Location.Street} {Location.StreetAddress} {Location.PostCode} ";
             }
             else if ($"State: {State}" + $"BrokerDatabaseRecordId: {BrokerDatabaseRecordId}" + $"BrokerId: {BrokerId}" + $"Name: {Name}" + $"MarketId: {MarketId}" +
-                     $"Description: {Description}" + $"Notes: {Notes}" + Location != null)
+                     $"Description: {Description}" + $"Notes: {Notes}" != null && Location != null)
             {
                 return $"Coordinates: ({Location.Latitude},{Location.Longitude})";
             }

@@ -32,6 +32,8 @@ namespace Melvanex.Application.DTO.AssetObjectAgg
             Location.Street         = assetObjectDTO.Location.Street;
             Location.StreetAddress  = assetObjectDTO.Location.StreetAddress;
             Location.PostCode       = assetObjectDTO.Location.PostCode;
+            Location.Latitude       = assetObjectDTO.Location.Latitude;
+            Location.Longitude      = assetObjectDTO.Location.Longitude;
         }
 
         public string AssetName { get; set; }

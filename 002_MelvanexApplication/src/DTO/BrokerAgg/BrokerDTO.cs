@@ -32,7 +32,7 @@ namespace Melvanex.Application.DTO.BrokerAgg
             return $"Id: {Id}" +
                    $"Name: {Name}" +
                    (Location != null
-                       ? $"Address: {Location.CountryId + " " + Location.City + " " + Location.Street + " " + Location.Street + " " + Location.PostCode} "
+                       ? $"Address: {Location.CountryId + " " + Location.City + " " + Location.Street + " " + Location.StreetAddress + " " + Location.PostCode} "
                        : "") +
                    $"State: {State}" +
                    $"LogoImageUrl: {LogoImageUrl} " +

@@ -176,6 +176,7 @@ namespace Melvanex.Application.Services.Contract
 
                     // now we need to set deal to executed stage
                     ExecutedMasterContract executedMasterContract = null;
+                    DealStageChangedEvent dealStageChangedEvent = null;
                     if (deal != null)
                     {
                         // The previous stage is kept before it is overwritten, because
@@ -191,9 +192,8 @@ namespace Melvanex.Application.Services.Contract
                         _dealService.FillDealsStages(deal, (DealStages)oldStageId);
                         await _dealRepository.UpdateAsync(deal, context);
 
-                        // This event is published before SaveChanges, while the unit of work is
-                        // still uncommitted.
-                        _eventBus.Publish(new DealStageChangedEvent(oldStageId, deal.DealStageId, deal.Id, _userContext.UserId));
+                        // This event is published only after SaveChanges has committed.
+                        dealStageChangedEvent = new DealStageChangedEvent(oldStageId, deal.DealStageId, deal.Id, _userContext.UserId);
 
                         executedMasterContract = _typeAdapter.Create<Domain.Aggregates.MasterContractAgg.MasterContract, ExecutedMasterContract>(masterContract);
                         // The Id is cleared so the master contract's Id is not carried into the
@@ -244,6 +244,9 @@ namespace Melvanex.Application.Services.Contract
 
                     // Commit point. All events below are published only after a successful commit.
                     unitOfWork.SaveChanges();
+
+                    if (dealStageChangedEvent != null)
+                        _eventBus.Publish(dealStageChangedEvent);
 
                     // One stats event is published per unit, each with a single (AssetId,
                     // BrokerId) pair. Two units in the same asset therefore publish two events for
@@ -479,9 +482,9 @@ namespace Melvanex.Application.Services.Contract
 
             contractDTO.Spaces = contractSpaces.Select(s => CreateContractSpaceDTO(s)).ToList();
 
-            // This state has no InComing case. A contract that starts in the future is shown as
-            // Expired here, while GetFullAsync shows it as InComing.
-            contractDTO.State = contractDTO.StartDate <= DateTime.Now && (contractDTO.EndDate == null || contractDTO.EndDate >= DateTime.Now) ? ContractStateDTO.InPlace : ContractStateDTO.Expired;
+            // A contract that starts in the future is InComing, as in GetFullAsync.
+            contractDTO.State = contractDTO.StartDate > DateTime.Now ? ContractStateDTO.InComing
+                : contractDTO.StartDate <= DateTime.Now && (contractDTO.EndDate == null || contractDTO.EndDate >= DateTime.Now) ? ContractStateDTO.InPlace : ContractStateDTO.Expired;
 
             return contractDTO;
         }

@@ -56,9 +56,8 @@ namespace Melvanex.Application.Services.Deal
                         eventFired = eventFired | await _dealOptionSpaceRepository.DeleteAsync(optionObjectSpace, context);
                     eventFired = eventFired | await _dealOptionObjectRepository.DeleteAsync(optionObject, context);
                 }
-                // The option's own delete result is not counted, so the event is published only
-                // when a space or object delete reported true.
-                await _dealOptionRepository.DeleteAsync(option, context);
+                // The event is published when any space, object or option delete reported true.
+                eventFired = eventFired | await _dealOptionRepository.DeleteAsync(option, context);
 
                 Logger.LogInfo($"DealService: Deal option Id {id} for deal Id {dealId} deleted");
 

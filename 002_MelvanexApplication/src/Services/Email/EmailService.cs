@@ -74,7 +74,7 @@ namespace Melvanex.Application.Services.Email
             // become "site/resetpassword?...".
             webRootUrl = webRootUrl.EndsWith("/") ? $"{webRootUrl}" : $"{webRootUrl}/";
 
-            string url = $"{webRootUrl}resetpassword?email={to}&token={token}";
+            string url = $"{webRootUrl}resetpassword?email={WebUtility.UrlEncode(to)}&token={token}";
 
             LocalizedEmail localizedEmail = Utils.EmailUtils.ComposeResetPasswordEmail(locale);
             string body = string.Format(localizedEmail.BodyTemplate, WebUtility.HtmlEncode(username), WebUtility.HtmlEncode(url));

@@ -85,7 +85,7 @@ namespace Melvanex.Application.Services.Floor
             {
                 // Without autonumerate, numbering continues from the count of existing floors, not
                 // their values, e.g. floors "1", "2", "7" give serial 3 and the next new floor is
-                // "4"; this is not checked against numbers already taken.
+                // "4"; numbers already taken are skipped below.
                 serial = floors.Count();
             }
             else
@@ -116,6 +116,8 @@ namespace Melvanex.Application.Services.Floor
                     f.BrokerId = asset.BrokerId;
                     f.Order = uid + 1;
                     uid++;
+                    while (floors.Any(t => t.Number == $"{serial + 1}"))
+                        serial++;
                     f.Number = $"{serial + 1}";
                     serial++;
 
@@ -214,6 +216,9 @@ namespace Melvanex.Application.Services.Floor
             var preservedFloorsIds = floorDTOs.Where(t => t.Id != 0).Select(t => t.Id).ToList();
             var floors = await _floorRepository.FindAsync(FloorSpecifications.ByAssetIdAndObjectId(assetId,
                 assetObjectId, _userContext.BrokerId));
+            var missingFloor = floorDTOs.FirstOrDefault(t => t.Id > 0 && floors.All(f => f.Id != t.Id));
+            if (missingFloor != null)
+                throw new NotFoundException($"Unable to find floor Id {missingFloor.Id}");
             // Deferred query over floors; it is evaluated while the deletion loop runs.
             var floorsToDelete = floors.Where(obj => !preservedFloorsIds.Contains(obj.Id));
             var floorDtos = new List<FloorDTO>();

@@ -38,7 +38,7 @@ namespace Melvanex.Application.Services.Industry
             Logger.Debug("IndustryService: Getting all localized industries.");
             var industries = await _industryRepository.FindAsync(
                 IndustryLocaleSpecifications.ByLocaleId(_userContext.LocaleId),
-                IndustryLocaleSpecifications.Sorted.ByLocaleId());
+                IndustryLocaleSpecifications.Sorted.ById());
             // The adapter maps the whole sequence at once, so the order from the sorted query is
             // passed on.
             return _typeAdapter.Create<IEnumerable<IndustryLocale>, IEnumerable<IndustryDTO>>(industries);

@@ -152,11 +152,10 @@ namespace Melvanex.Application.Services.Marketplace
             // These stage ids count as active and stage 4 counts as executed. Any other stage
             // shows up in neither list.
             var activeStatuIds = new List<int>() { 1, 2, 3, 6 };
-            // Deleted deals are dropped only from the active list. The executed filter does not
-            // check IsDeleted.
+            // Deleted deals are dropped from both lists.
             client.ActiveDeals = deals.Where(d => activeStatuIds.Contains(d.DealStageId) && !d.IsDeleted)
                 .Select(d => _typeAdapter.Create<FullDeal, DealFullDTO>(d)).ToList();
-            client.ExecutedDeals = deals.Where(d => d.DealStageId == 4)
+            client.ExecutedDeals = deals.Where(d => d.DealStageId == 4 && !d.IsDeleted)
                 .Select(d => _typeAdapter.Create<FullDeal, DealFullDTO>(d)).ToList();
 
             // Representatives come back sorted by name, and the view keeps that order.

@@ -322,6 +322,8 @@ namespace Melvanex.Application.Services.MasterContract
 			foreach(FullSpace fullSpace in spaces)
 			{
 				Space dbSpace = await _spaceRepository.FindByIdAsync(fullSpace.Id);
+				// Archived contracts no longer occupy their units, so they become available again.
+				dbSpace.IsAvailable = true;
 				dbSpaces.Add(dbSpace);
 			}
 			

@@ -55,7 +55,7 @@ namespace Melvanex.Application.Services.User
 		    for (var i = 0; i < leftGroupsOrder.Length; i++)
 			    leftGroupsOrder[i] = i;
 
-		    var rng = new RNGCryptoServiceProvider();
+		    using var rng = new RNGCryptoServiceProvider();
 
 		    // NextRandom has an exclusive upper bound, so +1 makes maxLength reachable. For 8..10
 		    // the range is 3 values.
@@ -69,7 +69,7 @@ namespace Melvanex.Application.Services.User
 			    if (lastLeftGroupsOrderIdx == 0)
 				    nextLeftGroupsOrderIdx = 0;
 			    else
-				    nextLeftGroupsOrderIdx = NextRandom(rng, 0, lastLeftGroupsOrderIdx);
+				    nextLeftGroupsOrderIdx = NextRandom(rng, 0, lastLeftGroupsOrderIdx + 1);
 
 			    var nextGroupIdx = leftGroupsOrder[nextLeftGroupsOrderIdx];
 
