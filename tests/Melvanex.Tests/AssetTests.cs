@@ -125,6 +125,7 @@ namespace Melvanex.Tests
             Assert.Equal("North Tower", (string)Result(Run(Admin, AdminPassword, "IAssetObjectService", "GetAssetObjectByIdAsync", north, id))["Name"]);
             Assert.Equal(new[] { "EG", "1" }, Result(Run(Admin, AdminPassword, "IAssetObjectService", "GetFullAssetObjectByIdAsync", north, id))["Floors"].Select(f => (string)f["Number"]));
             var south = Building(full, "South");
+            Assert.Contains("NotFoundException", Run(Admin, AdminPassword, "IAssetObjectService", "UpdateAssetObjectsForAssetAsync", id, Json(new[] { new { Id = int.MaxValue, Name = "Stale" } })).Output);
             var renamed = Result(Run(Admin, AdminPassword, "IAssetObjectService", "UpdateAssetObjectsForAssetAsync", id, Json(new[] { int.Parse(north), south, int.Parse(east) }
                 .Select(o => new { Id = o, Name = o == south ? "South" : o == int.Parse(east) ? "East Wing" : "North Tower", AssetId = int.Parse(id), BrokerId = 1, IsDisplayOnStackingPlan = o != south }))));
             Assert.Equal(new[] { "East Wing", "North Tower", "South" }, renamed.Select(o => (string)o["Name"]).OrderBy(n => n));

@@ -56,9 +56,10 @@ namespace Melvanex.Tests
             Assert.Contains("NotFoundException", self);
             var market = (string)Result(Run(email, "Secret#123", "IMarketService", "CreateAsync", Json(new { Name = email })))["Id"];
             var reads = new[] { "IDealStageService", "GetLocalizedDealStages", "+", "IDealStageService", "GetLocalizedDealStage", "2", "1", "+", "IDealTypeService", "GetLocalizedDealTypes",
-                "+", "IDealDeadOutcomeService", "GetLocalizedDealDeadStageOutcomes", "+", "IRenewalStrategyService", "GetLocalizedRenewalStrategies", "+", "IMarketService", "GetAsync", market };
+                "+", "IDealDeadOutcomeService", "GetLocalizedDealDeadStageOutcomes", "+", "IDealDeadReasonService", "GetLocalizedDealDeadStageReasons",
+                "+", "ISpaceTypeService", "GetLocalizedSpaceTypesAsync", "+", "IRenewalStrategyService", "GetLocalizedRenewalStrategies", "+", "IMarketService", "GetAsync", market };
             var demoted = Run(new[] { email, "Secret#123" }.Concat(reads).Concat(new[] { "+", "IUserService", "UpdateUserAsync", update.Replace("\"RoleId\":1", "\"RoleId\":3,\"BrokerId\":1"), "+" }).Concat(reads).ToArray());
-            Assert.Equal(10, Regex.Matches(demoted.Log, "Getting (all|localized) (deal|space)").Count);
+            Assert.Equal(14, Regex.Matches(demoted.Log, "Getting (all|localized) (deal|space)").Count);
             Assert.Contains("AppSecurityException", demoted.Output);
         }
 

@@ -119,8 +119,8 @@ namespace Melvanex.Application.Services.Asset
         }
 
         /// <summary>
-        /// Only the caller's own single-asset entry is added; list, search and city entries in the
-        /// shared assets region keep their earlier contents.
+        /// Only the caller's own single-asset entry is added; the service's AssetCreatedEvent has
+        /// cleared the list, search and city entries of the shared assets region.
         /// </summary>
         public async Task<AssetDTO> CreateAsync(CreateAssetRequest request)
         {
@@ -137,7 +137,8 @@ namespace Melvanex.Application.Services.Asset
         }
 
         /// <summary>
-        /// The archived asset's cache entries are left in place here.
+        /// The archived asset's entries went with the asset and list regions that the service's
+        /// AssetChangedEvent cleared.
         /// </summary>
         public async Task<AssetDTO> MoveToArchiveAsync(int id)
         {

@@ -139,6 +139,11 @@ namespace Melvanex.Application.Services.AssetObject
 
             // Find object to delete
             var assetObjects = await _assetObjectRepository.FindAsync(AssetObjectSpecification.ByAssetId(assetId, _userContext.BrokerId));
+            var missingObject = assetObjectDTOs.FirstOrDefault(obj => obj.Id > 0 && assetObjects.All(t => t.Id != obj.Id));
+            if (missingObject != null)
+            {
+                throw new NotFoundException($"Unable to find asset object Id {missingObject.Id}");
+            }
             // Deferred query over the loaded list; it is enumerated once, inside the context,
             // before any insert, so new rows are never deleted.
             var objectsToDelete = assetObjects.Where(obj => !preservedObjectIds.Contains(obj.Id));
@@ -154,9 +159,9 @@ namespace Melvanex.Application.Services.AssetObject
 
                 foreach (var objectDTO in assetObjectDTOs)
                 {
-                    // A positive id must match exactly one object already loaded for this asset
-                    // and broker; an id from another asset or broker makes Single throw, so
-                    // objects outside this asset cannot be edited through this call.
+                    // A positive id matches exactly one object already loaded for this asset and
+                    // broker; an id from another asset or broker was refused above, before any
+                    // delete, so objects outside this asset cannot be edited through this call.
                     var assetObject = objectDTO.Id > 0 ?
                          assetObjects.Single(t => t.Id == objectDTO.Id) :
                          _typeAdapter.Create<AssetObjectDTO, Domain.Aggregates.AssetObjectAgg.AssetObject>(objectDTO);

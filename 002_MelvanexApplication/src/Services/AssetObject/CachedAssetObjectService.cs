@@ -85,8 +85,8 @@ namespace Melvanex.Application.Services.AssetObject
         {
             Logger.Debug($"CachedAssetObjectService: Deleting asset object {id}");
 
-            // No cache entry is removed here, so a cached copy of the deleted object can still be
-            // returned by the read methods until it leaves the cache.
+            // No cache entry is removed here; the service's AssetChangedEvent clears the asset
+            // region that holds the object's entries.
             await _assetObjectService.DeleteAssetObject(id, assetId);
         }
 

@@ -226,7 +226,7 @@ namespace Melvanex.Application.Services.Deal
             return result;
         }
 
-        public async Task DeleteOptionUnchecked(int id, int dealId)
+        public async Task RemoveOption(int id, int dealId)
         {
             Logger.Debug($"DealService: Deleting option {id}");
 

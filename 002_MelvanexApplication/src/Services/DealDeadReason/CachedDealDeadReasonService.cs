@@ -34,7 +34,8 @@ namespace Melvanex.Application.Services.DealDeadReason
             Logger.Debug("CachedDealStageService: Requesting Deal stages from cache");
             var cacheKey = BuildCacheKeyForAllDealDeadReasons();
             var regionKey = BuildRegionKeyForAllDealDeadReasons();
-            // A hit bypasses the ListDeadReasons check, which only runs when the cache is filled.
+            // The ListDeadReasons check runs when the cache is filled; the key carries the caller's
+            // broker and role, so a hit was filled by a caller with the same right.
             var dealReasons = _cacheProvider.Get<IEnumerable<DealDeadStageReasonDTO>>(cacheKey, regionKey);
             // Only null counts as a miss. An empty list is cached like any other result.
             if (dealReasons == null)
@@ -63,8 +64,8 @@ namespace Melvanex.Application.Services.DealDeadReason
         #region Private Methods
         private string BuildCacheKeyForAllDealDeadReasons()
         {
-            // Null broker and role mean that all users of one locale share this entry.
-            return CalculateCacheKey(new DealDeadReasonsCacheKey(_userContext.LocaleId, null, null));
+            // Only users of one locale, broker and role share this entry.
+            return CalculateCacheKey(new DealDeadReasonsCacheKey(_userContext.LocaleId, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildRegionKeyForAllDealDeadReasons()

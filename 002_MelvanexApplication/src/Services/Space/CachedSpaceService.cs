@@ -47,8 +47,8 @@ namespace Melvanex.Application.Services.Space
       Logger.Debug($"CachedSpaceService: Creating new space {request} for asset {assetId} object {assetObjectId} floor {floorId}");
       var dto = await _spaceService.CreateAsync(assetId, assetObjectId, floorId, request);
       Logger.Debug($"CachedSpaceService: Storing newly created space {dto.Id} to cache");
-      // Only the single-space entry is added. Lists cached under this asset region do not include
-      // the new space until they are removed from the cache.
+      // Only the single-space entry is added here; the service's AssetChangedEvent has already
+      // cleared the asset region, so the lists are read again with the new space.
       _cacheProvider.Add(BuildCacheKeyForSpace(dto.Id), dto, BuildRegionKeyForAsset(assetId));
       return dto;
     }
@@ -58,9 +58,9 @@ namespace Melvanex.Application.Services.Space
       Logger.Debug($"CachedSpaceService: Updating async space {request} Id {id} for asset Id {assetId} object Id {assetObjectId} floor Id {floorId}");
       var dto = await _spaceService.UpdateAsync(id, assetId, assetObjectId, floorId, request);
       Logger.Debug($"CachedSpaceService: Saving updated space {dto.Id} to cache");
-      // The fresh dto is written into the single-space key only. The per-asset, per-object,
-      // per-floor and full-space lists in the same asset region keep their earlier contents until
-      // they leave the cache some other way.
+      // The fresh dto is written into the single-space key only; the per-asset, per-object,
+      // per-floor and full-space entries went with the asset region that the service's
+      // AssetChangedEvent cleared.
       _cacheProvider.AddOrUpdate(BuildCacheKeyForSpace(dto.Id), BuildRegionKeyForAsset(assetId), dto, x => dto);
       return dto;
     }
@@ -79,8 +79,8 @@ namespace Melvanex.Application.Services.Space
     public async Task DeleteAsync(int id, int assetId)
     {
       Logger.Debug($"CachedSpaceService: Deleting space {id}");
-      // No cache entry is touched here, so cached single-space and list entries for this id remain
-      // readable after the delete.
+      // No cache entry is touched here; the service's AssetChangedEvent clears the asset region
+      // that holds the single-space and list entries.
       await _spaceService.DeleteAsync(id, assetId);
     }
 

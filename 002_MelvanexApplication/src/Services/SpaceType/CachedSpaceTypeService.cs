@@ -54,8 +54,8 @@ namespace Melvanex.Application.Services.SpaceType {
         public async Task<SpaceTypeDTO> GetLocalizedSpaceTypeAsync(int spaceTypeId, int localeId) {
             Logger.Debug($"CachedSpaceTypeService: Requesting localized name for space type {spaceTypeId} for locale id {localeId} from cache");
 
-            // This key uses the localeId argument rather than the user's locale, so any caller
-            // asking for the same type and locale shares one entry.
+            // This key uses the localeId argument rather than the user's locale, so callers of one
+            // broker and role asking for the same type and locale share one entry.
             var cacheKey = BuildCacheKeyForSpaceType(spaceTypeId, localeId);
             // Both the list entries and the single-type entries live in one region, so clearing
             // that region drops both kinds together.
@@ -82,13 +82,13 @@ namespace Melvanex.Application.Services.SpaceType {
         }
 
         private string BuildCacheKeyForAllSpaceTypes() {
-            // Broker and role are passed as null, so the list is shared by every user with the
-            // same locale and is not kept per broker.
-            return CalculateCacheKey(new SpaceTypesCacheKey(_userContext.LocaleId, null, null));
+            // The list is shared by the users of one locale, broker and role, so a hit was filled
+            // by a caller with the same ListTypes right.
+            return CalculateCacheKey(new SpaceTypesCacheKey(_userContext.LocaleId, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildCacheKeyForSpaceType(int spaceTypeId, int localeId) {
-            return CalculateCacheKey(new SpaceTypeCacheKey(spaceTypeId, localeId, null, null));
+            return CalculateCacheKey(new SpaceTypeCacheKey(spaceTypeId, localeId, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildRegionKeyForAllSpaceTypes() {
