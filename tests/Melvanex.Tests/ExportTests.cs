@@ -60,14 +60,15 @@ namespace Melvanex.Tests
                 executed,
                 new[] { "Tower A", "1", "103", "90 m²", "Office", d.Tenant, "--", "18 €/m²", Day(1000), "Not Available" },
                 new[] { "Tower A", "2", "202", "60 m²", "Retail", null, "--", null, null, "Immediate" },
-                new[] { "Tower A", "2", "204", "70 m²", "Office", null, "--", null, null, "Not Available" }
+                new[] { "Tower A", "2", "204", "70 m²", "Office", null, "--", null, null, "Immediate" }
             }, sheets[0].Skip(1));
             Assert.Equal(new[]
             {
                 new[] { "Tower A", "1", "101", "200 m²", "Office", "Immediate", "20 - 30 €/m²", "100", null },
-                new[] { "Tower A", "2", "202", "60 m²", "Retail", "Immediate", "--", "30", null }
+                new[] { "Tower A", "2", "202", "60 m²", "Retail", "Immediate", "--", "30", null },
+                new[] { "Tower A", "2", "204", "70 m²", "Office", "Immediate", "--", null, null }
             }, sheets[1].Skip(1));
-            Assert.Equal(new[] { "1.02", "201", "102", "103", "204" }, sheets[2].Skip(1).Select(r => r[2]));
+            Assert.Equal(new[] { "1.02", "201", "102", "103" }, sheets[2].Skip(1).Select(r => r[2]));
             Assert.Equal(executed.Take(6).Concat(executed.Skip(7).Take(2)), sheets[2][3]);
         }
 
