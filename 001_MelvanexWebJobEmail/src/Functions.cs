@@ -34,7 +34,7 @@ namespace Melvanex.WebJob.Email
         {
             // The "email" section must be declared as EmailConfigurationSettings. If it is absent,
             // GetSection returns null and reading ApiKey throws.
-            var emailConfigSettings = ((EmailConfigurationSettings)System.Configuration.ConfigurationManager.GetSection("email"));
+            var emailConfigSettings = (EmailConfigurationSettings)ConfigurationManager.GetSection("email");
             EmailSettings emailSettings = new EmailSettings()
             {
                 ApiKey = emailConfigSettings.ApiKey,
