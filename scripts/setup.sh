@@ -27,7 +27,7 @@ psql_admin "-c \"SELECT 1 FROM pg_roles WHERE rolname = 'melvanex'\"" | grep -q 
     || psql_admin "-c \"CREATE ROLE melvanex LOGIN PASSWORD 'melvanex'\""
 psql_admin "-c \"SELECT 1 FROM pg_database WHERE datname = 'melvanex'\"" | grep -q 1 \
     || psql_admin "-c \"CREATE DATABASE melvanex OWNER melvanex\""
-for sql in 005_MelvanexDataAccess/Database/schema.sql 005_MelvanexDataAccess/Database/seed.sql; do
+for sql in Melvanex.DataAccess/Database/schema.sql Melvanex.DataAccess/Database/seed.sql; do
     if [ -f "$sql" ]; then
         PGOPTIONS="-c client_min_messages=warning" PGPASSWORD=melvanex psql -v ON_ERROR_STOP=1 -q -h 127.0.0.1 -U melvanex -d melvanex -f "$sql"
     fi

@@ -29,7 +29,7 @@ namespace Melvanex.Tests
         /// </summary>
         public static (int Code, string Output, string Log) Run(params string[] args)
         {
-            var start = new ProcessStartInfo("mono", $"\"{Program("006_MelvanexExample", "Melvanex.Example.exe")}\" " + string.Join(" ", args.Select(a => "\"" + a.Replace("\"", "\\\"") + "\"")))
+            var start = new ProcessStartInfo("mono", $"\"{Program("Melvanex.Example", "Melvanex.Example.exe")}\" " + string.Join(" ", args.Select(a => "\"" + a.Replace("\"", "\\\"") + "\"")))
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -114,7 +114,7 @@ namespace Melvanex.Tests
 
         public static Process StartWebJob()
         {
-            var exe = Program("001_MelvanexWebJobEmail", "Melvanex.WebJob.Email.exe");
+            var exe = Program("Melvanex.WebJob.Email", "Melvanex.WebJob.Email.exe");
             return System.Diagnostics.Process.Start(new ProcessStartInfo("mono", $"\"{exe}\"")
             {
                 UseShellExecute = false,
