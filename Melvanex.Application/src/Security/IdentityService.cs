@@ -24,8 +24,7 @@ namespace Melvanex.Application.Security {
         /// With shouldLockout left false, failed passwords do not count toward account lockout.
         /// </summary>
         public async Task<SignInStatus> SignInAsync(string login, string password, bool isPersistent = false, bool shouldLockout = false) {
-            var result = await _signInManager.PasswordSignInAsync(login, password, isPersistent, shouldLockout);
-            return result;
+            return await _signInManager.PasswordSignInAsync(login, password, isPersistent, shouldLockout);
         }
 
         /// <summary>
@@ -43,8 +42,7 @@ namespace Melvanex.Application.Security {
         /// Reads the principal attached to the current request, not the user store.
         /// </summary>
         public bool IsInRole(string role) {
-            var result = _authenticationManager.User.IsInRole(role);
-            return result;
+            return _authenticationManager.User.IsInRole(role);
         }
 
         /// <summary>

@@ -29,8 +29,7 @@ namespace Melvanex.Application.Identity.Managers
         {
             // The store gets the repository registered on this OWIN context, so that repository
             // must be registered before this factory runs.
-            var user = new IdentityRoleManager(new RoleStore(context.Get<IRoleRepository>()));
-            return user;
+            return new IdentityRoleManager(new RoleStore(context.Get<IRoleRepository>()));
         }
     }
 }

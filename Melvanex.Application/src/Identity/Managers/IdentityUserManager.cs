@@ -24,7 +24,7 @@ namespace Melvanex.Application.Identity.Managers
 
         public static IdentityUserManager Create(IdentityFactoryOptions<IdentityUserManager> options, IOwinContext context)
         {
-            var user = new IdentityUserManager(new UserStore(context.Get<IUserRepository>()))
+            var manager = new IdentityUserManager(new UserStore(context.Get<IUserRepository>()))
             {
                 // After 5 failed password attempts in a row, the account is locked for 5 minutes.
                 // New users get lockout turned on.
@@ -40,13 +40,13 @@ namespace Melvanex.Application.Identity.Managers
                 // non-numeric value falls back to 72 hours (3 days).
                 if (!Int32.TryParse(Infrastructure.EnvSettings.GetConfigSettingStr("TokenLifespan"), out tokenLifespan))
                     tokenLifespan = 72; // hours
-                user.UserTokenProvider = 
+                manager.UserTokenProvider = 
                     new DataProtectorTokenProvider<User, int>(dataProtectionProvider.Create("ASP.NET Identity for Tower 360"))
                         {
                             TokenLifespan = TimeSpan.FromHours(tokenLifespan)
                         };
             }
-            return user;
+            return manager;
         }
     }
 }
