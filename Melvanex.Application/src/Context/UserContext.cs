@@ -3,6 +3,7 @@ using Microsoft.AspNet.Identity;
 using Melvanex.DataAccess.Repositories.BrokerAgg;
 using Melvanex.DataAccess.Repositories.UserAgg;
 using Melvanex.Domain.Aggregates.BrokerAgg;
+using Melvanex.Domain.Aggregates.LocaleAgg;
 using Melvanex.Domain.Aggregates.UserAgg;
 
 
@@ -71,9 +72,9 @@ namespace Melvanex.Application.Context
         public int? BrokerId => User?.BrokerId;
 
         /// <summary>
-        /// Falls back to locale 1 when no user is signed in.
+        /// Falls back to English when no user is signed in.
         /// </summary>
-        public int LocaleId => User?.LocaleId ?? 1;
+        public int LocaleId => User?.LocaleId ?? (int)Locales.English;
 
         public UserContext(IUserRepository userRepository, IBrokerRepository brokerRepository, HttpContext context)
         {

@@ -1,4 +1,5 @@
 using Melvanex.Application.Services.Email;
+using Melvanex.Domain.Aggregates.LocaleAgg;
 
 namespace Melvanex.Application.Utils
 {
@@ -26,17 +27,17 @@ namespace Melvanex.Application.Utils
                                   "<a target='_blank' href='{1}'>{1}</a></p>" +
                                   "<p><br>Freundliche Grüße, <br>Tower 360</body></html>";
 
-            // The default branch returns the same English template as case 1, so an unknown locale
+            // The default branch returns the same English template as the English case, so an unknown locale
             // still sends a usable email.
             switch (locale)
             {
-                case 1:
+                case (int)Locales.English:
                     return new LocalizedEmail
                     {
                         Subject = subject_en,
                         BodyTemplate = bodyTemplate_en
                     };
-                case 2:
+                case (int)Locales.German:
                     return new LocalizedEmail
                     {
                         Subject = subject_de,
@@ -70,13 +71,13 @@ namespace Melvanex.Application.Utils
 
             switch (locale)
             {
-                case 1:
+                case (int)Locales.English:
                     return new LocalizedEmail
                     {
                         Subject = subject_en,
                         BodyTemplate = bodyTemplate_en
                     };
-                case 2:
+                case (int)Locales.German:
                     return new LocalizedEmail
                     {
                         Subject = subject_de,
@@ -108,13 +109,13 @@ namespace Melvanex.Application.Utils
 
             switch (locale)
             {
-                case 1:
+                case (int)Locales.English:
                     return new LocalizedEmail
                     {
                         Subject = subject_en,
                         BodyTemplate = bodyTemplate_en
                     };
-                case 2:
+                case (int)Locales.German:
                     return new LocalizedEmail
                     {
                         Subject = subject_de,
