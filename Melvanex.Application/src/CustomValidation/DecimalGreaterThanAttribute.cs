@@ -41,9 +41,9 @@ namespace Melvanex.Application.CustomValidation
          
             // Both values must be boxed decimals, or the cast throws. Equal values fail: 5 against
             // 5 is invalid.
-            decimal lessMax = (decimal)value;
-            decimal max = (decimal)dependentValue;
-            if (lessMax > max)
+            decimal greaterMin = (decimal)value;
+            decimal min = (decimal)dependentValue;
+            if (greaterMin > min)
             {
                 return ValidationResult.Success;
             }

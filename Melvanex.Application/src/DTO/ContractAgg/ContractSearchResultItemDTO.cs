@@ -76,12 +76,12 @@ namespace Melvanex.Application.DTO.ContractAgg
                 // An open-ended lease with no EndDate never counts as ended. Example: EndDate
                 // yesterday gives 1.
                 if (EndDate != null && EndDate < DateTime.Now)
-                    return 1;
+                    return (int)ContractStateDTO.Expired;
                 // Only checked when not ended. Example: StartDate next week gives 2.
                 if (StartDate > DateTime.Now)
-                    return 2;
+                    return (int)ContractStateDTO.InComing;
                 // Started and not ended, including a lease that starts or ends exactly now.
-                return 0;
+                return (int)ContractStateDTO.InPlace;
             }
         }
 

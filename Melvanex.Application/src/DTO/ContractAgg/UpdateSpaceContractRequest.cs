@@ -16,14 +16,9 @@ namespace Melvanex.Application.DTO.ContractAgg
         /// </summary>
         public int MasterContractId { get; set; }
         /// <summary>
-        /// The attribute applies to InPlaceRent below; the doc comment between them does not change
-        /// that.
-        /// </summary>
-        [PositiveDecimal(true)]
-
-        /// <summary>
         /// Gets or sets in Place Rent per sqm.
         /// </summary>
+        [PositiveDecimal(true)]
         public decimal InPlaceRent { get; set; }
         /// <summary>
         /// Text used for logging the request.
