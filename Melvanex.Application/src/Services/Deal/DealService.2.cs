@@ -72,7 +72,7 @@ namespace Melvanex.Application.Services.Deal
             // moves it back one month, giving six month-start points, newest first.
             var currentDate = new DateTime(DateTime.UtcNow.Year, DateTime.UtcNow.Month, 1);
 
-            const int amountOfThreeQuarters = 6;
+            const int monthCount = 6;
             var viewPerMonths = new List<DealsViewingStatsItemDTO>();
 
             // Asset objects for all deals are loaded in one call and filtered per month in memory,
@@ -81,7 +81,7 @@ namespace Melvanex.Application.Services.Deal
 
             var assetObjectsAll = assetObjectsPure as IList<DealsViewingStatsAssetObjectItem> ?? assetObjectsPure.ToList();
 
-            for (int i = 0; i < amountOfThreeQuarters; i++)
+            for (int i = 0; i < monthCount; i++)
             {
                 // A deal counts for a month if its viewing stage began on or before the month
                 // start, and it is either still in ViewingArranged or it reached negotiating on or
@@ -263,8 +263,8 @@ namespace Melvanex.Application.Services.Deal
             var sb = new StringBuilder();
 
             // Locale id 2 selects the German tables; every other id gets English.
-            var contents = localeId == 2 ? GermanContents : EnglishContents;
-            var propertyContents = localeId == 2 ? GermanPropertyContents : EnglishPropertyContents;
+            var contents = (Locales)localeId == Locales.German ? GermanContents : EnglishContents;
+            var propertyContents = (Locales)localeId == Locales.German ? GermanPropertyContents : EnglishPropertyContents;
 
             foreach (var modification in change.Modifications)
             {
@@ -308,8 +308,8 @@ namespace Melvanex.Application.Services.Deal
 
                 while (originalPosition <= currentPosition)
                 {
-                    var dealStages = PositionToDealStageDictionary[originalPosition];
-                    SetDealStageDate(deal, dealStages, forwardMovement);
+                    var dealStage = PositionToDealStageDictionary[originalPosition];
+                    SetDealStageDate(deal, dealStage, forwardMovement);
                     originalPosition++;
                 }
 
@@ -321,8 +321,8 @@ namespace Melvanex.Application.Services.Deal
             // 1.
             while (originalPosition >= currentPosition)
             {
-                var dealStages = PositionToDealStageDictionary[originalPosition];
-                SetDealStageDate(deal, dealStages, forwardMovement);
+                var dealStage = PositionToDealStageDictionary[originalPosition];
+                SetDealStageDate(deal, dealStage, forwardMovement);
                 originalPosition--;
             }
 

@@ -208,8 +208,8 @@ namespace Melvanex.Application.Services.Deal
 
             foreach (var elem in arr.AsJEnumerable())
             {
-                var space = await _spaceTypeService.GetLocalizedSpaceTypeAsync(elem["Id"].Value<int>(), _userContext.LocaleId);
-                var text = space.Text;
+                var spaceType = await _spaceTypeService.GetLocalizedSpaceTypeAsync(elem["Id"].Value<int>(), _userContext.LocaleId);
+                var text = spaceType.Text;
 
                 if (sb.Length > 0)
                 {
@@ -233,10 +233,10 @@ namespace Melvanex.Application.Services.Deal
 
         private static string BuildRentableArea(string rentableAreaJson)
         {
-            var str = JObject.Parse(rentableAreaJson);
+            var rentableArea = JObject.Parse(rentableAreaJson);
             // A discrete area wins; only when RentableAreaDiscrete is null is the range shown,
             // e.g. min 100 and max 250 give "100-250".
-            return str["RentableAreaDiscrete"].Value<string>() ?? $"{str["RentableAreaMin"].Value<string>()}-{str["RentableAreaMax"].Value<string>()}";
+            return rentableArea["RentableAreaDiscrete"].Value<string>() ?? $"{rentableArea["RentableAreaMin"].Value<string>()}-{rentableArea["RentableAreaMax"].Value<string>()}";
         }
 
         #endregion

@@ -257,8 +257,8 @@ namespace Melvanex.Application.Services.Deal
                 {
                     // The contact must belong to the request's client and to the deal's broker;
                     // any unmatched id throws and nothing of the deal is kept.
-                    var client1 = await _representativeRepository.FindSingleAsync( RepresentativeSpecifications.ByClientIdAndId(request.ClientId, representativeId, dealEntity.BrokerId), RepresentativeSpecifications.Sorted.ById(true));
-                    if (client1 == null)
+                    var representative = await _representativeRepository.FindSingleAsync( RepresentativeSpecifications.ByClientIdAndId(request.ClientId, representativeId, dealEntity.BrokerId), RepresentativeSpecifications.Sorted.ById(true));
+                    if (representative == null)
                     {
                         throw new NotFoundException($"Unable to find contact id {representativeId} for client id {request.ClientId}");
                     }
@@ -266,8 +266,8 @@ namespace Melvanex.Application.Services.Deal
                     var dealRep = new DealRepresentative
                     {
                         DealClientId = request.ClientId,
-                        RepresentativeClientId = client1.ClientId, // ClientId is the Client ID of the contact
-                        RepresentativeId = client1.Id, // Id is the contact Id
+                        RepresentativeClientId = representative.ClientId, // ClientId is the Client ID of the contact
+                        RepresentativeId = representative.Id, // Id is the contact Id
                         DealId = dealEntity.Id
                     };
 

@@ -83,7 +83,7 @@ namespace Melvanex.Application.Services.Deal
             // This query is lazy and runs when the loop below enumerates it. Stored options whose
             // Id is missing from the incoming list are removed. An empty list removes every option
             // of the deal.
-            var deletedOptionsIds = (await _dealOptionRepository.GetByDealIdAsync(dealId)).Where(t => !options.Select(p => p.Id).Contains(t.Id));
+            var deletedOptions = (await _dealOptionRepository.GetByDealIdAsync(dealId)).Where(t => !options.Select(p => p.Id).Contains(t.Id));
             // Only new entries (Id 0 or less) are written below; kept entries stay as stored.
             var updatedOptions = options.Where(t => t.Id <= 0);
 
@@ -93,7 +93,7 @@ namespace Melvanex.Application.Services.Deal
 
             using (var context = _dealOptionRepository.CreateContext())
             {
-                foreach (var deletedOption in deletedOptionsIds)
+                foreach (var deletedOption in deletedOptions)
                 {
                     foreach (var optionObject in deletedOption.Objects)
                     {
@@ -122,11 +122,11 @@ namespace Melvanex.Application.Services.Deal
                             IsFullyAssigned = optionObject.IsFullyAssigned
                         }, context);
 
-                        foreach (var id in optionObject.Spaces)
-                            id.Id = _dealOptionSpaceRepository.Insert(new DealOptionSpace
+                        foreach (var space in optionObject.Spaces)
+                            space.Id = _dealOptionSpaceRepository.Insert(new DealOptionSpace
                             {
                                 DealOptionObjectId = optionObject.Id,
-                                SpaceId = id.SpaceId
+                                SpaceId = space.SpaceId
                             }, context);
                     }
                     // Writing any option is enough to publish the event, whatever the delete

@@ -57,8 +57,8 @@ namespace Melvanex.Application.Services.Deal
                     var preservedSpaceTypes = request.SpaceTypes.ToList();
                     var existedSpaceTypes = fullEntity.SpaceTypes.Select(x => x.Id).ToList();
                     var forDeleteSpaceTypes = existedSpaceTypes.Where(x => !preservedSpaceTypes.Contains(x)).ToList();
-                    foreach (var forDeleteMarket in forDeleteSpaceTypes)
-                        await _dealSpaceTypeRepository.DeleteAsync(DealSpaceTypeSpecifications.ByDealIdAndSpaceTypeId(request.Id, forDeleteMarket), ctx).ConfigureAwait(false);
+                    foreach (var forDeleteSpaceType in forDeleteSpaceTypes)
+                        await _dealSpaceTypeRepository.DeleteAsync(DealSpaceTypeSpecifications.ByDealIdAndSpaceTypeId(request.Id, forDeleteSpaceType), ctx).ConfigureAwait(false);
                     foreach (var spaceType in request.SpaceTypes)
                     {
                         if (existedSpaceTypes.Contains(spaceType))

@@ -11,6 +11,7 @@ using static Melvanex.Application.Security.Activities;
 using Melvanex.Domain.Aggregates.AssetAgg;
 using Melvanex.Domain.Aggregates.DealAgg;
 using Melvanex.Domain.Aggregates.JournalAgg;
+using Melvanex.Domain.Aggregates.RoleAgg;
 using Melvanex.DataAccess.Base;
 using Melvanex.Domain.Events.Deal;
 using Melvanex.Domain.Specifications;
@@ -24,7 +25,7 @@ namespace Melvanex.Application.Services.Deal
         /// <summary>
         /// Removes a deal with its options, spaces, markets, attachments, representatives and
         /// comments in one unit of work. Throws NotFoundException when the id matches no deal, and
-        /// BadRequestException when the deal is at stage 4.
+        /// BadRequestException when the deal is executed.
         /// </summary>
         public async Task DeleteAsync(int id)
         {
@@ -34,13 +35,13 @@ namespace Melvanex.Application.Services.Deal
             if (deal == null) throw new NotFoundException($"Unable to find Deal Id {id}");
             _securityService.CanDo(DealAgg.DeleteDeal, deal);
 
-            if (deal.DealStageId == 4)
+            if (deal.DealStageId == ExecutedDealStageId)
                 throw new BadRequestException("Executed deal can't be deleted");
 
-            // Role 2 may only delete a deal it created, which is proven by a Create change
+            // A User may only delete a deal it created, which is proven by a Create change
             // recorded under this user for the deal; without one the call fails as a security
             // error.
-            if (_userContext.Role == 2)
+            if (_userContext.Role == (int)Roles.User)
             {
                 var change = await _changeRepository.FindSingleAsync(
                     ChangeSpecifications.ByUserIdAndEntityIdAndEntityTypeAndChangeType(
@@ -64,10 +65,10 @@ namespace Melvanex.Application.Services.Deal
                 // still readable when its spaces are removed.
                 foreach (var dealOption in dealOptions)
                 {
-                    var dealOptionObject =
+                    var dealOptionObjects =
                         await _dealOptionObjectRepository.FindAsync(DealOptionObjectSpecifications.ByDealOptionId(dealOption.Id),
                             DealOptionObjectSpecifications.Sorted.ById());
-                    optionObjects.AddRange(dealOptionObject);
+                    optionObjects.AddRange(dealOptionObjects);
                 }
 
                 // Spaces hang off option objects, so they are deleted before the objects, and the
