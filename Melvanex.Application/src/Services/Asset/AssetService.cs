@@ -439,11 +439,11 @@ namespace Melvanex.Application.Services.Asset
 			// Landlords in the request with Id 0 are new, and any non-zero Id marks an existing
 			// landlord to keep. Existing landlords whose Id is absent from this list are deleted,
 			// so a null or empty Landlords list deletes them all.
-			var preservedObjectIds = (request.Landlords ?? new List<AssetLandlordDTO>()).Where(p => p.Id != 0).Select(p => p.Id).ToList();
+			var preservedLandlordIds = (request.Landlords ?? new List<AssetLandlordDTO>()).Where(p => p.Id != 0).Select(p => p.Id).ToList();
 
 			// This Where is lazy and is evaluated by the delete loop below, against the list
 			// loaded above.
-			var landlordsToDelete = assetLandlordList.Where(obj => !preservedObjectIds.Contains(obj.Id));
+			var landlordsToDelete = assetLandlordList.Where(obj => !preservedLandlordIds.Contains(obj.Id));
 
 			// The mapping must come after the broker comparison above, because it overwrites
 			// existingAsset.BrokerId with the requested value.

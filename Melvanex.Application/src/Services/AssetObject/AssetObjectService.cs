@@ -108,9 +108,9 @@ namespace Melvanex.Application.Services.AssetObject
             }
             _typeAdapter.Update<UpdateAssetObjectRequest, Domain.Aggregates.AssetObjectAgg.AssetObject>(request, assetObject);
 
-            using (var copntext = _assetObjectRepository.CreateContext())
+            using (var context = _assetObjectRepository.CreateContext())
             {
-                await _assetObjectRepository.UpdateAsync(assetObject, copntext);
+                await _assetObjectRepository.UpdateAsync(assetObject, context);
             }
 
             _eventBus.Publish(new AssetChangedEvent(asset.Id));

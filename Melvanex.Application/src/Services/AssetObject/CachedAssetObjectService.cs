@@ -128,7 +128,7 @@ namespace Melvanex.Application.Services.AssetObject
 
         public async Task<IEnumerable<AssetObjectDTO>> GetAssetObjectsForAssetAsync(int assetId, bool includeHiddenObjects = false)
         {
-            Logger.Debug($"CachedAssetService: Requesting asset objects for asset {assetId} from cache");
+            Logger.Debug($"CachedAssetObjectService: Requesting asset objects for asset {assetId} from cache");
 
             // The flag is part of the key, so lists with and without hidden objects are cached
             // separately for each broker and role.
@@ -151,22 +151,22 @@ namespace Melvanex.Application.Services.AssetObject
         }
         public async Task<IEnumerable<FullAssetObjectDTO>> GetAssetObjectsAsync(bool onlyAvailable = false)
         {
-            Logger.Debug("CachedAssetService: Requesting asset objects from cache");
+            Logger.Debug("CachedAssetObjectService: Requesting asset objects from cache");
 
-            var cacheKey = BuildCacheKeyForAllAssets(onlyAvailable);
+            var cacheKey = BuildCacheKeyForGlobalAssetObjects(onlyAvailable);
             // All-asset lists live in one shared region, separate from the per-asset regions the
             // write methods use.
             var regionKey = BuildRegionKeyForAllAssets();
 
-            var assets = _cacheProvider.Get<IEnumerable<FullAssetObjectDTO>>(cacheKey, regionKey);
+            var assetObjects = _cacheProvider.Get<IEnumerable<FullAssetObjectDTO>>(cacheKey, regionKey);
            
-            if (assets == null)
+            if (assetObjects == null)
             {
-                assets = await _assetObjectService.GetAssetObjectsAsync(onlyAvailable);
-                _cacheProvider.Add(cacheKey, assets, regionKey);
+                assetObjects = await _assetObjectService.GetAssetObjectsAsync(onlyAvailable);
+                _cacheProvider.Add(cacheKey, assetObjects, regionKey);
             }
 
-            return assets;
+            return assetObjects;
         }
 
         #region CacheKey, RegionKey
@@ -190,7 +190,7 @@ namespace Melvanex.Application.Services.AssetObject
             return CalculateCacheKey(new AssetObjectsCacheKey(assetId, includeHiddenObjects, _userContext.BrokerId, _userContext.Role));
         }
 
-        private string BuildCacheKeyForAllAssets(bool onlyAvailable)
+        private string BuildCacheKeyForGlobalAssetObjects(bool onlyAvailable)
         {
             return CalculateCacheKey(new GlobalAssetObjectsCacheKey(_userContext.BrokerId, _userContext.Role,onlyAvailable));
         }

@@ -12,10 +12,10 @@ namespace Melvanex.Application.Services.AssetObject
         private readonly bool _onlyAvailable;
         protected override string Prefix => $"assetobjects_available_{_onlyAvailable}";
 
-        public GlobalAssetObjectsCacheKey(Nullable<int> userBrokerId, Nullable<int> userRoleId,bool onlyAvailably=false)
+        public GlobalAssetObjectsCacheKey(Nullable<int> userBrokerId, Nullable<int> userRoleId,bool onlyAvailable=false)
             : base(userBrokerId, userRoleId)
         {
-            _onlyAvailable = onlyAvailably;
+            _onlyAvailable = onlyAvailable;
         }
     }
 }

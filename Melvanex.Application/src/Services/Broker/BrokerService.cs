@@ -257,7 +257,7 @@ namespace Melvanex.Application.Services.Broker
 
                 _eventBus.Publish(new BrokerChangedEvent(broker.Id));
 
-                Logger.LogInfo($"AssetService: Asset image set async {broker.Id}");
+                Logger.LogInfo($"BrokerService: Broker image set async {broker.Id}");
             }
         }
 
@@ -292,7 +292,7 @@ namespace Melvanex.Application.Services.Broker
 
                     _eventBus.Publish(new BrokerChangedEvent(broker.Id));
 
-                    Logger.LogInfo($"BrokerService: Икщлук image reset async {broker.Id}");
+                    Logger.LogInfo($"BrokerService: Broker image reset async {broker.Id}");
                 }
             }
             else

@@ -153,16 +153,16 @@ namespace Melvanex.Application.Services.Cache
             _appCacheProvider.ClearRegion(new ContractRegionKey(@event.ContractId).RegionKey);
             _appCacheProvider.ClearRegion(new ContractsRegionKey().RegionKey);
 
-            using (var massterContractRepository = new MasterContractRepository("DefaultConnection"))
+            using (var masterContractRepository = new MasterContractRepository("DefaultConnection"))
             {
                 // The event's ContractId is passed here as a master contract id; each of its
                 // contracts is also cached in a region of its own.
-                foreach (var contractId in massterContractRepository.GetContractIdsByMasterContractIdSync(@event.ContractId))
+                foreach (var contractId in masterContractRepository.GetContractIdsByMasterContractIdSync(@event.ContractId))
                 {
                     _appCacheProvider.ClearRegion(new ContractRegionKey(contractId).RegionKey);
                 }
-                var massterContractAssetIds = massterContractRepository.GetAssetIdByMasterContractIdSync(@event.ContractId);
-                foreach (var assetId in massterContractAssetIds)
+                var masterContractAssetIds = masterContractRepository.GetAssetIdByMasterContractIdSync(@event.ContractId);
+                foreach (var assetId in masterContractAssetIds)
                 {
                     _appCacheProvider.ClearRegion(new AssetRegionKey(assetId).RegionKey);
                 }

@@ -44,15 +44,15 @@ namespace Melvanex.Application.Services.ContractComment
             string cacheKey = BuildCacheKeyForCommentsByContract(contractId, offset, count);
             string regionKey = BuildRegionKeyForMasterContract(contractId);
             // A null result means a miss. A cached empty list is returned as a hit.
-            IEnumerable<ContractCommentSearchItemDto> dealComments = _cacheProvider.Get<IEnumerable<ContractCommentSearchItemDto>>(cacheKey, regionKey);
-            if (dealComments == null)
+            IEnumerable<ContractCommentSearchItemDto> contractComments = _cacheProvider.Get<IEnumerable<ContractCommentSearchItemDto>>(cacheKey, regionKey);
+            if (contractComments == null)
             {
                 // The inner service runs only on a miss; a cached page was filled by a caller of
                 // the same broker and role.
-                dealComments = await _commentService.FindByContractIdAsync(contractId, offset, count);
-                _cacheProvider.Add(cacheKey, dealComments, regionKey);
+                contractComments = await _commentService.FindByContractIdAsync(contractId, offset, count);
+                _cacheProvider.Add(cacheKey, contractComments, regionKey);
             }
-            return dealComments;           
+            return contractComments;           
         }
 
         public string CalculateCacheKey(ContractCommentsCacheKey cacheKey)

@@ -33,7 +33,7 @@ namespace Melvanex.Application.Services.DealDeadOutcome
 
         public async Task<IEnumerable<DealDeadStageOutcomeDTO>> GetLocalizedDealDeadStageOutcomes()
         {
-            Logger.Debug("CachedDealStageService: Requesting Deal stages from cache");
+            Logger.Debug("CachedDealDeadOutcomeService: Requesting deal dead stage outcomes from cache");
             string cacheKey = BuildCacheKeyForAllDealDeadOutcomes();
             string regionKey = BuildRegionKeyForAllDealDeadOutcomes();
             // A null result means a miss. An empty list that was cached counts as a hit, so an

@@ -36,7 +36,7 @@ namespace Melvanex.Application.Services.DealDeadOutcome
 
         public async Task<IEnumerable<DealDeadStageOutcomeDTO>> GetLocalizedDealDeadStageOutcomes()
         {
-            Logger.Debug("DealStageService: Getting all deal dead stage outcomes for current user locale async");              
+            Logger.Debug("DealDeadOutcomeService: Getting all deal dead stage outcomes for current user locale async");              
             // The permission check runs before any repository access.
             _securityService.CanDo(DealAgg.ListDeadOutcomes);           
             // Only rows for the current user's locale are returned, ordered by id. The true flag

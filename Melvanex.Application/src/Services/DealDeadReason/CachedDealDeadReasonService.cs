@@ -30,8 +30,7 @@ namespace Melvanex.Application.Services.DealDeadReason
         #region IDealDeadReasonService
         public async Task<IEnumerable<DealDeadStageReasonDTO>> GetLocalizedDealDeadStageReasons()
         {
-            // The log text names deal stages, but this method reads and caches dead-stage reasons.
-            Logger.Debug("CachedDealStageService: Requesting Deal stages from cache");
+            Logger.Debug("CachedDealDeadReasonService: Requesting deal dead stage reasons from cache");
             var cacheKey = BuildCacheKeyForAllDealDeadReasons();
             var regionKey = BuildRegionKeyForAllDealDeadReasons();
             // The ListDeadReasons check runs when the cache is filled; the key carries the caller's

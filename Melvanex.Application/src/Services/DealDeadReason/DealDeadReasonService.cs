@@ -35,7 +35,7 @@ namespace Melvanex.Application.Services.DealDeadReason
 
         public async Task<IEnumerable<DealDeadStageReasonDTO>> GetLocalizedDealDeadStageReasons()
         {
-            Logger.Debug("DealStageService: Getting all deal dead stage Reasons for current user locale async");
+            Logger.Debug("DealDeadReasonService: Getting all deal dead stage Reasons for current user locale async");
             // The permission is checked before any read, so a denied user never reaches the
             // repository.
             _securityService.CanDo(DealAgg.ListDeadReasons);

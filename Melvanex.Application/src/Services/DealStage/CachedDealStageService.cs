@@ -37,13 +37,13 @@ namespace Melvanex.Application.Services.DealStage
             var regionKey = BuildRegionKeyForAllDealStages();
             // A hit returns without calling DealStageService; the key carries the caller's broker
             // and role, so the entry was filled by a caller with the same ListStages right.
-            var dealStages = _cacheProvider.Get<IEnumerable<DealStageDTO>>(cacheKey, regionKey);
-            if (dealStages == null)
+            var dealStage = _cacheProvider.Get<IEnumerable<DealStageDTO>>(cacheKey, regionKey);
+            if (dealStage == null)
             {
-                dealStages = await _dealStageService.GetLocalizedDealStages();
-                _cacheProvider.Add(cacheKey, dealStages, regionKey);
+                dealStage = await _dealStageService.GetLocalizedDealStages();
+                _cacheProvider.Add(cacheKey, dealStage, regionKey);
             }
-            return dealStages;
+            return dealStage;
         }
 
         /// <summary>
@@ -55,14 +55,14 @@ namespace Melvanex.Application.Services.DealStage
             var cacheKey = BuildCacheKeyForDealStage(stageId, localeId);
             // The region depends on the stage id, whereas the list uses one fixed region.
             var regionKey = BuildRegionKeyForDealStage(stageId);
-            var dealStages = _cacheProvider.Get<DealStageDTO>(cacheKey, regionKey);
-            if (dealStages == null)
+            var dealStage = _cacheProvider.Get<DealStageDTO>(cacheKey, regionKey);
+            if (dealStage == null)
             {
                 // If the stage is missing, NotFoundException propagates and nothing is cached.
-                dealStages = await _dealStageService.GetLocalizedDealStage(stageId, localeId);
-                _cacheProvider.Add(cacheKey, dealStages, regionKey);
+                dealStage = await _dealStageService.GetLocalizedDealStage(stageId, localeId);
+                _cacheProvider.Add(cacheKey, dealStage, regionKey);
             }
-            return dealStages;
+            return dealStage;
         }
         #endregion
 

@@ -5,16 +5,16 @@ namespace Melvanex.Application.Services.Cache.Regions
     /// </summary>
     public class ClientRegionKey : IRegionKey
     {
-        private readonly int _cliendId;
+        private readonly int _clientId;
 
-        public ClientRegionKey(int cliendId)
+        public ClientRegionKey(int clientId)
         {
-            _cliendId = cliendId;
+            _clientId = clientId;
         }
 
         public string RegionKey
         {
-            get { return $"client_{_cliendId}"; }
+            get { return $"client_{_clientId}"; }
         } 
     }
 }
