@@ -189,9 +189,7 @@ namespace Melvanex.Application.Services.Asset
 			Logger.Debug($"AssetService: Getting Asset Id {id} async");
 			
 			// The last ById argument is false only for BrokerHelper.
-			var entity = await _assetRepository.FindSingleAsync(AssetSpecifications.ById(id, _userContext.BrokerId, _userContext.Role != (int)Role.BrokerHelper), AssetSpecifications.Sorted.ByName(true));
-			
-			var asset = entity;
+			var asset = await _assetRepository.FindSingleAsync(AssetSpecifications.ById(id, _userContext.BrokerId, _userContext.Role != (int)Role.BrokerHelper), AssetSpecifications.Sorted.ByName(true));
 			if (asset != null)
 			{
 				var assetLandlordList = await _assetLandLordRepository.FindAsync(
@@ -653,9 +651,7 @@ namespace Melvanex.Application.Services.Asset
 
 			// Cities, global stats and markets are always scoped by the user's broker id, which
 			// may be null.
-			var cities = await _assetRepository.GetCities(_userContext.BrokerId);
-
-			return cities;
+			return await _assetRepository.GetCities(_userContext.BrokerId);
 		}
 
 		public async Task<GlobalStatsDTO> GetGlobalStatsAsync(GlobalStatsCriteria searchCriteria)
@@ -746,9 +742,7 @@ namespace Melvanex.Application.Services.Asset
 
 		public async Task<AssetRequirentsValidationResponse> CheckRequirementsForBrokerChanging(int id)
 		{
-			var checkResults = await CheckRequirementsForArchiving(id);
-            
-			return checkResults;
+			return await CheckRequirementsForArchiving(id);
 		}
 
 		#endregion

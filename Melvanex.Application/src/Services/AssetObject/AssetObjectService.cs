@@ -266,10 +266,9 @@ namespace Melvanex.Application.Services.AssetObject
 
             _securityService.CanDo(ReadAssetObject);
 
-            var assetObjects = await _assetObjectRepository.FindSingleAsync(
+            var assetObject = await _assetObjectRepository.FindSingleAsync(
                 AssetObjectSpecification.ByIdAndAssetId(id, assetId),
                 AssetObjectSpecification.Sorted.ByName());
-            var assetObject = assetObjects;
             if (assetObject == null)
             {
                 throw new NotFoundException($"Unable to find asset object Id {id}");

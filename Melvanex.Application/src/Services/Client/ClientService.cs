@@ -310,7 +310,7 @@ namespace Melvanex.Application.Services.Client
             }
             else
             {
-                this._typeAdapter.Update(request as UpdateClientBasicDataRequest, client);
+                this._typeAdapter.Update(request, client);
             }
 
             var unitOfWork = _clientRepository.CreateContext();

@@ -492,7 +492,7 @@ namespace Melvanex.Application.Services.Contract
         private ContractSpaceDTO CreateContractSpaceDTO(FullSpace s)
         {
             // Number falls back to the text number when the numeric number is null.
-            var spaceDTO = new ContractSpaceDTO
+            return new ContractSpaceDTO
             {
                 Id = s.Id,
                 Number = s.NumericNumber == null ? s.TextNumber : s.NumericNumber.ToString(),
@@ -509,7 +509,6 @@ namespace Melvanex.Application.Services.Contract
                 AssetObject = _typeAdapter.Create<AssetObject, AssetObjectDTO>(s.AssetObject),
                 AssetName = s.AssetObject.Asset.Name,
             };
-            return spaceDTO;
         }
         /// <summary>
         /// Renewal fields set on the contract override the per-unit values. Units with identical
