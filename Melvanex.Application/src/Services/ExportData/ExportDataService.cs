@@ -20,6 +20,7 @@ using Melvanex.DataAccess.Repositories.ExportDataAgg;
 using Melvanex.DataAccess.Repositories.MarketplaceAgg;
 using Melvanex.DataAccess.Repositories.SpaceAgg;
 using Melvanex.Domain.Aggregates.DealAgg;
+using Melvanex.Domain.Aggregates.LocaleAgg;
 using Melvanex.Domain.Aggregates.MasterContractAgg;
 using Melvanex.Domain.Aggregates.SpaceAgg;
 using Melvanex.Infrastructure.Export;
@@ -85,8 +86,7 @@ namespace Melvanex.Application.Services.ExportData
             // query.
             _securityService.CanDo(Activities.DealAgg.ListDeals);
 
-            // 1 => Suspect  |  3 => Discover  |  2 => Tour  |  6 => Proposal
-            var deals = (await _exportDataRepository.GetDeals(_userContext.BrokerId, new[] {1, 3, 2, 6}, criteria.SpaceTypes,
+            var deals = (await _exportDataRepository.GetDeals(_userContext.BrokerId, new[] {(int)DealStages.Inquiry, (int)DealStages.Negotiation, (int)DealStages.Viewing, (int)DealStages.UnderOffer}, criteria.SpaceTypes,
                                       criteria.Industries, criteria.AreaFrom, criteria.AreaTo, criteria.AssetIds, criteria.SortBy, criteria.SortDirection,
                                       _userContext.LocaleId, criteria.Markets, criteria.Cities)).ToList();
 
@@ -118,7 +118,7 @@ namespace Melvanex.Application.Services.ExportData
 
             // LocaleId 2 selects the German headings; any other value falls back to English. Each
             // key used below must exist in both maps, or the indexer throws KeyNotFoundException.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanActiveDealsExportFields : EnglishActiveDealsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanActiveDealsExportFields : EnglishActiveDealsExportFields;
             var template = new ExportDataTemplate();
             // Columns appear in the order they are added. PropertyName must match a property on
             // the row DTO, and the width is in the export engine's units.
@@ -148,8 +148,7 @@ namespace Melvanex.Application.Services.ExportData
 
             _securityService.CanDo(Activities.DealAgg.ListDeals);
 
-            // 4 => Execute
-            var deals = (await _exportDataRepository.GetDeals(_userContext.BrokerId, new[] { 4 }, criteria.SpaceTypes,
+            var deals = (await _exportDataRepository.GetDeals(_userContext.BrokerId, new[] { (int)DealStages.Executed }, criteria.SpaceTypes,
                                       criteria.Industries, criteria.AreaFrom, criteria.AreaTo, criteria.AssetIds, criteria.SortBy, criteria.SortDirection,
                                       _userContext.LocaleId, criteria.Markets, criteria.Cities)).ToList();
 
@@ -179,7 +178,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanExecutedDealsExportFields : EnglishExecutedDealsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanExecutedDealsExportFields : EnglishExecutedDealsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["TenantName"], PropertyName = "TenantName", ColumnWidth = 40 });
             // DateExecuted comes second here, straight after the company name.
@@ -235,7 +234,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanDeadDealsExportFields : EnglishDeadDealsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanDeadDealsExportFields : EnglishDeadDealsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["TenantName"], PropertyName = "TenantName", ColumnWidth = 40 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["DateDead"], PropertyName = "DateDead", ColumnWidth = 15, ColumnFormat = "dd/MM/yyyy" });
@@ -302,7 +301,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanAllUnitsExportFields : EnglishAllUnitsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanAllUnitsExportFields : EnglishAllUnitsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Tower"], PropertyName = "Tower", ColumnWidth = 15 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Floor"], PropertyName = "Floor", ColumnWidth = 15 });
@@ -355,7 +354,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanAvailabilitiesExportFields : EnglishAvailabilitiesExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanAvailabilitiesExportFields : EnglishAvailabilitiesExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Tower"], PropertyName = "Tower", ColumnWidth = 15 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Floor"], PropertyName = "Floor", ColumnWidth = 15 });
@@ -406,7 +405,7 @@ namespace Melvanex.Application.Services.ExportData
 
             // This export takes its headings from the all-units maps. Every key used below exists
             // there, so the lookups succeed.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanAllUnitsExportFields : EnglishAllUnitsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanAllUnitsExportFields : EnglishAllUnitsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Tower"], PropertyName = "Tower", ColumnWidth = 15 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Floor"], PropertyName = "Floor", ColumnWidth = 15 });
@@ -482,7 +481,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanInPlaceContractsExportFields : EnglishInPlaceContractsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanInPlaceContractsExportFields : EnglishInPlaceContractsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Tenant"], PropertyName = "Tenant", ColumnWidth = 40 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["ContractStartDate"], PropertyName = "ContractStartDate", ColumnWidth = 15, ColumnFormat = "dd/MM/yyyy" });
@@ -546,7 +545,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanInComingContractsExportFields : EnglishInComingContractsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanInComingContractsExportFields : EnglishInComingContractsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Tenant"], PropertyName = "Tenant", ColumnWidth = 40 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["ContractStartDate"], PropertyName = "ContractStartDate", ColumnWidth = 15, ColumnFormat = "dd/MM/yyyy" });
@@ -609,7 +608,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanExpiredContractsExportFields : EnglishExpiredContractsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanExpiredContractsExportFields : EnglishExpiredContractsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Tenant"], PropertyName = "Tenant", ColumnWidth = 40 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["ContractStartDate"], PropertyName = "ContractStartDate", ColumnWidth = 15, ColumnFormat = "dd/MM/yyyy" });
@@ -672,7 +671,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanArchivedContractsExportFields : EnglishArchivedContractsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanArchivedContractsExportFields : EnglishArchivedContractsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["Tenant"], PropertyName = "Tenant", ColumnWidth = 40 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["ContractStartDate"], PropertyName = "ContractStartDate", ColumnWidth = 15, ColumnFormat = "dd/MM/yyyy" });
@@ -711,7 +710,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanMarketplaceActiveClientsExportFields : EnglishMarketplaceActiveClientsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanMarketplaceActiveClientsExportFields : EnglishMarketplaceActiveClientsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["TenantName"], PropertyName = "TenantName", ColumnWidth = 40 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["IndustryName"], PropertyName = "IndustryName", ColumnWidth = 25 });
@@ -745,7 +744,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanMarketplacePastClientsExportFields : EnglishMarketplacePastClientsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanMarketplacePastClientsExportFields : EnglishMarketplacePastClientsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["TenantName"], PropertyName = "TenantName", ColumnWidth = 40 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["IndustryName"], PropertyName = "IndustryName", ColumnWidth = 25 });
@@ -779,7 +778,7 @@ namespace Melvanex.Application.Services.ExportData
             }
 
             // LocaleId 2 picks the German headings. Both maps must hold every key used below.
-            var fieldsMap = _userContext.LocaleId == 2 ? GermanMarketplaceAllClientsExportFields : EnglishMarketplaceAllClientsExportFields;
+            var fieldsMap = _userContext.LocaleId == (int)Locales.German ? GermanMarketplaceAllClientsExportFields : EnglishMarketplaceAllClientsExportFields;
             var template = new ExportDataTemplate();
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["TenantName"], PropertyName = "TenantName", ColumnWidth = 40 });
             template.Columns.Add(new ExportDataTemplateField { ColumnName = fieldsMap["IndustryName"], PropertyName = "IndustryName", ColumnWidth = 25 });

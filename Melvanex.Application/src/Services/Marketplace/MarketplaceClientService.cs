@@ -149,13 +149,13 @@ namespace Melvanex.Application.Services.Marketplace
             var client = _typeAdapter.Create<MarketplaceClient, FullMarketplaceClientDTO>(domainClient);
 
             var deals = await _fullDealRepository.GetByClientIdAsync(id, _userContext.LocaleId);
-            // These stage ids count as active and stage 4 counts as executed. Any other stage
-            // shows up in neither list.
-            var activeStatuIds = new List<int>() { 1, 2, 3, 6 };
+            // These stages count as active and Executed as executed. Any other stage shows up in
+            // neither list.
+            var activeStageIds = new List<int>() { (int)DealStages.Inquiry, (int)DealStages.Viewing, (int)DealStages.Negotiation, (int)DealStages.UnderOffer };
             // Deleted deals are dropped from both lists.
-            client.ActiveDeals = deals.Where(d => activeStatuIds.Contains(d.DealStageId) && !d.IsDeleted)
+            client.ActiveDeals = deals.Where(d => activeStageIds.Contains(d.DealStageId) && !d.IsDeleted)
                 .Select(d => _typeAdapter.Create<FullDeal, DealFullDTO>(d)).ToList();
-            client.ExecutedDeals = deals.Where(d => d.DealStageId == 4 && !d.IsDeleted)
+            client.ExecutedDeals = deals.Where(d => d.DealStageId == (int)DealStages.Executed && !d.IsDeleted)
                 .Select(d => _typeAdapter.Create<FullDeal, DealFullDTO>(d)).ToList();
 
             // Representatives come back sorted by name, and the view keeps that order.

@@ -73,7 +73,7 @@ namespace Melvanex.Application.Services.User
         {
             Logger.Debug($"UserService: Creating new user {request}");
             _securityService.CanDo(UserActivities.CreateUser);
-            if (request.RoleId == 1) request.BrokerId = null;
+            if (request.RoleId == (int)RoleDTO.Administrator) request.BrokerId = null;
 
             var existingUser = await _userManager.FindByEmailAsync(request.Email);
 
@@ -164,7 +164,7 @@ namespace Melvanex.Application.Services.User
             if (!string.Equals(user.Email, request.Email, StringComparison.InvariantCultureIgnoreCase))
                 throw new BadRequestException("Email change is forbidden");
 
-            if (request.RoleId == 1) request.BrokerId = null;
+            if (request.RoleId == (int)RoleDTO.Administrator) request.BrokerId = null;
 
             if (_userContext.Role == (int) RoleDTO.Administrator)
             {
