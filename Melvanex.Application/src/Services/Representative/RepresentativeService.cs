@@ -167,8 +167,7 @@ namespace Melvanex.Application.Services.Representative
             // both inside and after the transaction.
             _eventBus.Publish(new ClientChangedEvent(clientId));
 
-            var processed = _typeAdapter.Create<Domain.Aggregates.RepresentativeAgg.Representative, RepresentativeDTO>(representativeEntity);
-            return processed;
+            return _typeAdapter.Create<Domain.Aggregates.RepresentativeAgg.Representative, RepresentativeDTO>(representativeEntity);
 
         }
 
@@ -260,8 +259,7 @@ namespace Melvanex.Application.Services.Representative
 
             _eventBus.Publish(new ClientChangedEvent(clientId));
 
-            var processed = _typeAdapter.Create<Domain.Aggregates.RepresentativeAgg.Representative, RepresentativeDTO>(representative);
-            return processed;
+            return _typeAdapter.Create<Domain.Aggregates.RepresentativeAgg.Representative, RepresentativeDTO>(representative);
         }
 
         public async Task DeleteAsync(int id, int clientId)

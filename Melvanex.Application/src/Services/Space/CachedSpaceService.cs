@@ -246,8 +246,7 @@ namespace Melvanex.Application.Services.Space
     /// </summary>
     public async Task<SpaceRequirentsValidationResponse> CheckRequirementsForArchiving(int assetId, int id)
     {
-      var dto = await _spaceService.CheckRequirementsForArchiving(assetId, id);
-      return dto;
+      return await _spaceService.CheckRequirementsForArchiving(assetId, id);
     }
 
 

@@ -579,8 +579,7 @@ namespace Melvanex.Application.Services.Space
                 if (!_securityService.TryCanDo(Activities.SpaceAgg.ReadSpace, space))
                     return null;
 
-                var spaceDTO = _typeAdapter.Create<Space, SpaceBaseDTO>(space);
-                return spaceDTO;
+                return _typeAdapter.Create<Space, SpaceBaseDTO>(space);
             }).Where(processed => processed != null).ToList();
         }
 

@@ -36,7 +36,7 @@ namespace Melvanex.Application.Services.StackingPlan
             // Region is per asset, so a whole asset's plans can be grouped by one region key.
             var regionKey = BuildRegionKey(assetId);
 
-            var stackingPlan = (StackingPlanDTO)((IAppCache<object>)_appCacheProvider).Get(cacheKey, regionKey);
+            var stackingPlan = (StackingPlanDTO)_appCacheProvider.Get(cacheKey, regionKey);
 
             // Only a miss reaches the inner service, where visibility and permission checks run; a
             // hit returns without re-running them for this broker and role.
@@ -45,7 +45,7 @@ namespace Melvanex.Application.Services.StackingPlan
                 // If the inner service throws, nothing is added and the next call retries.
                 stackingPlan = await _stackingPlanService.GetStackingPlanAsync(assetId, assetObjectId);
 
-                ((IAppCache<object>)_appCacheProvider).Add(cacheKey, stackingPlan, regionKey);
+                _appCacheProvider.Add(cacheKey, stackingPlan, regionKey);
             }
 
             return stackingPlan;

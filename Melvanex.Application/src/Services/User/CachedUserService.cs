@@ -147,17 +147,13 @@ namespace Melvanex.Application.Services.User
         // ResendInvitationAsync
         public async Task<UserInvitationHistoryItemDTO> ResendInvitationAsync(int userId)
         {
-            var dto = await _userService.ResendInvitationAsync(userId);
-
-            return dto;
+            return await _userService.ResendInvitationAsync(userId);
         }
 
         // GetInvitationsAsync
         public async Task<UserInvitationHistoryDTO> GetInvitationsAsync(int userId)
         {
-            var dto = await _userService.GetInvitationsAsync(userId);
-
-            return dto;
+            return await _userService.GetInvitationsAsync(userId);
         }
 
         #region ICacheDecorated implementation
