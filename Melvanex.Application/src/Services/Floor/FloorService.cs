@@ -79,7 +79,7 @@ namespace Melvanex.Application.Services.Floor
                 FloorSpecifications.ByAssetIdAndObjectId(assetId, assetObjectId, _userContext.BrokerId));
             // Floor numbers are free text; any number that does not parse as an int counts as 0
             // here, so "B1" or "Ground" never raises the autonumbering start point.
-            var ids = floors.Select(t => int.TryParse(t.Number, out var n) ? n : 0);
+            var floorNumbers = floors.Select(t => int.TryParse(t.Number, out var n) ? n : 0);
             int serial;
             if (!autonumerate)
             {
@@ -93,14 +93,14 @@ namespace Melvanex.Application.Services.Floor
                 // With autonumerate, new numbers continue after the highest numeric floor number,
                 // e.g. existing "1", "2", "7" give serial 7 and the next floors are "8", "9". With
                 // no floors, or only non-numeric ones, numbering starts at "1".
-                serial = ids.Count() > 0 ? ids.Max() : 0;
+                serial = floorNumbers.Count() > 0 ? floorNumbers.Max() : 0;
             }
 
-            var uids = floors.Select(t => t.Order);
+            var orders = floors.Select(t => t.Order);
             // Order continues after the highest existing Order; with no floors the start is 1, so
             // the first floor created gets Order 2, e.g. existing orders 1 and 3 give new orders
             // 4, 5.
-            var uid = uids.Count() > 0 ? uids.Max() : 1;
+            var lastOrder = orders.Count() > 0 ? orders.Max() : 1;
 
             using (var dbContext = _floorRepository.CreateContext())
             {
@@ -114,8 +114,8 @@ namespace Melvanex.Application.Services.Floor
                     // BrokerId comes from the loaded asset, which the lookup above has already
                     // limited to the caller's broker.
                     f.BrokerId = asset.BrokerId;
-                    f.Order = uid + 1;
-                    uid++;
+                    f.Order = lastOrder + 1;
+                    lastOrder++;
                     while (floors.Any(t => t.Number == $"{serial + 1}"))
                         serial++;
                     f.Number = $"{serial + 1}";
@@ -369,8 +369,8 @@ namespace Melvanex.Application.Services.Floor
 
             // The broker filter is null here; access is limited by the asset lookup above, which
             // uses the caller's broker. No sort order is given.
-            var floorsDTOs = await _floorRepository.FindAsync(FloorSpecifications.ByAssetId(assetId, null));
-            return floorsDTOs.Select(t => _typeAdapter.Create<Domain.Aggregates.FloorAgg.Floor, FloorDTO>(t));
+            var floors = await _floorRepository.FindAsync(FloorSpecifications.ByAssetId(assetId, null));
+            return floors.Select(t => _typeAdapter.Create<Domain.Aggregates.FloorAgg.Floor, FloorDTO>(t));
         }
 
         public async Task<IEnumerable<FloorDTO>> GetObjectsForAssetObjectAsync(int assetId, int assetObjectId)
@@ -391,10 +391,10 @@ namespace Melvanex.Application.Services.Floor
                 throw new NotFoundException($"Unable to find asset object Id {assetObjectId}");
 
             // Results are sorted by Order, unlike the per-asset listing above.
-            var floorsDTOs = await _floorRepository.FindAsync(
+            var floors = await _floorRepository.FindAsync(
                 FloorSpecifications.ByAssetIdAndObjectId(assetId, assetObjectId, null),
                 FloorSpecifications.Sorted.ByOrder());
-            return floorsDTOs.Select(t => _typeAdapter.Create<Domain.Aggregates.FloorAgg.Floor, FloorDTO>(t));
+            return floors.Select(t => _typeAdapter.Create<Domain.Aggregates.FloorAgg.Floor, FloorDTO>(t));
         }
     }
 }

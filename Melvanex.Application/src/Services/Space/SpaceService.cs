@@ -231,8 +231,8 @@ namespace Melvanex.Application.Services.Space
 
             using (var context = _spaceRepository.CreateContext())
             {
-                var contract = await _contractRepository.FindAsync(ContractSpecifications.BySpaceId(id), null);
-                foreach (var item in contract)
+                var contracts = await _contractRepository.FindAsync(ContractSpecifications.BySpaceId(id), null);
+                foreach (var item in contracts)
                 {
                     await _contractRepository.DeleteAsync(item,context);
                 }
@@ -546,9 +546,9 @@ namespace Melvanex.Application.Services.Space
 
         public async Task<SpaceRequirentsValidationResponse> CheckRequirementsForArchiving(int assetId, int id)
         {
-            var deal = await _dealRepository.GetDealIdsBySpaceId(_userContext.BrokerId, assetId, id);
+            var dealIds = await _dealRepository.GetDealIdsBySpaceId(_userContext.BrokerId, assetId, id);
 
-            if (deal.Any())
+            if (dealIds.Any())
             {
                 return new SpaceRequirentsValidationResponse()
                 {
@@ -556,9 +556,9 @@ namespace Melvanex.Application.Services.Space
                 };
             }
 
-            var contract = await _contractRepository.GetContractsBySpaceId(id);
+            var contracts = await _contractRepository.GetContractsBySpaceId(id);
 
-            if (contract.Any())
+            if (contracts.Any())
             {
                 return new SpaceRequirentsValidationResponse()
                 {
@@ -616,7 +616,7 @@ namespace Melvanex.Application.Services.Space
                 spaceDTO = _typeAdapter.Create<FullSpace, T>(space);
             }
 
-            var contractDto = spaceDTO as FullSpaceDTO;
+            var fullSpaceDto = spaceDTO as FullSpaceDTO;
 
             if (space.Contract != null)
             {
@@ -625,9 +625,9 @@ namespace Melvanex.Application.Services.Space
                 spaceDTO.Contract.StartsAt = space.Contract.MasterContract.StartsAt;
                 spaceDTO.Contract.TenantName = space.Contract.MasterContract.Client.Name;
 
-                if (contractDto != null)
+                if (fullSpaceDto != null)
                 {
-                    ProcessContract(space.Contract, contractDto.Contract);
+                    ProcessContract(space.Contract, fullSpaceDto.Contract);
                 }
             }
 
@@ -704,13 +704,13 @@ namespace Melvanex.Application.Services.Space
             }
 
             var currentDate = DateTime.UtcNow.Date;
-            var max = spaceDTO.ExpiredContracts
+            var lastExpiredContract = spaceDTO.ExpiredContracts
                 .OrderByDescending(elem => elem.EndsAt)
                 .FirstOrDefault();
 
-            if (max != null && max.EndsAt != null)
+            if (lastExpiredContract != null && lastExpiredContract.EndsAt != null)
             {
-                return (currentDate - max.EndsAt.Value).Days;
+                return (currentDate - lastExpiredContract.EndsAt.Value).Days;
             }
 
             if (spaceDTO.InitialVacantSince == null || spaceDTO.InitialVacantSince >= DateTime.UtcNow)
