@@ -22,9 +22,9 @@ namespace Melvanex.Application.Services.Email
         /// </summary>
         /// <param name="to">Email recipient.</param>
         /// <param name="username">Username.</param>
-        /// <param name="password">User password.</param>
+        /// <param name="token">Registration token.</param>
         /// <param name="locale">Locale.</param>
-        EmailQueueMessage SendWelcomeEmail(string to, string username, string password, int locale);
+        EmailQueueMessage SendWelcomeEmail(string to, string username, string token, int locale);
 
         /// <summary>
         /// Sends reset password email link to user.

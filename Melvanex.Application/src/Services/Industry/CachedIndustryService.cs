@@ -35,7 +35,7 @@ namespace Melvanex.Application.Services.Industry
             Logger.Debug("CachedIndustryService: Requesting industries from cache");
             // Broker and role are passed as null, so every user with the same locale shares one
             // cached list.
-            var cacheKey = BuildCacheKeyForAllIndustires();
+            var cacheKey = BuildCacheKeyForAllIndustries();
             var regionKey = BuildRegionKeyForAllIndustries();
             var industries = _cacheProvider.Get<IEnumerable<IndustryDTO>>(cacheKey, regionKey);
             // A null result means a cache miss. An empty list that was stored is returned as is
@@ -69,7 +69,7 @@ namespace Melvanex.Application.Services.Industry
         #endregion
 
         #region Private Methods
-        private string BuildCacheKeyForAllIndustires()
+        private string BuildCacheKeyForAllIndustries()
         {
             // Only the locale varies the key. For example, locale 3 yields a key beginning with
             // "industries_locale_3".

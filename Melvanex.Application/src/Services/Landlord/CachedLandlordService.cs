@@ -44,7 +44,7 @@ namespace Melvanex.Application.Services.Landlord
 
         public async Task<IEnumerable<LandlordShortDTO>> GetAllAsync(int? brokerId = null)
         {
-            Logger.Debug($"CachedLandlordService: Requesting clients from cache");
+            Logger.Debug($"CachedLandlordService: Requesting landlords from cache");
             var cacheKey = BuildCacheKeyForAllLandlords(brokerId);
             var regionKey = BuildRegionKeyForAllLandlords();
             // A null result means a miss; an empty list that was cached counts as a hit.
@@ -67,9 +67,9 @@ namespace Melvanex.Application.Services.Landlord
 
         public string CalculateRegionKey(LandlordRegionKey regionKey) => regionKey.RegionKey;
 
-        private string BuildCacheKeyForLandlord(int clientId)
+        private string BuildCacheKeyForLandlord(int landlordId)
         {
-            return CalculateCacheKey(new LandlordCacheKey(clientId, _userContext.BrokerId, _userContext.Role));
+            return CalculateCacheKey(new LandlordCacheKey(landlordId, _userContext.BrokerId, _userContext.Role));
         }
 
         private string BuildCacheKeyForAllLandlords(int? brokerId)

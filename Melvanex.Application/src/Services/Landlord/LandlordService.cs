@@ -98,8 +98,8 @@ namespace Melvanex.Application.Services.Landlord
                 brokerId = _userContext.BrokerId.Value;
 
             // A null broker id here can only come from a role other than the scoped admins.
-            var clients = await _landlordRepository.FindAllByBrokerIdAsync(brokerId);
-            return _typeAdapter.Create<IEnumerable<Domain.Aggregates.LandlordAgg.Landlord>, IEnumerable<LandlordShortDTO>>(clients);
+            var landlords = await _landlordRepository.FindAllByBrokerIdAsync(brokerId);
+            return _typeAdapter.Create<IEnumerable<Domain.Aggregates.LandlordAgg.Landlord>, IEnumerable<LandlordShortDTO>>(landlords);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Melvanex.Application.Services.MasterContract
         /// <summary>
         /// Gives one attachment type localized for the given locale.
         /// </summary>
-        Task<AttachmentTypeDTO> GetAttachmentTypeLocalization(int attachmnetTypeId, int localeId);
+        Task<AttachmentTypeDTO> GetAttachmentTypeLocalization(int attachmentTypeId, int localeId);
         Task<MasterContractDTO> UpdateDatesAsync(UpdateMasterContractDatesRequest request);
         /// <summary>
         /// Archive and UnArchive both return the updated master contract.

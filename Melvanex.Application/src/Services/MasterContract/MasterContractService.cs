@@ -210,10 +210,10 @@ namespace Melvanex.Application.Services.MasterContract
 				// Deleting an attachment publishes the contract event, as uploading does, and notifies
 				// every asset linked to the master contract, one event per asset id.
 				_eventBus.Publish(new ContractChangedEvent(masterContractId));
-				var ids = await _masterContractRepository.GetAssetIdByMasterContractId(masterContractId);
-				foreach (int id in ids)
+				var assetIds = await _masterContractRepository.GetAssetIdByMasterContractId(masterContractId);
+				foreach (int assetId in assetIds)
 				{
-					_eventBus.Publish(new AssetChangedEvent(id));
+					_eventBus.Publish(new AssetChangedEvent(assetId));
 				}
 				
 				Logger.LogInfo($"MasterContractService: Delete master contract {masterContractId} attachment");
@@ -229,12 +229,12 @@ namespace Melvanex.Application.Services.MasterContract
 			return attachmentTypes.Select(t => _typeAdapter.Create<AttachmentTypeLocale, AttachmentTypeDTO>(t));
 		}
 		
-		public async Task<AttachmentTypeDTO> GetAttachmentTypeLocalization(int attachmnetTypeId, int localeId)
+		public async Task<AttachmentTypeDTO> GetAttachmentTypeLocalization(int attachmentTypeId, int localeId)
 		{
-			Logger.Debug($"MasterContractService: Getting attachment type localized name Id {attachmnetTypeId} .");
-			var attachmentType = await _attachmentTypeRepository.FindSingleAsync(AttachmentTypeSpecifications.ByAttachmentTypeIdAndAssetId(attachmnetTypeId, localeId), AttachmentTypeSpecifications.Sorted.ByLocaleId());
+			Logger.Debug($"MasterContractService: Getting attachment type localized name Id {attachmentTypeId} .");
+			var attachmentType = await _attachmentTypeRepository.FindSingleAsync(AttachmentTypeSpecifications.ByAttachmentTypeIdAndAssetId(attachmentTypeId, localeId), AttachmentTypeSpecifications.Sorted.ByLocaleId());
 			if (attachmentType == null)
-				throw new NotFoundException($"Unable to find localized name for attachment type Id {attachmnetTypeId} locale Id {localeId}");
+				throw new NotFoundException($"Unable to find localized name for attachment type Id {attachmentTypeId} locale Id {localeId}");
 			return _typeAdapter.Create<AttachmentTypeLocale, AttachmentTypeDTO>(attachmentType);
 		}
 

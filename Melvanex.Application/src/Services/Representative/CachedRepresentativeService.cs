@@ -85,14 +85,14 @@ namespace Melvanex.Application.Services.Representative
         {
             Logger.Debug($"CachedRepresentativeService: Creating new representative {request} for client Id {clientId}");
 
-            RepresentativeDTO userDto = await _representativeService.CreateAsync(request, clientId);
-            Logger.Debug($"CachedRepresentativeService: Storing newly created representative {userDto.Id} to cache");
+            RepresentativeDTO dto = await _representativeService.CreateAsync(request, clientId);
+            Logger.Debug($"CachedRepresentativeService: Storing newly created representative {dto.Id} to cache");
 
             // The entry goes under the creating user's broker and role key; other users still miss
             // and read from the inner service.
-            _cacheProvider.Add(BuildCacheKeyForRepresentative(clientId, userDto.Id), userDto, BuildRegionKey(clientId));
+            _cacheProvider.Add(BuildCacheKeyForRepresentative(clientId, dto.Id), dto, BuildRegionKey(clientId));
 
-            return userDto;
+            return dto;
         }
 
         public async Task<RepresentativeDTO> UpdateAsync(ClientRepresentativeRequest request, int clientId)
@@ -100,7 +100,7 @@ namespace Melvanex.Application.Services.Representative
             Logger.Debug($"CachedRepresentativeService: Updating async representative {request} client Id {clientId}");
 
             var dto = await _representativeService.UpdateAsync(request, clientId);
-            Logger.Debug($"CachedRepresentativeService: Saving updated user {dto.Id} to cache");
+            Logger.Debug($"CachedRepresentativeService: Saving updated representative {dto.Id} to cache");
             // The update delegate ignores the cached value and always stores the fresh dto, so
             // both the add and update paths end with the same object.
             _cacheProvider.AddOrUpdate(BuildCacheKeyForRepresentative(clientId, dto.Id), BuildRegionKey(clientId), dto, obj => dto);

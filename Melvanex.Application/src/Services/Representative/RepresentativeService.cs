@@ -301,7 +301,7 @@ namespace Melvanex.Application.Services.Representative
 
         public async Task<IEnumerable<RepresentativeDTO>> Search(int clientId, string search = null, int? maxResults = null)
         {
-            Logger.Debug($"ClientService: Searching representatives by search string {search}");
+            Logger.Debug($"RepresentativeService: Searching representatives by search string {search}");
             _securityService.CanDo(RepresentativeAgg.ListRepresentatives);
             int? brokerId;
             // Super users search across all brokers; everyone else must carry a broker id, and a
@@ -331,9 +331,9 @@ namespace Melvanex.Application.Services.Representative
         /// Listing drops records the caller may not read instead of failing the whole request; null
         /// entries are dropped the same way.
         /// </summary>
-        private IEnumerable<RepresentativeDTO> ProcessEntities(IEnumerable<Domain.Aggregates.RepresentativeAgg.Representative> representativites)
+        private IEnumerable<RepresentativeDTO> ProcessEntities(IEnumerable<Domain.Aggregates.RepresentativeAgg.Representative> representatives)
         {
-            return representativites.Select(representative => ProcessEntity(representative, representative.Id, false))
+            return representatives.Select(representative => ProcessEntity(representative, representative.Id, false))
                 .Where(processed => processed != null).ToList();
         }
 

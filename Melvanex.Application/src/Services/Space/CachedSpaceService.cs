@@ -410,10 +410,10 @@ namespace Melvanex.Application.Services.Space
     private readonly int _assetObjectId;
     private readonly int[] _spaceTypes;
 
-    public SpacesAvailableByDateCacheKey(int assetId, int assetObjectid, int[] spaceTypes, int? userBrokerId, int? userRoleId) : base(userBrokerId, userRoleId)
+    public SpacesAvailableByDateCacheKey(int assetId, int assetObjectId, int[] spaceTypes, int? userBrokerId, int? userRoleId) : base(userBrokerId, userRoleId)
     {
       _assetId = assetId;
-      _assetObjectId = assetObjectid;
+      _assetObjectId = assetObjectId;
       _spaceTypes = spaceTypes;
     }
 

@@ -61,12 +61,12 @@ namespace Melvanex.Application.Services.SpaceType {
             // that region drops both kinds together.
             var regionKey = BuildRegionKeyForAllSpaceTypes();
 
-            var localeName = _cacheProvider.Get<SpaceTypeDTO>(cacheKey, regionKey);
-            if (localeName == null) {
-                localeName = await _spaceTypeService.GetLocalizedSpaceTypeAsync(spaceTypeId, localeId);
-                _cacheProvider.Add(cacheKey, localeName, regionKey);
+            var spaceType = _cacheProvider.Get<SpaceTypeDTO>(cacheKey, regionKey);
+            if (spaceType == null) {
+                spaceType = await _spaceTypeService.GetLocalizedSpaceTypeAsync(spaceTypeId, localeId);
+                _cacheProvider.Add(cacheKey, spaceType, regionKey);
             }
-            return localeName;
+            return spaceType;
         }
 
         public string CalculateRegionKey(SpaceTypesRegionKey regionKey) {

@@ -92,15 +92,15 @@ namespace Melvanex.Application.Services.User
                     throw new AppException(result.Errors.Aggregate((i, j) => i + Environment.NewLine + j));
 
                 var newUser = await _userRepository.FindByEmailAsync(user.Email);
-                var password = _passwordService.GenerateToken();
+                var invitationToken = _passwordService.GenerateToken();
                 var invitation = new UserInvitation
                 {
-                    Token = password, SentAt = DateTime.UtcNow, UserId = newUser.Id
+                    Token = invitationToken, SentAt = DateTime.UtcNow, UserId = newUser.Id
                 };
 
                 invitation.Id = await _userInvitationRepository.InsertAsync(invitation, context);
 
-                var email = _emailService.SendWelcomeEmail(user.Email, user.DisplayName, password, user.LocaleId);
+                var email = _emailService.SendWelcomeEmail(user.Email, user.DisplayName, invitationToken, user.LocaleId);
 
                 var userInvitationHistoryItem = new UserInvitationHistoryItem
                 {
