@@ -59,7 +59,7 @@ namespace Melvanex.Tests
                 "+", "IDealDeadOutcomeService", "GetLocalizedDealDeadStageOutcomes", "+", "IDealDeadReasonService", "GetLocalizedDealDeadStageReasons",
                 "+", "ISpaceTypeService", "GetLocalizedSpaceTypesAsync", "+", "IRenewalStrategyService", "GetLocalizedRenewalStrategies", "+", "IMarketService", "GetAsync", market };
             var demoted = Run(new[] { email, "Secret#123" }.Concat(reads).Concat(new[] { "+", "IUserService", "UpdateUserAsync", update.Replace("\"RoleId\":1", "\"RoleId\":3,\"BrokerId\":1"), "+" }).Concat(reads).ToArray());
-            Assert.Equal(14, Regex.Matches(demoted.Log, "Getting (all|localized) (deal|space)").Count);
+            Assert.Equal(14, Regex.Matches(demoted.Log, "Getting (all|localized) (deal|space|renewal)").Count);
             Assert.Contains("AppSecurityException", demoted.Output);
         }
 

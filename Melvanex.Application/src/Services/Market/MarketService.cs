@@ -66,7 +66,7 @@ namespace Melvanex.Application.Services.Market
                 // The repository returns the new key, and it is written back so the event and the
                 // returned DTO carry it.
                 market.Id = await _marketRepository.InsertAsync(market, unitOfWork);
-                Logger.LogInfo($"MArketService: New market created {market}");
+                Logger.LogInfo($"MarketService: New market created {market}");
                 // The event is published inside the unit-of-work block after the insert, and only
                 // if the insert did not throw.
                 _eventBus.Publish(new MarketCreatedEvent(market.Id));

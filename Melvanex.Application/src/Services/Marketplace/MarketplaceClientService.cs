@@ -67,8 +67,7 @@ namespace Melvanex.Application.Services.Marketplace
             MarketplaceClientSearchCriteriaDTO request)
         {
             Logger.Debug("MarketplaceService: Getting active clients.");
-            // The permission check runs before any repository call. Whether a denied caller gets
-            // an exception or only a result depends on CanDo, which is not shown here.
+            // The permission check runs before any repository call.
             _securityService.CanDo(Activities.MarketPlaceAgg.ListClients);
 
             var domainClients = await _marketplaceRepository.GetMarketplaceActiveClients(_userContext.BrokerId,
@@ -87,12 +86,12 @@ namespace Melvanex.Application.Services.Marketplace
 
         /// <summary>
         /// Same as the active list, with the same filters, paging and permission, but it reads past
-        /// clients. The debug text still says "active".
+        /// clients.
         /// </summary>
         public async Task<IEnumerable<MarketplaceClientDTO>> GetMarketplacePastClients(
             MarketplaceClientSearchCriteriaDTO request)
         {
-            Logger.Debug("MarketplaceService: Getting active clients.");
+            Logger.Debug("MarketplaceService: Getting past clients.");
             _securityService.CanDo(Activities.MarketPlaceAgg.ListClients);
 
             var domainClients = await _marketplaceRepository.GetMarketplacePastClients(_userContext.BrokerId,
@@ -110,13 +109,12 @@ namespace Melvanex.Application.Services.Marketplace
         }
 
         /// <summary>
-        /// Same filters and paging as the other two lists, but over all clients of the broker. The
-        /// debug text still says "active".
+        /// Same filters and paging as the other two lists, but over all clients of the broker.
         /// </summary>
         public async Task<IEnumerable<MarketplaceClientDTO>> GetMarketplaceAllClients(
             MarketplaceClientSearchCriteriaDTO request)
         {
-            Logger.Debug("MarketplaceService: Getting active clients.");
+            Logger.Debug("MarketplaceService: Getting all clients.");
             _securityService.CanDo(Activities.MarketPlaceAgg.ListClients);
 
             var domainClients = await _marketplaceRepository.GetMarketplaceAllClients(_userContext.BrokerId,

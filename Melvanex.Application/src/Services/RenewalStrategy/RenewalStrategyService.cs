@@ -45,7 +45,7 @@ namespace Melvanex.Application.Services.RenewalStrategy
         /// </summary>
         public async Task<IEnumerable<RenewalStrategyDTO>> GetLocalizedRenewalStrategies()
         {
-            Logger.Debug("UserService: Getting all space types for current user locale async");
+            Logger.Debug("RenewalStrategyService: Getting all renewal strategies for current user locale async");
             // The permission check runs before any data is read; whatever CanDo does on refusal
             // happens before the repository is touched.
             _securityService.CanDo(Activities.MasterContractAgg.ListRenewalStrategies); 

@@ -39,7 +39,7 @@ namespace Melvanex.Application.Services.Role
 
         public async Task<IEnumerable<RoleDTO>> GetLocalizedRolesAsync()
         {
-            Logger.Debug("UserService: Getting all roles async");
+            Logger.Debug("RoleService: Getting all roles async");
             // The permission check runs before the query so a refused caller never reaches the
             // data.
             _securityService.CanDo(RoleAgg.ListRoles);
@@ -51,7 +51,7 @@ namespace Melvanex.Application.Services.Role
 
         public async Task<RoleDTO> GetLocalizedRoleAsync(int id)
         {
-            Logger.Debug($"UserService: Getting role Id {id} async");
+            Logger.Debug($"RoleService: Getting role Id {id} async");
             _securityService.CanDo(RoleAgg.ListRoles);
             // A role id with several locale rows is reduced to one; sorting by value makes the
             // pick repeatable.

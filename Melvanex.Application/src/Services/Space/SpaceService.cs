@@ -511,7 +511,7 @@ namespace Melvanex.Application.Services.Space
 
         public async Task<SpaceBaseDTO> UnArchive(int assetId, int id)
         {
-            Logger.Debug($"SpaceService: Archiving space async " +
+            Logger.Debug($"SpaceService: Unarchiving space async " +
                 $", id={id}, assetId = {assetId}.");
 
             var asset = await _assetRepository

@@ -35,7 +35,7 @@ namespace Melvanex.Application.Services.SpaceType {
         }
 
         public async Task<IEnumerable<SpaceTypeDTO>> GetLocalizedSpaceTypesAsync() {
-            Logger.Debug($"UserService: Getting all space types for current user locale async");
+            Logger.Debug($"SpaceTypeService: Getting all space types for current user locale async");
             
             _securityService.CanDo(Activities.SpaceAgg.ListTypes);
             // Filters by the current user's locale and sorts by id, so the order is stable and
@@ -46,7 +46,7 @@ namespace Melvanex.Application.Services.SpaceType {
         }
 
         public async Task<SpaceTypeDTO> GetLocalizedSpaceTypeAsync(int spaceTypeId, int localeId) {
-            Logger.Debug($"UserService: Getting all localized name for space type {spaceTypeId} for locale Id {localeId}");
+            Logger.Debug($"SpaceTypeService: Getting all localized name for space type {spaceTypeId} for locale Id {localeId}");
 
             _securityService.CanDo(Activities.SpaceAgg.ListTypes);
             // Unlike the list method, this one takes the locale explicitly instead of reading it

@@ -43,7 +43,7 @@ namespace Melvanex.Application.Services.User
             Logger.Debug($"CachedUserService: Creating new user {request}");
 
             var dto = await _userService.CreateUserAsync(request);
-            Logger.Debug($"CachedUserService: Storing newly created broker {dto.Id} to cache");
+            Logger.Debug($"CachedUserService: Storing newly created user {dto.Id} to cache");
             
             // The new user is stored under the caller's context key. Lists already cached in the
             // shared region are left as they are.
