@@ -456,7 +456,7 @@ namespace Melvanex.Application.Services.Asset
 					await _assetLandLordRepository.DeleteAsync(assetLandlord, context);
 				}
 
-				var assetLandlordListDto = new List<AssetLandlord>();
+				var assetLandlords = new List<AssetLandlord>();
 				
 				if (request.Landlords != null)
 				{
@@ -471,15 +471,15 @@ namespace Melvanex.Application.Services.Asset
 							
 							assetLandlordEntity.Id = await _assetLandLordRepository.InsertAsync(assetLandlordEntity, context);
 							
-							assetLandlordListDto.Add(assetLandlordEntity);
+							assetLandlords.Add(assetLandlordEntity);
 						}
 						else
 						{
-							assetLandlordListDto.Add(_typeAdapter.Create<AssetLandlordDTO, AssetLandlord>(assetLandlord));
+							assetLandlords.Add(_typeAdapter.Create<AssetLandlordDTO, AssetLandlord>(assetLandlord));
 						}
 					}
 				}
-				existingAsset.Landlords = assetLandlordListDto;
+				existingAsset.Landlords = assetLandlords;
 
 				Logger.LogInfo($"AssetService: Asset updated async {existingAsset.Id} " + request);
 			}
@@ -679,7 +679,7 @@ namespace Melvanex.Application.Services.Asset
             var assetDTO = await GetAsync(id);
 
 			// Page size 1 is enough because only whether any deal exists matters.
-			var dealDtos = await _dealRepository.FindByCriteria(
+			var deals = await _dealRepository.FindByCriteria(
 				brokerId: null,
 				dealStateIds: null,
                 dealTypeId: null,
@@ -697,14 +697,14 @@ namespace Melvanex.Application.Services.Asset
 				pageSize: 1,
 				localeId: _userContext.LocaleId);
 
-			if (dealDtos.Any())
+			if (deals.Any())
 			{
 				return new AssetRequirentsValidationResponse { Result = false };
 			}
 
 			// The same query is repeated with onlyArchived true, so archived deals also block
 			// archiving.
-			var dealArchiveDtos = await _dealRepository.FindByCriteria(
+			var archivedDeals = await _dealRepository.FindByCriteria(
 				brokerId: null,
 				dealStateIds: null,
                 dealTypeId: null,
@@ -723,7 +723,7 @@ namespace Melvanex.Application.Services.Asset
 				localeId: _userContext.LocaleId,
 				onlyArchived: true);
 
-			if (dealArchiveDtos.Any())
+			if (archivedDeals.Any())
 			{
 				return new AssetRequirentsValidationResponse { Result = false };
 			}

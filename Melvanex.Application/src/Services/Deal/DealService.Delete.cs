@@ -54,7 +54,7 @@ namespace Melvanex.Application.Services.Deal
             }
 
             using (var context = _dealRepository.CreateContext())
-            using (var uox = context.CreateUnitOfWork(IsolationLevel.ReadCommitted))
+            using (var uow = context.CreateUnitOfWork(IsolationLevel.ReadCommitted))
             {
                 await _dealMarketRepository.DeleteAsync(DealMarketSpecifications.ByDealId(id), context);
                 var dealOptions = await _dealOptionRepository.FindAsync(DealOptionSpecifications.ByDealId(id),
@@ -96,7 +96,7 @@ namespace Melvanex.Application.Services.Deal
 
                 // Nothing above is kept unless this runs; leaving the using block without it ends
                 // the unit of work with no save.
-                uox.SaveChanges();
+                uow.SaveChanges();
 
                 Logger.LogInfo($"DealService: Deal deleted {id}");
                 // The event is published only after the save succeeds.

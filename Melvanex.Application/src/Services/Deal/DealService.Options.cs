@@ -85,7 +85,7 @@ namespace Melvanex.Application.Services.Deal
             // of the deal.
             var deletedOptions = (await _dealOptionRepository.GetByDealIdAsync(dealId)).Where(t => !options.Select(p => p.Id).Contains(t.Id));
             // Only new entries (Id 0 or less) are written below; kept entries stay as stored.
-            var updatedOptions = options.Where(t => t.Id <= 0);
+            var newOptions = options.Where(t => t.Id <= 0);
 
             _securityService.CanDo(Activities.DealAgg.UpdateOptions);
 
@@ -103,21 +103,21 @@ namespace Melvanex.Application.Services.Deal
                     }
                     eventFired = eventFired | await _dealOptionRepository.DeleteAsync(deletedOption, context);
                 }
-                foreach (var updatedOption in updatedOptions)
+                foreach (var newOption in newOptions)
                 {
                     // Each written option gets a new DealOption row, and the DTO's Id is
                     // overwritten with the new key. Its objects and spaces get new rows in the
                     // same way and point at these new parent Ids.
-                    updatedOption.Id = _dealOptionRepository.Insert(new DealOption
+                    newOption.Id = _dealOptionRepository.Insert(new DealOption
                     {
                         DealId = deal.Id
                     }, context);
 
-                    foreach (var optionObject in updatedOption.Objects)
+                    foreach (var optionObject in newOption.Objects)
                     {
                         optionObject.Id = _dealOptionObjectRepository.Insert(new DealOptionObject
                         {
-                            DealOptionId = updatedOption.Id,
+                            DealOptionId = newOption.Id,
                             AssetObjectId = optionObject.AssetObjectId,
                             IsFullyAssigned = optionObject.IsFullyAssigned
                         }, context);
