@@ -64,7 +64,7 @@ namespace Melvanex.Domain.Specifications
     /// </summary>
     public static class AssetLandlordSpecifications
     {
-        public static Specification ByAsserId(int assetId)
+        public static Specification ByAssetId(int assetId)
         {
             return Specification.Where("AssetId", assetId);
         }

@@ -108,9 +108,9 @@ namespace Melvanex.Domain.Specifications
         }
 
         /// <summary>
-        /// The attachment type's name in a locale (the second argument is a locale id).
+        /// The attachment type's name in a locale.
         /// </summary>
-        public static Specification ByAttachmentTypeIdAndAssetId(int attachmentTypeId, int localeId)
+        public static Specification ByAttachmentTypeIdAndLocaleId(int attachmentTypeId, int localeId)
         {
             return ByLocaleId(localeId).And("Id", attachmentTypeId);
         }

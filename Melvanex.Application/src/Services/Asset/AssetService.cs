@@ -193,7 +193,7 @@ namespace Melvanex.Application.Services.Asset
 			if (asset != null)
 			{
 				var assetLandlordList = await _assetLandLordRepository.FindAsync(
-	                AssetLandlordSpecifications.ByAsserId(asset.Id),
+	                AssetLandlordSpecifications.ByAssetId(asset.Id),
 	                AssetLandlordSpecifications.Sorted.ById());
 
 				asset.Landlords = assetLandlordList;
@@ -431,7 +431,7 @@ namespace Melvanex.Application.Services.Asset
 
 
 			var assetLandlordList = await _assetLandLordRepository.FindAsync(
-				AssetLandlordSpecifications.ByAsserId(existingAsset.Id),
+				AssetLandlordSpecifications.ByAssetId(existingAsset.Id),
 				AssetLandlordSpecifications.Sorted.ById());
 
 			// Landlords in the request with Id 0 are new, and any non-zero Id marks an existing

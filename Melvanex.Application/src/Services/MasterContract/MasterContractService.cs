@@ -232,7 +232,7 @@ namespace Melvanex.Application.Services.MasterContract
 		public async Task<AttachmentTypeDTO> GetAttachmentTypeLocalization(int attachmentTypeId, int localeId)
 		{
 			Logger.Debug($"MasterContractService: Getting attachment type localized name Id {attachmentTypeId} .");
-			var attachmentType = await _attachmentTypeRepository.FindSingleAsync(AttachmentTypeSpecifications.ByAttachmentTypeIdAndAssetId(attachmentTypeId, localeId), AttachmentTypeSpecifications.Sorted.ByLocaleId());
+			var attachmentType = await _attachmentTypeRepository.FindSingleAsync(AttachmentTypeSpecifications.ByAttachmentTypeIdAndLocaleId(attachmentTypeId, localeId), AttachmentTypeSpecifications.Sorted.ByLocaleId());
 			if (attachmentType == null)
 				throw new NotFoundException($"Unable to find localized name for attachment type Id {attachmentTypeId} locale Id {localeId}");
 			return _typeAdapter.Create<AttachmentTypeLocale, AttachmentTypeDTO>(attachmentType);
