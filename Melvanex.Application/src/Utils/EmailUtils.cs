@@ -27,8 +27,8 @@ namespace Melvanex.Application.Utils
                                   "<a target='_blank' href='{1}'>{1}</a></p>" +
                                   "<p><br>Freundliche Grüße, <br>Tower 360</body></html>";
 
-            // The default branch returns the same English template as the English case, so an unknown locale
-            // still sends a usable email.
+            // The default branch returns the English template too, so an unknown locale still
+            // sends a usable email.
             switch (locale)
             {
                 case (int)Locales.English:
